@@ -18,15 +18,15 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
     }
 
     /// <summary>
-    /// A child i is treated as hidden under the child at index when its IntData reaches back to it,
-    /// that is when i + IntData &lt;= index.
+    /// A child i is treated as hidden under the child at index when its Slot reaches back to it,
+    /// that is when i + Slot &lt;= index.
     /// </summary>
     private List<BrickBase> GetHiddenBricks(IList<BrickBase> children, int index)
     {
         List<BrickBase> hiddenContent = new List<BrickBase>();
         for (int i = index + 1; i < children.Count; i++)
         {
-            if ((((FlowChildBrick)children[i]).IntData + i) <= index)
+            if ((((FlowChildBrick)children[i]).Slot + i) <= index)
             {
                 hiddenContent.Add(children[i]);
             }
@@ -62,11 +62,11 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
             FlowChildBrick rbch = (FlowChildBrick)ch;
 
             BrickBase newCh;
-            // A child whose IntData span reaches past the split is cloned and stays in this brick
-            // as well. All other children are moved out. The IntData of bricks cloned earlier is
+            // A child whose Slot span reaches past the split is cloned and stays in this brick
+            // as well. All other children are moved out. The Slot of bricks cloned earlier is
             // lowered by one for each child moved, keeping each span relative to the shrinking
             // list.
-            if (childIndex + rbch.IntData + 1 > (sp.Index - overLapIdx + 1))
+            if (childIndex + rbch.Slot + 1 > (sp.Index - overLapIdx + 1))
             {
                 stubbedBricks.Add(rbch);
                 newCh = ch.Clone();
@@ -76,7 +76,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
             {
                 foreach (FlowChildBrick r in stubbedBricks)
                 {
-                    r.IntData--;
+                    r.Slot--;
                 }
                 overLapIdx++;
 
@@ -98,7 +98,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
             {
                 // The spans lowered during the loop are restored, because the split child stays in
                 // this brick.
-                r.IntData++;
+                r.Slot++;
             }
 
             // The top piece of the split child goes into the new area, and the child keeps the
@@ -168,7 +168,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
         double splitPosition;
         double adjSplitPosition;
         //
-        if (!VPrepareSplit(rsp, splitContext, SplitVertBehavior, out splitPosition, out adjSplitPosition))
+        if (!VPrepareSplit(rsp, splitContext, SplitBehavior, out splitPosition, out adjSplitPosition))
             return null;
         //
         if (!HasChildren)
@@ -180,14 +180,14 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
 
         {
             // With no visible child there is nothing to split at.
-            if (!SectionBrickBase.FindVisibleBrickForward(children, ref childIndex))
+            if (!SectionBrickBase.AdvanceToNonEmpty(children, ref childIndex))
             {
                 return null;
             }
         }
 
         bool pageBreaking;
-        if (!SectionBrickBase.FindPageBreakingPosition(children, adjSplitPosition, ref childIndex, out pageBreaking))
+        if (!SectionBrickBase.FindIndexAtBottom(children, adjSplitPosition, ref childIndex, out pageBreaking))
         {
             return null;
         }
@@ -211,7 +211,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
                         {
                             //it means IgnoreKeepTogetherAllContent is valid. So, the contents under container-object are ignored.
                         }
-                        else if ((k + child.KeepTogetherCount - 1) >= childIndex)
+                        else if ((k + child.Ordinal2 - 1) >= childIndex)
                         {
                             keepTogethers.Add(children[k]);
                             break;
@@ -228,9 +228,9 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
                 }
                 if (!pageBreaking)
                 {
-                    // Children with a positive IntData are not split before. The split moves up
+                    // Children with a positive Slot are not split before. The split moves up
                     // past them.
-                    for (; childIndex >= 0 && ((FlowChildBrick)children[childIndex]).IntData > 0; --childIndex)
+                    for (; childIndex >= 0 && ((FlowChildBrick)children[childIndex]).Slot > 0; --childIndex)
                     {
                         newHeight += adjSplitPosition - children[childIndex].Y;
                         adjSplitPosition = children[childIndex].Y;
@@ -381,7 +381,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
             double newClientWidth = ClientWidth;
             foreach (BrickBase brick in this.Children)
             {
-                ((FlowChildBrick)brick).SetClientWidth(newClientWidth);
+                ((FlowChildBrick)brick).ApplyWidth(newClientWidth);
             }
         }
     }

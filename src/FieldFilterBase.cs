@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using TalleRen;
 
 /// <summary>
-/// A filtered view over the report's EmbeddedFields: it stores nothing itself, and membership is
+/// A filtered view over the report's FieldList: it stores nothing itself, and membership is
 /// decided by MatchesSection.
 /// </summary>
 internal abstract class FieldFilterBase : FieldCollection
@@ -17,14 +17,14 @@ internal abstract class FieldFilterBase : FieldCollection
 
 	#region Internal overrides of base class
 
-	internal override void AddInternal(object item)
+	internal override void AddUntyped(object item)
 	{
-		// Direct insertion is blocked; fields enter through AssignSection, which puts them into
-		// EmbeddedFields.
+		// Direct insertion is blocked; fields enter through AddItem, which puts them into
+		// FieldList.
 		throw new InvalidOperationException();
 	}
 
-	internal override void AssignSection(FieldBase item)
+	internal override void AddItem(FieldBase item)
 	{
 		FlexReport report = Report;
 
@@ -32,23 +32,23 @@ internal abstract class FieldFilterBase : FieldCollection
 
 		// With no report the field only has its parent cleared to null and is not stored anywhere.
 		if(report != null)
-			report.EmbeddedFields.Add(item);
+			report.FieldList.Add(item);
 	}
 
-	internal override void RemoveInternal(int index)
+	internal override void RemoveItemAt(int index)
 	{
 		FlexReport report = Report;
 
 		if(report != null)
 		{
 			// The index is local to this view, so the indexer maps it to the matching field in
-			// EmbeddedFields.
+			// FieldList.
 			FieldBase rctl = this[index];
 
 			if (rctl != null)
 			{
 				rctl.ParentReport = null;
-				report.EmbeddedFields.Remove(rctl);
+				report.FieldList.Remove(rctl);
 			}
 		}
 	}
@@ -57,16 +57,16 @@ internal abstract class FieldFilterBase : FieldCollection
 	/// Walks backwards so RemoveAt does not shift the entries still to be visited; only matching
 	/// fields are removed.
 	/// </summary>
-	internal override void ClearInternal()
+	internal override void ClearItems()
 	{
 		FlexReport report = Report;
 
-		for(int i = report.EmbeddedFields.Count - 1; i >= 0; i--)
+		for(int i = report.FieldList.Count - 1; i >= 0; i--)
 		{
-			if(MatchesSection(report.EmbeddedFields[i]))
+			if(MatchesSection(report.FieldList[i]))
 			{
-				report.EmbeddedFields[i].ParentReport = null;
-				report.EmbeddedFields.RemoveAt(i);
+				report.FieldList[i].ParentReport = null;
+				report.FieldList.RemoveAt(i);
 			}
 		}
 	}
@@ -83,10 +83,10 @@ internal abstract class FieldFilterBase : FieldCollection
 			if (report == null)
 				throw new ArgumentException(string.Format(Strings.IndexOutOfRange, index));
 
-			// Counts only matching fields: for example, with matches at EmbeddedFields positions 1
+			// Counts only matching fields: for example, with matches at FieldList positions 1
 			// and 4, index 1 returns position 4.
 			int current = -1;
-			foreach (FieldBase rctl in report.EmbeddedFields)
+			foreach (FieldBase rctl in report.FieldList)
 			{
 				if (MatchesSection(rctl))
 				{
@@ -116,7 +116,7 @@ internal abstract class FieldFilterBase : FieldCollection
 				return 0;
 
 			int count = 0;
-			foreach (FieldBase rctl in report.EmbeddedFields)
+			foreach (FieldBase rctl in report.FieldList)
 			{
 				if (MatchesSection(rctl))
 					count++;

@@ -1,4 +1,5 @@
 using System;
+using C1.Util.Licensing;
 
 #pragma warning disable 1591
 

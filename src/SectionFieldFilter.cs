@@ -15,9 +15,9 @@ internal class SectionFieldFilter : FieldFilterBase
     }
 
     // Add a field from report, update its section
-    internal override void AssignSection(FieldBase value)
+    internal override void AddItem(FieldBase value)
     {
-        base.AssignSection(value);
+        base.AddItem(value);
         // Tags the field with this section's type, which is what MatchesSection tests.
         value._section = _section.Type;
     }

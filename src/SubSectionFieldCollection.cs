@@ -10,9 +10,9 @@ internal class SubSectionFieldCollection : FieldFilterBase {
 		this.m_Owner = owner;
 	}
 
-	internal override void AssignSection(FieldBase field)
+	internal override void AddItem(FieldBase field)
 	{
-		base.AssignSection(field);
+		base.AddItem(field);
 
 		// записываем раздел и подсекцию, в которую добавили.
 		field._section = this.m_Owner.ParentSection.Type;

@@ -19,9 +19,9 @@ internal class ScriptException : Exception
     /// An empty token drops the "near" part so the message gives only the line and column.
     /// </summary>
     public ScriptException(string source, string token, int line, int column) :
-        this(token.Length > 0
+        this(source + (token.Length > 0
             ? string.Format(TalleRen.Strings.ScriptEngineNearErrorPos, token, line, column)
-            : string.Format(TalleRen.Strings.ScriptEngineErrorPos, line, column))
+            : string.Format(TalleRen.Strings.ScriptEngineErrorPos, line, column)))
     {
     }
 }

@@ -47,7 +47,7 @@ namespace TalleRen
 		private bool IsValidValue(ReportParameter parameter, object value)
 		{
 			if (parameter.MultiValue) return true;
-			if (Utils.IsEmpty(value))
+			if (C1.Document.Utils.IsEmpty(value))
 				return parameter.Nullable;
 
 			if (parameter.DataType == ParameterType.String && !parameter.AllowBlank

@@ -356,10 +356,10 @@ namespace TalleRen
       key.Align3 = this.Align;
       // The language for the font is registered from the current text before the font data is
       // captured, so the key can include font data that covers that text.
-      ParentReport?.RegisterLanguageForFont(Font, _Text?.ToString());
+      ParentReport?.AssignFontData(Font, _Text?.ToString());
       // FontData may be null. Equals and GetHashCode ignore it and compare only FontSpec, Align3
       // and ForeColor3 beyond the base key.
-      key.FontData = Font.l_?.Data;
+      key.FontData = Font._fontData?.Data;
       key.FontSpec = Font.Font;
       key.ForeColor3 = this.ForeColor;
       m_StyleCache.BuildStyle(key);
@@ -368,17 +368,17 @@ namespace TalleRen
     protected override FieldBrickBase InternalBuildBrick(SubSectionBrick subSectionBrick)
     {
       var brick = new BarCodeRenderContext(this);
-      brick.CustomRenderObject = new C1.Document.RenderBarCode();
-      brick.CustomRenderFragment = new C1.Document.RenderBarCodeFragment(brick.CustomRenderObject);
+      brick.BarCode = new C1.Document.RenderBarCode();
+      brick.BarCodeFragment = new C1.Document.RenderBarCodeFragment(brick.BarCode);
 
-      subSectionBrick.RenderObject.ChildObjects.Add(brick.CustomRenderObject);
-      subSectionBrick.RenderFragment.ChildFragments.Add(brick.CustomRenderFragment);
+      subSectionBrick.RenderObject.ChildObjects.Add(brick.BarCode);
+      subSectionBrick.RenderFragment.ChildFragments.Add(brick.BarCodeFragment);
 
       // A barcode cannot be split across pages in either direction, so it is always placed whole.
       brick.SplitHorzBehavior = SplitBehavior.Never;
       brick.SplitVertBehavior = SplitBehavior.Never;
 
-      var renderBarCode = brick.CustomRenderObject;
+      var renderBarCode = brick.BarCode;
       renderBarCode.Text = _Text.Value;
 
       // The style is built lazily and reused by every brick until ResetStyle clears it.

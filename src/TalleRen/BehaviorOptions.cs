@@ -156,9 +156,9 @@ namespace TalleRen
 				if (_useDefaultPrinterPaperSize != value)
 				{
 					_useDefaultPrinterPaperSize = value;
-					// Page settings are reapplied before the change notification, so listeners see
-					// the page size that matches the new value.
-					_owner.Layout.ApplyDefaultPageSettings();
+					// The cached page size is dropped before the change notification, so listeners
+					// see the page size that matches the new value.
+					_owner.Layout.InvalidatePageSize();
 					_owner.OnReportDefinitionChanged();
 				}
 			}

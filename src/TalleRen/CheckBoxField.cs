@@ -302,7 +302,7 @@ namespace TalleRen
 			m_TextStyleCache = null;
 			// Everything computed during a render is cleared here, so the next render resolves
 			// images, styles and values again.
-			m_CheckMark.ResetAfterRender();
+			m_CheckMark.ReleaseImages();
 
 			m_CheckedImage = null;
 			m_UncheckedImage = null;
@@ -381,7 +381,7 @@ namespace TalleRen
 		protected override FieldBrickBase InternalBuildBrick(SubSectionBrick subSectionBrick)
 		{
 			// Build a group that contains the check mark and the caption text
-			DocArea root = new DocArea(this);
+			AreaFieldBrick root = new AreaFieldBrick(this);
 			root.RenderObject = new RenderArea();
 			root.RenderFragment = new RenderAreaFragment(root.RenderObject);
 			subSectionBrick.RenderObject.ChildObjects.Add(root.RenderObject);
@@ -402,7 +402,7 @@ namespace TalleRen
 
 			// Get overall check mark field size
 			Size checkSize = C1.Document.Utils.ZeroSize;
-			GetCheckMarkSize(ParentReport.MeasurementContext, CheckState, null, null, ParentReport.RenderDocument.Dictionary, ref checkSize);
+			GetCheckMarkSize(ParentReport.MeasureContext, CheckState, null, null, ParentReport.RenderDocument.Dictionary, ref checkSize);
 
 			double outerSpacing = c_Spacing;
 			Rect checkMarkBounds = new Rect(), textBounds = new Rect();
@@ -431,7 +431,7 @@ namespace TalleRen
 		}
 
 		/// <exclude/>
-		private TextBrick GetText(DocArea root)
+		private TextBrick GetText(AreaFieldBrick root)
 		{
 			TextBrick caption = new TextBrick(this);
 			caption.RenderObject = new RenderValue();
@@ -447,8 +447,8 @@ namespace TalleRen
 				textStyle.Align = Align;
 				textStyle.ForeColor = ForeColor;
 				textStyle.FontSpec = Font.Font;
-				ParentReport?.PrepareFont(Font, GetText());
-				textStyle.FontData = Font.RenderingData?.Data;
+				ParentReport?.AssignFontData(Font, GetText());
+				textStyle.FontData = Font._fontData?.Data;
 				textStyle.TextAngle = TextAngle;
 				textStyle.LineSpacing = LineSpacing;
 				textStyle.WordWrap = WordWrap;
@@ -468,7 +468,7 @@ namespace TalleRen
 		}
 
 		/// <exclude/>
-		private BrickBase GetCheckMark(DocArea root)
+		private BrickBase GetCheckMark(AreaFieldBrick root)
 		{
 			switch (m_CheckMark.Style)
 			{
@@ -729,7 +729,7 @@ namespace TalleRen
 
 		private void GetContentSize(double? maxWidth, double? maxHeight, out double width, out double height)
 		{
-			var ctx = ParentReport.MeasurementContext;
+			var ctx = ParentReport.MeasureContext;
 			Size size = C1.Document.Utils.ZeroSize;
 
 			var checkState = CheckState;
@@ -779,8 +779,8 @@ namespace TalleRen
 			layout.Clear();
 			// Limits are converted from report units to layout pixels. Results are converted back
 			// unless a limit was given, in which case it is returned as is.
-			layout.MaxWidth = maxWidth.HasValue ? ctx.ToPixelsX(maxWidth.Value, UnitTypeEnum.WPF) : (double?)null;
-			layout.MaxHeight = maxHeight.HasValue ? ctx.ToPixelsY(maxHeight.Value, UnitTypeEnum.WPF) : (double?)null;
+			layout.MaxWidth = maxWidth.HasValue ? ctx.ToPixelsX(maxWidth.Value, UnitTypeEnum.Twips) : (double?)null;
+			layout.MaxHeight = maxHeight.HasValue ? ctx.ToPixelsY(maxHeight.Value, UnitTypeEnum.Twips) : (double?)null;
 
 			layout.GdiCompatible = false;
 			layout.WordWrap = WordWrap;
@@ -797,8 +797,8 @@ namespace TalleRen
 			layout.AddText(text, GetTextFormat(font));
 
 			layout.MeasureAutoSize();
-			size.Width = maxWidth ?? ctx.FromPixelsX(layout.Width, UnitTypeEnum.WPF);
-			size.Height = maxHeight ?? ctx.FromPixelsY(layout.Height, UnitTypeEnum.WPF);
+			size.Width = maxWidth ?? ctx.FromPixelsX(layout.Width, UnitTypeEnum.Twips);
+			size.Height = maxHeight ?? ctx.FromPixelsY(layout.Height, UnitTypeEnum.Twips);
 		}
 
 		private void GetTextSize(IC1TextMeasurementContext ctx, double? maxWidth, double? maxHeight, ref Size size, float angle, double lineSpacing)
@@ -869,7 +869,7 @@ namespace TalleRen
 		}
 
 		/// <exclude/>
-		private ImageBrick GetCheckMarkImage(DocArea root)
+		private ImageBrick GetCheckMarkImage(AreaFieldBrick root)
 		{
 			ImageBrick check = new ImageBrick(this);
 			check.RenderObject = new RenderImage();
@@ -951,7 +951,7 @@ namespace TalleRen
 		}
 
 		/// <exclude/>
-		private TextBrick GetCheckMarkSymbol(DocArea root)
+		private TextBrick GetCheckMarkSymbol(AreaFieldBrick root)
 		{
 			TextBrick symbol = new TextBrick(this);
 			symbol.RenderObject = new RenderValue();
@@ -966,8 +966,8 @@ namespace TalleRen
 				textStyle.ForeColor = ForeColor;
 				textStyle.FontSpec = CheckMark.Font.Font;
 				// The font is prepared with the caption text, not the symbol.
-				ParentReport?.PrepareFont(CheckMark.Font, GetText());
-				textStyle.FontData = CheckMark.Font.RenderingData?.Data;
+				ParentReport?.AssignFontData(CheckMark.Font, GetText());
+				textStyle.FontData = CheckMark.Font._fontData?.Data;
 				m_CheckMarkStyleCache.BuildStyle(textStyle);
 			}
 			symbol.RenderObject.Style.Parents = m_CheckMarkStyleCache.Style;
@@ -1160,7 +1160,7 @@ namespace TalleRen
 			// starts fresh.
 			Text.ResetValue();
 			Value.ResetValue();
-			m_CheckMark.ResetState();
+			m_CheckMark.LoadImages();
 		}
 
 		/// <exclude/>

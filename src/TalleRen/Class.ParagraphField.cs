@@ -201,7 +201,7 @@ namespace TalleRen
 				return;
 			}
 
-			var measureCtx = ParentReport.MeasureCtx;
+			var measureCtx = ParentReport.MeasureContext;
 			var tl = measureCtx.TextLayout;
 			// The layout object belongs to the shared measure context, so it is cleared and every
 			// setting is set again before use.
@@ -298,7 +298,7 @@ namespace TalleRen
 			ParagraphField p = source as ParagraphField;
 			if (p != null)
 			{
-				_content.AssignFrom(p._content);
+				_content.AssignItems(p._content);
 			}
 		}
 

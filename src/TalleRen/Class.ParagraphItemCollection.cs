@@ -32,9 +32,9 @@ namespace TalleRen
 		/// </summary>
 		internal override void ClearItems()
         {
-			foreach (ParagraphItem pi in L)
+			foreach (ParagraphItem pi in Items)
 				pi.Owner = null;
-			L.Clear();
+			Items.Clear();
         }
 
 		internal override void AddItem(ParagraphItem obj)
@@ -42,27 +42,27 @@ namespace TalleRen
 			// Every item in the list has this field as owner; the font parent is set through the
 			// Owner setter.
 			obj.Owner = _owner;
-			L.Add(obj);
+			Items.Add(obj);
 		}
 
 		internal override void RemoveItemAt(int index)
 		{
-			L[index].Owner = null;
-			L.RemoveAt(index);
+			Items[index].Owner = null;
+			Items.RemoveAt(index);
 		}
 
 		internal override void MoveItem(int oldIndex, int newIndex)
 		{
-			MoveItemCore(oldIndex, newIndex);
+			ShiftItem(oldIndex, newIndex);
 		}
 
-		internal override void InsertItem(ParagraphItem item)
+		internal override void AddAndNotify(ParagraphItem item)
 		{
 			// An item can belong to only one field; it must be removed from its old field before
 			// it can be added here.
 			if (item.Owner != null)
 				throw new Exception(Strings.ParagraphItemAlreadyHasParentParagraphField);
-			base.InsertItem(item);
+			base.AddAndNotify(item);
 		}
 
 		/// <summary>Adds text to the <see cref="ParagraphItemCollection"/>.</summary>
@@ -73,7 +73,7 @@ namespace TalleRen
 			ParagraphText pt = new ParagraphText();
 			// Sets the value on the new item's own value object, before it is inserted.
 			pt.Text.Value = text;
-			InsertItem(pt);
+			AddAndNotify(pt);
 			return pt;
 		}
 
@@ -81,14 +81,14 @@ namespace TalleRen
 		/// <param name="item">The text to be added.</param>
 		public void Add(ParagraphItem item)
 		{
-			InsertItem(item);
+			AddAndNotify(item);
 		}
 
 		/// <summary>Removes the <see cref="ParagraphItem"/> from the collection at the specified index.</summary>
 		/// <param name="index">The index of the paragraph item to remove.</param>
 		public void RemoveAt(int index)
 		{
-			RemoveItem(index);
+			RemoveAtAndNotify(index);
 		}
 
 		/// <summary>Removes the specified <see cref="ParagraphItem"/> from the object.</summary>
@@ -97,7 +97,7 @@ namespace TalleRen
 		{
 			int i = IndexOf(item);
 			if (i >= 0)
-				RemoveItem(i);
+				RemoveAtAndNotify(i);
 		}
 
 		/// <summary>Removes all <see cref="ParagraphItem"/> objects from the collection.</summary>

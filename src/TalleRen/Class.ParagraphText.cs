@@ -246,10 +246,10 @@ namespace TalleRen
 			StyleKey2 key = new StyleKey2();
 			BuildStyleKey(key);
 			key.ForeColor5 = ForeColor;
-			ParentReport?.TheSameStyleKey(Font, GetText());
+			ParentReport?.AssignFontData(Font, GetText());
 			// Both the raw font bytes and the font object go into the key; Equals compares the
 			// object but not the bytes.
-			key.FontData = Font.GdiFontObject?.Data;
+			key.FontData = Font._fontData?.Data;
 			key.FontObject = Font.Font;
 			styleCache.BuildStyle(key);
 		}
@@ -271,8 +271,8 @@ namespace TalleRen
 
 			// Text that needs page totals is only known after layout, so the run keeps its
 			// first-pass text and is queued for another evaluation against the same fragment.
-			if (Text.HasTwoPassDependency && ParentReport.ScriptContext.PrepareForSecondPass(Text.CompiledExpression, new SecondPassContext(prf, ParentReport.SectionId), ParentReport.MasterReport.BackStateToken, out var formatString))
-				ParentReport.MasterReport.AddDeferredArea(new SecondPassRenderer { ScriptExpression = Text.CompiledExpression, Fragment = prf, Value = rph, PageNumberFormat = formatString });
+			if (Text.HasTwoPassDependency && ParentReport.ScriptContext.PrepareForSecondPass(Text.CompiledExpression, new SecondPassContext(prf, ParentReport.CurrentSectionState), ParentReport.MasterReport.CurrentSectionState, out var formatString))
+				ParentReport.MasterReport.AddInterruptor(new SecondPassRenderer { ScriptExpression = Text.CompiledExpression, Fragment = prf, Value = rph, PageNumberFormat = formatString });
 			return rph;
 		}
 
@@ -459,14 +459,14 @@ namespace TalleRen
 		/// Queued on the master report; evaluates the expression again once page totals are known
 		/// and updates the run in place.
 		/// </summary>
-		private class SecondPassRenderer : PostRenderAction
+		private class SecondPassRenderer : DeferredAction
 		{
 			public Expression ScriptExpression;
 			public RenderParagraphFragment Fragment;
 			public RenderParagraphValue Value;
 			public string PageNumberFormat;
 
-			public void EvaluateAndApply(FlexReport report)
+			public override void Execute(FlexReport report)
 			{
 				object value;
 				// If evaluation fails the run keeps its first-pass text.

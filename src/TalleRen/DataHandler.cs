@@ -214,7 +214,7 @@ namespace TalleRen
         if (nLevel < gl.Count -  1)
         {
           int nNextLevel = nLevel + 1;
-          for (int j = 0; j < gt.List.Count; j++)
+          if (gt.List.Count > 0)
             SortNodes(gl, nNextLevel, (GroupNodeList)gt.List, sc);
         }
         sc.PopDataScope();
@@ -227,7 +227,7 @@ namespace TalleRen
     {
       GroupDef gd = gl[nLevel];
       GroupNode gt = null;
-      if (!Utils.IsNull(gd.FilterOutValue))
+      if (!C1.Document.Utils.IsNull(gd.FilterOutValue))
       {
         gt = new GroupNode(nl);
         gt.Value = gd.FilterOutValue;
@@ -263,7 +263,7 @@ namespace TalleRen
         if (nLevel < gl.Count - 1)
           FilterNodes(gl, nLevel + 1, (GroupNodeList)gi.List);
       }
-      if (gt != null)
+      if (gt != null && gt.List.Count > 0)
         nl.Add(gt);
     }
 
@@ -281,7 +281,7 @@ namespace TalleRen
         if (!gt.Filtered && nLevel < gl.Count - 1)
         {
           int nNextLevel = nLevel + 1;
-          for (int j = 0; j < gt.List.Count; j++)
+          if (gt.List.Count > 0)
             EvaluateFilter(gl, nNextLevel, (GroupNodeList)gt.List, sc);
         }
         sc.PopDataScope();

@@ -189,8 +189,8 @@ namespace TalleRen
         case ParameterType.Boolean:
           return (bool)false;
         case ParameterType.DateTime:
-        case ParameterType.Onlydate:
-        case ParameterType.Onlytime:
+        case ParameterType.Date:
+        case ParameterType.Time:
           return DateTime.Now;
         case ParameterType.Float:
           return (double)0.0;
@@ -206,7 +206,7 @@ namespace TalleRen
     {
       string s;
 
-      if (Utils.IsNull(p.Value))
+      if (C1.Document.Utils.IsNull(p.Value))
       {
         s = ParameterValueToString(dlp, GetDefParameterValue(p));
         if (p.MultiValue && dlp.EncloseParameterValues)
@@ -231,7 +231,7 @@ namespace TalleRen
             for (int i = 0; i < arr.GetLength(0); i++)
             {
               object o = arr.GetValue(i);
-              if (Utils.IsNull(o))
+              if (C1.Document.Utils.IsNull(o))
                 sb.Append(ParameterValueToString(dlp, GetDefParameterValue(p)));
               else
                 sb.Append(ParameterValueToString(dlp, o));
@@ -267,7 +267,7 @@ namespace TalleRen
           else
           {
             string str = s.Substring(nOldPos + 1, nPos - nOldPos - 1);
-            Parameter p = dlp.Parameters.FindByName(str);
+            ReportParameter p = (ReportParameter)dlp.Parameters.FindByName(str);
             if (p == null)
             {
               sb.Append(s, nOldPos, nPos - nOldPos + 1);

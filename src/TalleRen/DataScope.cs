@@ -1,23 +1,57 @@
+using System;
 using System.Collections.Generic;
 using TalleRen;
 
 namespace TalleRen
 {
+    /// <summary>
+    /// Looks up ADO.NET providers in <see cref="System.Data.Common.DbProviderFactories"/>; the
+    /// providers the library references (SQLite, ODBC, OLE DB, SQL Server) are registered there first.
+    /// </summary>
     public class DbFactoriesHelper
     {
+        static DbFactoriesHelper()
+        {
+            Register("System.Data.SQLite", () => System.Data.SQLite.SQLiteFactory.Instance);
+            Register("System.Data.Odbc", () => System.Data.Odbc.OdbcFactory.Instance);
+            Register("System.Data.OleDb", () => System.Data.OleDb.OleDbFactory.Instance);
+            Register("System.Data.SqlClient", () => System.Data.SqlClient.SqlClientFactory.Instance);
+        }
+
+        /// <summary>
+        /// A name registered already (by the application) is kept; a provider that cannot load on
+        /// this platform is left out.
+        /// </summary>
+        static void Register(string invariantName, Func<System.Data.Common.DbProviderFactory> factory)
+        {
+            try
+            {
+                System.Data.Common.DbProviderFactory f;
+                if (!System.Data.Common.DbProviderFactories.TryGetFactory(invariantName, out f))
+                    System.Data.Common.DbProviderFactories.RegisterFactory(invariantName, factory());
+            }
+            catch
+            {
+            }
+        }
+
         public static string[] GetFactoryNames()
         {
-            return new string[0];
+            List<string> names = new List<string>();
+            foreach (System.Data.DataRow row in System.Data.Common.DbProviderFactories.GetFactoryClasses().Rows)
+                names.Add((string)row["InvariantName"]);
+            return names.ToArray();
         }
 
         public static System.Data.Common.DbProviderFactory GetFactory(string factoryName)
         {
-            return null;
+            return System.Data.Common.DbProviderFactories.GetFactory(factoryName);
         }
 
         public static bool IsDbFactoryInstalled(string factoryName)
         {
-            return false;
+            System.Data.Common.DbProviderFactory f;
+            return !string.IsNullOrEmpty(factoryName) && System.Data.Common.DbProviderFactories.TryGetFactory(factoryName, out f);
         }
     }
 
@@ -138,7 +172,7 @@ internal class ReportScope : DataScope
 	{
 		get
 		{
-			return _report._dataHandler;
+			return _report.MainDataHandler;
 		}
 	}
 }

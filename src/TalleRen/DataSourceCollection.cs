@@ -21,43 +21,43 @@ namespace TalleRen
         {
             // Owners are unlinked before the list is emptied so cleared sources can be added to
             // another report afterwards.
-            foreach (DataSource t in _list)
+            foreach (DataSource t in Items)
             {
                 t.ParentReport = null;
             }
-            _list.Clear();
+            Items.Clear();
         }
 
         internal override void AddItem(DataSource newItem)
         {
-            // Linking happens here rather than in InsertItem so that every insertion path through
+            // Linking happens here rather than in AddAndNotify so that every insertion path through
             // the base list sets the owner.
             newItem.ParentReport = _flexReport;
-            _list.Add(newItem);
+            Items.Add(newItem);
         }
 
         internal override void RemoveItemAt(int index)
         {
             // Unlinking before removal lets the removed source be added to a report again;
             // RemoveAt throws on an index out of range.
-            if (_list[index].ParentReport != null)
-                _list[index].ParentReport = null;
-            _list.RemoveAt(index);
+            if (Items[index].ParentReport != null)
+                Items[index].ParentReport = null;
+            Items.RemoveAt(index);
         }
 
-        internal override void InsertItem(DataSource newItem)
+        internal override void AddAndNotify(DataSource newItem)
         {
             // A source already linked to any report, including this one, is refused, so a source
             // can belong to at most one report and cannot be added twice.
             if (newItem.ParentReport != null)
-                throw new Exception(Document.Strings.ItemAlreadyHasOwner);
+                throw new Exception(C1.Document.Strings.ItemAlreadyHasOwner);
 
-            base.InsertItem(newItem);
+            base.AddAndNotify(newItem);
         }
 
         internal override void MoveItem(int index, int count)
         {
-            MoveItemCore(index, count);
+            ShiftItem(index, count);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace TalleRen
         /// </remarks>
         public void Add(DataSource dataSource)
         {
-            InsertItem(dataSource);
+            AddAndNotify(dataSource);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace TalleRen
         /// <param name="index">The index of the DataSource to remove.</param>
         public void RemoveAt(int index)
         {
-            RemoveItem(index);
+            RemoveAtAndNotify(index);
         }
 
         /// <summary>

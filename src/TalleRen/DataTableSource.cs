@@ -6,6 +6,7 @@ using C1.Document;
 using TalleRen;
 using TalleRen.ScriptEngine;
 using System.Security.Permissions;
+using Strings = TalleRen.Strings;
 
 #if ClientDebug
 namespace TalleRen
@@ -21,7 +22,7 @@ namespace TalleRen
 		public DataTableSource(DataSource src, DataTable table, string rowFilter)
 			: base(src)
 		{
-			m_Table = table;
+			m_Table = table.Copy();
 			int statColumn = m_Table.Columns.Count;
 
 			// append calculated fields

@@ -173,7 +173,7 @@ namespace TalleRen
                     break;
 
                 case ParameterPassingMode.Literal:
-                    string arg = DbLink.ParameterValueToString(dlp, p);
+                    string arg = ParameterValueToString(dlp, p);
                     sb.Append(arg);
                     break;
 

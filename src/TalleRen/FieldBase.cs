@@ -396,7 +396,7 @@ namespace TalleRen
 		/// <returns>Flag value.</returns>
 		protected bool GetFlag(int mask)
 		{
-			return Utils.GetFlag(_flags, mask);
+			return C1.Document.Utils.GetFlag(_flags, mask);
 		}
 
 		/// <summary>
@@ -406,7 +406,7 @@ namespace TalleRen
 		/// <param name="value">New flag value.</param>
 		protected void SetFlag(int mask, bool value)
 		{
-			Utils.SetFlag(ref _flags, mask, value);
+			C1.Document.Utils.SetFlag(ref _flags, mask, value);
 		}
 
 		/// <summary>
@@ -529,6 +529,11 @@ namespace TalleRen
 		internal virtual void OnBeforeBuild()
 		{
 		}
+		protected internal override void BeforeRender()
+		{
+			base.BeforeRender();
+			_hyperlink.PrepareRender();
+		}
 		/// <summary>
 		/// After rendering the report, fix the state of shared resources.
 		/// </summary>
@@ -550,7 +555,7 @@ namespace TalleRen
 		{
 			// Sizes are requested in twips, and the barcode is laid out in the field's effective
 			// text direction.
-			BarcodeExRenderer barcodeRenderer = new BarcodeExRenderer(ParentReport.MeasureEngine, options, textFormat, UnitTypeEnum.Twips, false, ActualRightToLeft);
+			BarcodeExRenderer barcodeRenderer = new BarcodeExRenderer(ParentReport.MeasureContext, options, textFormat, UnitTypeEnum.Twips, false, ActualRightToLeft);
 			try
 			{
 				barcodeRenderer.GetSize(codeValue, Utils.BarCodeEnumToCodeType(codeType), out w, out h);
@@ -1441,7 +1446,7 @@ namespace TalleRen
 		{
 			// Reads the older layout format. Attributes that are missing fall back to the defaults
 			// given here.
-			_name = Legacy.Utils.ReadString(node, "Name", null);
+			nameValue = Legacy.Utils.ReadString(node, "Name", null);
 			_section = Legacy.Utils.ReadEnum<SectionTypeEnum>(node, "Section", SectionTypeEnum.Undefined);
 			LeftValue = Legacy.Utils.ReadDouble(node, "Left", 0);
 			TopValue = Legacy.Utils.ReadDouble(node, "Top", 0);
@@ -1472,7 +1477,7 @@ namespace TalleRen
 			MarginBottomValue = Legacy.Utils.ReadDouble(node, "MarginBottom", 0);
 			Legacy.Utils.ReadFlag(ref _flags, VisibleFlag, node, "Visible", DefaultVisible);
 			AutoHeightValue = Legacy.Utils.ReadAutoHeight(node, DefAutoHeight);
-			_tag = Legacy.Utils.ReadTag(node, "Tag", null);
+			tagValue = Legacy.Utils.ReadTag(node, "Tag", null);
 			// The older format only had KeepTogether, so only two of the split behaviours can be
 			// produced here.
 			SplitVertBehaviorValue = Legacy.Utils.ReadBool(node, "KeepTogether", false) ?

@@ -11,7 +11,7 @@ namespace TalleRen
 		/// This collection always accepts additions and removals; subclasses may narrow what they
 		/// hold.
 		/// </summary>
-		internal override bool IsReadOnly()
+		internal override bool IsFixedCollection()
 		{
 			return false;
 		}
@@ -115,8 +115,8 @@ namespace TalleRen
 		/// <param name="index">The index of the field to be deleted.</param>
 		public void RemoveAt(int index)
 		{
-			// Same as Remove(int); both go through RemoveItem.
-			RemoveItem(index);
+			// Same as Remove(int); both go through RemoveAtAndNotify.
+			RemoveAtAndNotify(index);
 		}
 		/// <summary>
 		/// Removes the specified field from the collection. 
@@ -124,7 +124,7 @@ namespace TalleRen
 		/// <param name="index">Specifies the index of the field to be deleted.</param>
 		public void Remove(int index)
 		{
-			RemoveItem(index);
+			RemoveAtAndNotify(index);
 		}
 		/// <summary>
 		/// Removes the specified field from the collection.
@@ -135,7 +135,7 @@ namespace TalleRen
 			int nIndex;
 			// An unknown name is ignored rather than raising an error.
 			if ((nIndex = IndexByName(name)) >= 0)
-				RemoveItem(nIndex);
+				RemoveAtAndNotify(nIndex);
 		}
 		/// <summary>
 		/// Removes the specified field from the collection.
@@ -146,7 +146,7 @@ namespace TalleRen
 			int nIndex;
 			// A field not in this collection is ignored rather than raising an error.
 			if ((nIndex = IndexOf(item)) >= 0)
-				RemoveItem(nIndex);
+				RemoveAtAndNotify(nIndex);
 		}
 	}
 }

@@ -99,12 +99,12 @@ namespace TalleRen
 			/// </summary>
 			protected static object ToScriptValue(ReportScriptContextBase rsc, object value)
 			{
-				if (Utils.IsNull(value))
+				if (C1.Document.Utils.IsNull(value))
 					return null;
 				if (value is DateTime)
 					return value;
-				if (Utils.IsNumber(value))
-					return Utils.AsNumber(value);
+				if (C1.Document.Utils.IsNumber(value))
+					return C1.Document.Utils.AsNumber(value);
 				return rsc.ValueToString(value);
 			}
 
@@ -117,11 +117,11 @@ namespace TalleRen
 						w.DataTypeValue = DataType.Date;
 					val = ((DateTime)value).ToOADate();
 				}
-				else if (Utils.IsNumber(value))
+				else if (C1.Document.Utils.IsNumber(value))
 				{
 					if (!w.DataTypeValue.HasValue)
 						w.DataTypeValue = DataType.Number;
-					val = Utils.AsNumber(value);
+					val = C1.Document.Utils.AsNumber(value);
 				}
 				else
 					val = double.NaN;
@@ -228,7 +228,7 @@ namespace TalleRen
 					oldSerie.Series2 = s;
 					// pre-create real series object to preserve series order regardless of what order pre-parsing will be done
 					var serie = new SeriesEntry();
-					serie.OutputSeries = new C1Series { TrendLineCalculator = (s as TalleRen.FlexChart.TrendLine)?.o_ };
+					serie.OutputSeries = new C1Series { TrendLineCalculator = (s as TalleRen.FlexChart.TrendLine)?.TrendCalculator };
 					serie.OutputSeries.Hyperlink = s.Hyperlink.Build();
 					serie.OutputSeries.Text = s.Label.Value;
 					if (string.IsNullOrEmpty(serie.OutputSeries.Text))
@@ -303,7 +303,7 @@ namespace TalleRen
 			public override void BuildInto(FlexChartField chart, ChartData chartData, bool xLabelExpressionExpected)
 			{
 				FlexReport report = chart.ParentReport;
-				DataSource ds = b;
+				DataSource ds = Source;
 				// Closing in the finally block, and popping the scope inside it, keeps the
 				// report's scope stack balanced even when evaluation throws.
 				ds.Open(null);
@@ -444,7 +444,7 @@ namespace TalleRen
 					int i = 0;
 					// Compares the entry's keys with the series-group part of groupValues; both
 					// are the same length since every entry is built with SeriesGroups.Count keys.
-					for (; i < s.GroupKeys.Length && Utils.AreObjectsEqual(s.GroupKeys[i], groupValues[startIdx + i]); ++i)
+					for (; i < s.GroupKeys.Length && C1.Document.Utils.AreObjectsEqual(s.GroupKeys[i], groupValues[startIdx + i]); ++i)
 						;
 					if (i >= s.GroupKeys.Length)
 						return s;
@@ -530,7 +530,7 @@ namespace TalleRen
 								}
 								se.GroupKeys = tmp1;
 								se.SortKeys = tmp2;
-								se.OutputSeries = new C1Series { TrendLineCalculator = (s as TalleRen.FlexChart.TrendLine)?.o_ };
+								se.OutputSeries = new C1Series { TrendLineCalculator = (s as TalleRen.FlexChart.TrendLine)?.TrendCalculator };
 								if (string.IsNullOrEmpty(seriesLabel))
 								{
 									if (chart.SeriesGroups.Count > 0)
@@ -730,21 +730,21 @@ namespace TalleRen
 				RegisterProp("Stacking"
 					, (w, o) =>
 					{
-						w.WriteEnum("Stacking", o._stacking, Chart.Stacking.None);
+						w.WriteEnum("Stacking", o._stacking, C1.Chart.Stacking.None);
 					}
 					, (r, o) =>
 					{
-						o._stacking = r.ReadEnum<Chart.Stacking>();
+						o._stacking = r.ReadEnum<C1.Chart.Stacking>();
 					}
 				);
 				RegisterProp("ChartType"
 					, (w, o) =>
 					{
-						w.WriteEnum("ChartType", o._chartType, Chart.ChartType.Column);
+						w.WriteEnum("ChartType", o._chartType, C1.Chart.ChartType.Column);
 					}
 					, (r, o) =>
 					{
-						o._chartType = r.ReadEnum<Chart.ChartType>();
+						o._chartType = r.ReadEnum<C1.Chart.ChartType>();
 					}
 				);
 			}
@@ -766,8 +766,8 @@ namespace TalleRen
 		public const string c_CategoryLabelsDelimiter = " - ";
 
 		private const bool _defaultRotated = false;
-		private const Chart.Stacking _defaultStacking = Chart.Stacking.None;
-		private const Chart.ChartType _defaultChartType = Chart.ChartType.Column;
+		private const C1.Chart.Stacking _defaultStacking = C1.Chart.Stacking.None;
+		private const C1.Chart.ChartType _defaultChartType = C1.Chart.ChartType.Column;
 
 		private FlexChart.DataGroupCollection _categoryGroups;
 		private FlexChart.DataGroupCollection _seriesGroup;
@@ -780,8 +780,8 @@ namespace TalleRen
 		private FlexChart.ChartOptions _options;
 		private Thickness _plotMargin;
 		private bool _rotated;
-		private Chart.Stacking _stacking;
-		private Chart.ChartType _chartType;
+		private C1.Chart.Stacking _stacking;
+		private C1.Chart.ChartType _chartType;
 
 		/// <inheritdoc/>
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -904,10 +904,10 @@ namespace TalleRen
 				list = new List<DataSourceSeriesBuilder>();
 			// Series that share a data source share one builder, so that source is opened and read
 			// once.
-			DataSourceSeriesBuilder w = list.Find(item => item.b == ds);
+			DataSourceSeriesBuilder w = list.Find(item => item.Source == ds);
 			if (w == null)
 			{
-				w = new DataSourceSeriesBuilder { b = ds };
+				w = new DataSourceSeriesBuilder { Source = ds };
 				list.Add(w);
 			}
 			w.SeriesList.Add(s);
@@ -935,7 +935,7 @@ namespace TalleRen
 
 		#region Should serialize
 
-		internal new bool UpdateRenderBounds()
+		internal bool ShouldSerializeXLabelExpression()
 		{
 			// True whenever an X label expression is set.
 			return !string.IsNullOrEmpty(_xLabelExpression);
@@ -966,9 +966,9 @@ namespace TalleRen
 			return _axisX.ShouldSerialize();
 		}
 
-		internal new void NotifySerializeAdded()
+		internal void ResetAxisX()
 		{
-			_axisX.u();
+			_axisX.ResetAll();
 		}
 
 		internal bool ShouldSerializeAxisY()
@@ -978,7 +978,7 @@ namespace TalleRen
 
 		internal void ResetAxisY()
 		{
-			_axisY.u();
+			_axisY.ResetAll();
 		}
 
 		internal bool ShouldSerializeDataLabel()
@@ -988,7 +988,7 @@ namespace TalleRen
 
 		internal void ResetDataLabel()
 		{
-			_dataLabel.cd();
+			_dataLabel.Reset();
 		}
 
 		internal bool ShouldSerializeOptions()
@@ -998,7 +998,7 @@ namespace TalleRen
 
 		internal void ResetOptions()
 		{
-			_options.cd();
+			_options.Reset();
 		}
 
 		internal bool ShouldSerializePlotMargin()
@@ -1240,7 +1240,7 @@ namespace TalleRen
 		[DefaultValue(_defaultStacking)]
 		[C1Category("Chart")]
 		[C1Description("FlexChartField.Stacking", "Specifies the data stacking.")]
-		public virtual Chart.Stacking Stacking
+		public virtual C1.Chart.Stacking Stacking
 		{
 			get
 			{
@@ -1261,7 +1261,7 @@ namespace TalleRen
 		[DefaultValue(_defaultChartType)]
 		[C1Category("Chart")]
 		[C1Description("FlexChartField.ChartType", "Specifies the chart type.")]
-		public Chart.ChartType ChartType
+		public C1.Chart.ChartType ChartType
 		{
 			get
 			{

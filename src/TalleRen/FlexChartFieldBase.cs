@@ -51,7 +51,7 @@ namespace TalleRen
       m_PlotStyle = new ChartStyle(this, Font);
     }
 
-    internal bool GetBorderedMargin()
+    internal bool ShouldSerializeDataSourceName()
     {
       // True only when a named data source is set; null and empty both give false.
       return !string.IsNullOrEmpty(m_DataSourceName);
@@ -119,7 +119,7 @@ namespace TalleRen
       return m_TooltipText != _kTooltipTextDefault;
     }
 
-    internal void UpdateRenderBounds()
+    internal void ResetToolTipText()
     {
       // Puts the tooltip back to "{value}", so HasToolTipText returns false afterwards.
       m_TooltipText = _kTooltipTextDefault;

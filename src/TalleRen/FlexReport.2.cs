@@ -110,7 +110,7 @@ namespace TalleRen
 			{
 				this.StartNewPage(false, sectionBrick);
 			}
-			this.BeginSectionRender(sectionBrick.Source);
+			this.DoPrintSection(sectionBrick.Source);
 			sectionBrick.Source.ApplyStyle(sectionBrick);
 			DataScopeValue = CurrentDataScope;
 			BookmarkIndex = DataHandlerValue.GetBookmark();
@@ -181,7 +181,7 @@ namespace TalleRen
 					{
 						if (firstPart)
 						{
-							this.BeginSectionRender(sectionBrick.Source);
+							this.DoPrintSection(sectionBrick.Source);
 							sectionBrick.Source.ApplyStyle(sectionBrick);
 							firstPart = false;
 							DataScopeValue = CurrentDataScope;
@@ -208,7 +208,7 @@ namespace TalleRen
 						{
 							if (firstPart)
 							{
-								this.BeginSectionRender(sectionBrick.Source);
+								this.DoPrintSection(sectionBrick.Source);
 								sectionBrick.Source.ApplyStyle(sectionBrick);
 								firstPart = false;
 								DataScopeValue = CurrentDataScope;
@@ -226,7 +226,7 @@ namespace TalleRen
 				{
 					if (firstPart)
 					{
-						this.BeginSectionRender(sectionBrick.Source);
+						this.DoPrintSection(sectionBrick.Source);
 						sectionBrick.Source.ApplyStyle(sectionBrick);
 						firstPart = false;
 						DataScopeValue = CurrentDataScope;
@@ -241,7 +241,7 @@ namespace TalleRen
 				{
 					if (firstPart)
 					{
-						this.BeginSectionRender(sectionBrick.Source);
+						this.DoPrintSection(sectionBrick.Source);
 						sectionBrick.Source.ApplyStyle(sectionBrick);
 						firstPart = false;
 						DataScopeValue = CurrentDataScope;
@@ -282,7 +282,7 @@ namespace TalleRen
 			// whole section is committed and may overflow.
 			if (firstPart)
 			{
-				this.BeginSectionRender(sectionBrick.Source);
+				this.DoPrintSection(sectionBrick.Source);
 				sectionBrick.Source.ApplyStyle(sectionBrick);
 				firstPart = false;
 				DataScopeValue = CurrentDataScope;
@@ -293,7 +293,7 @@ namespace TalleRen
 
 		private bool RenderSection(SectionBrick sectionBrick)
 		{
-			ReportItemsState.RegisterBrick(sectionBrick);
+			ReportItemsState.ProcessBrick(sectionBrick);
 			// Switching to a section with another column owner restarts at column 1 below
 			// everything placed so far.
 			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.Owner)
@@ -342,7 +342,7 @@ namespace TalleRen
 				}
 			}
 
-			if (CurrentColumnMode == ColumnLayoutMode.AcrossDown && LayoutInfo.Columns > 1)
+			if (CurrentColumnMode == ColumnLayoutMode.Col && LayoutInfo.Columns > 1)
 			{
 				this.RenderColumnSection(sectionBrick);
 			}
@@ -409,11 +409,11 @@ namespace TalleRen
 				GroupNodes = null;
 				dataScope = new ReportScope(this);
 				ReportScriptContextValue.SetDataScope(dataScope);
-				this.OnDataScopeChanged();
+				this.StartDataSource();
 			}
 			else
 			{
-				ActiveDataSource = DataSourcesList.FindByName(CultureNameValue);
+				ActiveDataSource = DataSources.FindByName(CultureNameValue);
 				if (ActiveDataSource == null)
 				{
 					DoOnError(new DataAccessException(string.Format(Strings.DataSourceNotFound, CultureNameValue)), true);
@@ -421,7 +421,7 @@ namespace TalleRen
 					GroupNodes = null;
 					dataScope = new ReportScope(this);
 					ReportScriptContextValue.SetDataScope(dataScope);
-					this.OnDataScopeChanged();
+					this.StartDataSource();
 				}
 				else
 				{
@@ -431,7 +431,7 @@ namespace TalleRen
 						DataHandlerValue = ActiveDataSource.DataHandler;
 						dataScope = new ReportScope(this);
 						ReportScriptContextValue.SetDataScope(dataScope);
-						this.OnDataScopeChanged();
+						this.StartDataSource();
 						if (GroupsList.Count > 0)
 						{
 							try
@@ -464,7 +464,7 @@ namespace TalleRen
 			SectionsList.Footer.PrecalculateFieldValues();
 			if (DataHandlerValue.Empty)
 			{
-				this.FireNoData();
+				this.NoReportData();
 			}
 		}
 
@@ -496,7 +496,7 @@ namespace TalleRen
 
 		private void ResetDataSources()
 		{
-			foreach (DataSource dataSource in DataSourcesList)
+			foreach (DataSource dataSource in DataSources)
 			{
 				dataSource.ResetState();
 			}
@@ -537,7 +537,7 @@ namespace TalleRen
 			ReportItemsState = new global::RenderState();
 			ReportItemsState.Report = this;
 
-			this.CreateRenderData();
+			this.DoStartReport();
 
 			List<C1.Document.ParameterValidationError> validationErrors = new List<C1.Document.ParameterValidationError>();
 			this.InternalValidateParameters(validationErrors, context);
@@ -560,7 +560,7 @@ namespace TalleRen
 			{
 				group.DeinitLabel();
 			}
-			foreach (DataSource dataSource in DataSourcesList)
+			foreach (DataSource dataSource in DataSources)
 			{
 				dataSource.BeginRender();
 			}
@@ -595,7 +595,7 @@ namespace TalleRen
 			{
 				group.DeinitLabelState();
 			}
-			foreach (DataSource dataSource in DataSourcesList)
+			foreach (DataSource dataSource in DataSources)
 			{
 				dataSource.EndRender();
 			}
@@ -638,7 +638,7 @@ namespace TalleRen
 
 		private void PlaceFixedSection(SectionBrick sectionBrick, double left, double top, double width)
 		{
-			ReportItemsState.RegisterBrick(sectionBrick);
+			ReportItemsState.ProcessBrick(sectionBrick);
 
 			sectionBrick.Bounds = new C1.Interop.Rect(left, top, width, sectionBrick.Height);
 			double y = 0;
@@ -673,7 +673,7 @@ namespace TalleRen
 				this.PlaceFixedSection(sectionBrick, CurrentLeft, CurrentBottom, CurrentPageState.Width);
 			}
 
-			if (CurrentColumnMode == ColumnLayoutMode.AcrossDown && LayoutInfo.Columns > 1)
+			if (CurrentColumnMode == ColumnLayoutMode.Col && LayoutInfo.Columns > 1)
 			{
 				MaxBottom = Math.Max(MaxBottom, sectionBrick.Bottom);
 				if (ColumnIndex >= CurrentPageState.Columns)
@@ -713,7 +713,7 @@ namespace TalleRen
 				return false;
 			}
 
-			this.BeginSectionRender(section);
+			this.DoPrintSection(section);
 			section.ApplyStyle(sectionBrick);
 			return this.PlaceFlowSection(sectionBrick);
 		}
@@ -723,12 +723,12 @@ namespace TalleRen
 			section.LayoutSection(false, true);
 			if (!section.Visible) return false;
 
-			this.BeginSectionRender(section);
+			this.DoPrintSection(section);
 
 			if (reportHeaderRendered)
 			{
 				// The page header or footer is skipped on pages that carry the report header or
-				// footer, as LayoutInfo says. BeginSectionRender has already run even when the
+				// footer, as LayoutInfo says. DoPrintSection has already run even when the
 				// method returns false here.
 				if (xRenderWithFullHdrFtr == HdrFtrEnum.NotWithReportHdr || HdrFtrEnum.NotWithReportHdrFtr == xRenderWithFullHdrFtr) return false;
 			}
@@ -762,7 +762,7 @@ namespace TalleRen
 			OutlineInfo oi = OutlineInfo.Build(group.OutlineLabel, group.Name, group.OutlineParent);
 			if (oi != null)
 			{
-				ReportItemsState.AddNode(oi, null);
+				ReportItemsState.BeginOutline(oi, null);
 			}
 
 			this.RenderSectionOnce(group.SectionHeader);
@@ -798,7 +798,7 @@ namespace TalleRen
 
 			if (oi != null)
 			{
-				ReportItemsState.SetCurrentToParent();
+				ReportItemsState.EndOutline();
 			}
 			this.PopFrame();
 			ReportScriptContextValue.PopDataScope();
@@ -932,7 +932,7 @@ namespace TalleRen
 				// The first page is prepared and then the layout and positions are reset, so
 				// rendering starts from a clean body top. The record is moved back to the first
 				// record afterwards.
-				this.PrepareFirstPage();
+				this.DoStartPage();
 				CurrentPageState.ResetPageLayout(LayoutInfo);
 				CurrentColumn.ResetColumnLayout(LayoutInfo);
 				CurrentBottom = CurrentPageState.BodyTop;
@@ -978,11 +978,11 @@ namespace TalleRen
 				{
 					action.Execute(this);
 				}
-				RenderDocument.DocumentInfo = ReportInfoValue.CreateDocumentInfo();
+				RenderDocument.DocumentInfo = ReportInfoValue.ToDocumentInfo();
 			}
 			finally
 			{
-				this.ReleaseRenderData();
+				this.DoEndReport();
 				FinalizeRendering();
 				CurrentPageState = null;
 				CurrentColumn = null;
@@ -1147,7 +1147,7 @@ namespace TalleRen
 			}
 			// The footer is measured against the last record of the group, which is the record it
 			// will print with. The scope is put back once the block ends.
-			using (new DataScopeRestorer(ReportScriptContextValue, scope))
+			using (new DataScopeGuard(ReportScriptContextValue, scope))
 			{
 				scope.DataHandler.MoveLast();
 				footer.LayoutSection(false, true);
@@ -1200,7 +1200,7 @@ namespace TalleRen
 			OutlineInfo oi = OutlineInfo.Build(group.OutlineLabel, group.Name, group.OutlineParent);
 			if (oi != null)
 			{
-				ReportItemsState.AddNode(oi, null);
+				ReportItemsState.BeginOutline(oi, null);
 			}
 
 			GroupEntry entry = this.CreateGroupFooterState(group, groupScope);
@@ -1257,7 +1257,7 @@ namespace TalleRen
 			GroupStackValue.Depth--;
 			if (oi != null)
 			{
-				ReportItemsState.SetCurrentToParent();
+				ReportItemsState.EndOutline();
 			}
 			this.PopFrame();
 			ReportScriptContextValue.PopDataScope();
@@ -1335,7 +1335,7 @@ namespace TalleRen
 			// NewPageFlag stays set only when no whole row was skipped, so a following break does
 			// not treat a partly used page as fresh.
 			NewPageFlag = rows <= 0;
-			CurrentColumnMode = ColumnLayoutMode.AcrossDown;
+			CurrentColumnMode = ColumnLayoutMode.Col;
 		}
 	}
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using TalleRen.ScriptEngine;
 using System.Linq;
 using C1.Document;
+using C1.Util.Licensing;
 using TalleRen.Rendering;
 
 namespace TalleRen {
@@ -26,7 +28,7 @@ namespace TalleRen {
 				SectionsList.Footer.LayoutSection(false, true);
 				MoveToFirstRecord();
 				StartNewPage(false, null);
-				CurrentColumnMode = ColumnLayoutMode.a;
+				CurrentColumnMode = ColumnLayoutMode.None;
 
 				// A break requested while rendering the report header is applied only after the
 				// whole header has been placed.
@@ -109,13 +111,13 @@ namespace TalleRen {
 				// Deferred actions run only after every page has been added, so they see the
 				// complete page set.
 				foreach (DeferredAction intr in ReportItems) {
-					intr.a(this);
+					intr.Execute(this);
 				}
 
 				RenderDocument.DocumentInfo = ReportInfoValue.ToDocumentInfo();
 			} catch (FlexReportSourceException) {
 				foreach (DeferredAction intr in ReportItems) {
-					intr.a(this);
+					intr.Execute(this);
 				}
 			} finally {
 				// End-of-report events and scripts run even when rendering fails. All per-render
@@ -147,10 +149,10 @@ namespace TalleRen {
 				// With several columns, bricks owned by column mode c are queued until a full row
 				// exists. With 3 columns, the third brick flushes the row as one group brick, and
 				// Depth grows by 1 for that row.
-				if (Layout.Columns > 1 && bandsRender.Owner == ColumnLayoutMode.c) {
+				if (Layout.Columns > 1 && bandsRender.Owner == ColumnLayoutMode.Col) {
 					detail.Bricks.Add(bandsRender);
 					if (detail.Bricks.Count >= Layout.Columns) {
-						RenderBreakState.ao(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+						RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 						detail.Depth++;
 						detail.Bricks = new TalleRen.Rendering.BrickCollection<SectionBrick>();
 					}
@@ -158,11 +160,11 @@ namespace TalleRen {
 					// Any other section first flushes a partly filled row, so the queued bricks
 					// keep their place before this one.
 					if (detail.Bricks.Count > 0) {
-						RenderBreakState.ao(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+						RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 						detail.Depth++;
 						detail.Bricks = new TalleRen.Rendering.BrickCollection<SectionBrick>();
 					}
-					RenderBreakState.ao(bandsRender);
+					RenderBreakState.SubreportAddBrickChild(bandsRender);
 					detail.Depth++;
 				}
 				// Every node from the current one onward is moved to the new depth.
@@ -214,7 +216,7 @@ namespace TalleRen {
 			}
 			// The data handler is set to the group's first record before the scope is pushed, so
 			// header expressions see that record.
-			detail.Handler.SetBookmark((grNode.List as GroupNodeList).GetFirstRecord());
+			detail.Handler.SetBookmark(grNode.List.GetFirstRecord());
 			GroupDataScope dataScope = new GroupDataScope(go, go.Name, grNode, detail.Handler);
 			// The data scope, frame and render state pushed here must be popped in reverse order
 			// at the end of this method.
@@ -225,7 +227,7 @@ namespace TalleRen {
 			TalleRen.Rendering.OutlineInfo oInfo = TalleRen.Rendering.OutlineInfo.Build(
 				go.OutlineLabel, go.Name, go.OutlineParent);
 			if (oInfo != null) {
-				PageBuilder.ap(oInfo);
+				PageBuilder.SubreportAddOutlineItem(oInfo);
 			}
 			SectionBrick headerRow = RenderColl(go.SectionHeader, detail);
 			if (igrp + 1 < gcurr.Count) {
@@ -258,7 +260,7 @@ namespace TalleRen {
 			}
 			// An outline level is closed only when one was opened above.
 			if (oInfo != null) {
-				PageBuilder.aq();
+				PageBuilder.SubreportEndOutlineItem();
 			}
 			PopFrame();
 			ReportScriptContextValue.PopDataScope();
@@ -384,7 +386,7 @@ namespace TalleRen {
 
 				// Flushes a partly filled column row left over after the footer.
 				if (detail.Bricks.Count > 0)
-					RenderBreakState.ao(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+					RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 			} finally {
 				DoEndReport();
 
@@ -546,6 +548,18 @@ namespace TalleRen {
 			// "@FLXR@1".
 			ReportSectionIndex++;
 			return val_prefix + ReportSectionIndex.ToString();
+		}
+
+		/// <summary>
+		/// Generates a new bookmark name, unique within the current rendering, for a brick that
+		/// an outline entry or a link points at.
+		/// </summary>
+		/// <returns>New bookmark name</returns>
+		internal string CreateNewAnchor() {
+			const string anchor_prefix = "@FLXR_ANCHOR@";
+			// Shares the counter with NextParameterName; the prefixes keep the two apart.
+			ReportSectionIndex++;
+			return anchor_prefix + ReportSectionIndex.ToString();
 		}
 
 		internal void DeserializeImpl(C1.Document.Serialization.XmlNodeWrapperBase node, string basePath, C1.Document.Serialization.C1FormatVersion fmtVersion, IList<C1.Document.Serialization.XmlNodeWrapperBase> nodes, TalleRen.Serialization.TalleRenSerializer.SubreportResolver nameCorrector = null) {
@@ -710,7 +724,8 @@ namespace TalleRen {
 			if (DataCounter != 0) { return; }
 			lock (syncLock) {
 				if (RenderStateC != null) {
-					RenderStateC.IsReady = true;
+					RenderStateA.IsReady = true;
+					RenderStateB.IsReady = true;
 				}
 			}
 			Dirty = true;
@@ -729,13 +744,13 @@ namespace TalleRen {
 			scriptEngine = CreateScriptEngine();
 			ReportScriptContextValue = new TalleRen.ScriptEngine.ReportScriptContext(this);
 			syncLock = new object();
-			RenderContext = new ReportFieldCollection(this);
+			RenderContext = new FieldList(this);
 			SectionsList = new SectionCollection(this);
 			GroupsList = new GroupCollection(this);
 			_dataSources = new DataSourceCollection(this);
 			// Adds the default "Main" data source. CultureNameValue names it, and IsSubreportEmpty
 			// looks it up by that name.
-			_dataSources.g_.Add(new DataSource() { ParentReport = this, fy = "Main" });
+			_dataSources.Items.Add(new DataSource() { ParentReport = this, fy = "Main" });
 			CultureNameValue = "Main";
 			FontsList = new FontDataCollection(this);
 			FontsList.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(HandleGroupsChanged);
@@ -880,7 +895,8 @@ namespace TalleRen {
 					if (prms.IndexOf(dependency) == -1)
 						prms.Add(dependency);
 				}
-				prms.Add(prm);
+				if (prms.IndexOf(prm) == -1)
+					prms.Add(prm);
 			}
 
 			foreach (ReportParameter p in prms) {
@@ -908,7 +924,7 @@ namespace TalleRen {
 					if (hasNotValidDependency) {
 						p.AllowedValues = p.AllowedValuesDefinition.Empty ? null : LabeledValues.Empty;
 					} else {
-						var tempList = p.AllowedValuesDefinition.c();
+						var tempList = p.AllowedValuesDefinition.GetAllowedValues();
 						p.AllowedValues = tempList == null ? null : new LabeledValues(tempList);
 					}
 

@@ -69,7 +69,7 @@ namespace TalleRen
                     this.IsPagesLoaded = false;
 					if (isPaginated)
                     {
-						EnsureLoaded(rec);
+						RenderBanded(rec);
 					}
                     else
                     {
@@ -129,10 +129,10 @@ namespace TalleRen
 			var names = nodeReports.SelectNodes("Report/Name");
 			XmlNodeWrapperBase nodeReport = null;
 
-			// With no name given, the first child of the Reports node is taken.
+			// With no name given, the first Report node is taken.
 			if (string.IsNullOrEmpty(reportName))
 			{
-				nodeReport = nodeReports.GetFirstChild();
+				nodeReport = nodeReports.SelectSingleNode("Report");
 				if (nodeReport == null)
 					throw new ArgumentException(string.Format(Strings.NoReportDefinitions, docDef.BaseURI));
 			}
@@ -172,7 +172,7 @@ namespace TalleRen
 				// reading.
 				if (ver == null)
 					throw new ArgumentException(Strings.InvalidReportDefinition);
-				CreateSerializer(nodeReport, GetActualBasePath(this), ver, names, null);
+				DeserializeImpl(nodeReport, GetActualBasePath(this), ver, names, null);
 				isLegacy = false;
 
 				if (cacheReports)
@@ -213,7 +213,7 @@ namespace TalleRen
 						CacheReportDefinition();
 						ResetState();
 						// Subreports are resolved by name from the same cache.
-						CreateSerializer(ReadXmlFromString(def).Root.GetFirstChild(), GetActualBasePath(this), FormatVersion, null, delegate(string subreportName)
+						DeserializeImpl(ReadXmlFromString(def).Root.GetFirstChild(), GetActualBasePath(this), FormatVersion, null, delegate(string subreportName)
 						{
 							return ReadXmlFromString(StaticTextProperties[subreportName]).Root.GetFirstChild();
 						});
@@ -280,7 +280,7 @@ namespace TalleRen
 				C1FormatVersion ver = C1FormatVersion.Parse(nodeVersion.GetInnerText(), false);
 				if (ver == null)
 					return false;
-				CreateSerializer(nodeReport, GetActualBasePath(this), ver, names, null);
+				DeserializeImpl(nodeReport, GetActualBasePath(this), ver, names, null);
 				return true;
 			}
 		}
@@ -344,7 +344,7 @@ namespace TalleRen
 				if (RightToLeftValue.HasValue)
 					return RightToLeftValue.Value;
 				if (RenderBreakState != null)
-					return RenderBreakState.RightToLeft;
+					return RenderBreakState.IsRightToLeft;
 				return DefaultRightToLeft;
 			}
 		}
@@ -367,7 +367,7 @@ namespace TalleRen
 				if (!report.Paginated)
 					return double.MaxValue;
 
-				return CurrentPageState.FooterTop - CurrentBottom;
+				return report.CurrentPageState.FooterTop - report.CurrentBottom;
 			}
 		}
 
@@ -444,7 +444,7 @@ namespace TalleRen
 			}
 			set
 			{
-				if (Utils.IsCulturesSame(CultureValue, value))
+				if (C1.Document.Utils.IsCulturesSame(CultureValue, value))
 					return;
 				this.CultureValue = value;
 				OnReportDefinitionChanged();
@@ -1269,7 +1269,7 @@ namespace TalleRen
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SortFields()
 		{
-			RenderContext._list.Sort(SectionFieldComparer.Instance);
+			RenderContext.b_.Sort(SectionFieldComparer.Instance);
 			// After sorting, each field's RenderCounter equals its position in the sorted list.
 			for (int i = 0; i < RenderContext.Count; i++)
 				RenderContext[i].RenderCounter = i;
@@ -1317,7 +1317,7 @@ namespace TalleRen
 			GcSvgGraphics svgGraphics = new GcSvgGraphics(pageRect.Width, pageRect.Height);
 			using (C1.Document.Util.C1ExportGraphics g = new C1.Document.Util.C1ExportGraphics(svgGraphics))
 			{
-				page.Draw(g, Utils.ZeroPoint, null, null, C1.Document.DrawAttrs.Whiten);
+				page.Draw(g, C1.Document.Utils.ZeroPoint, null, null, C1.Document.DrawAttrs.Whiten);
 			}
 			return svgGraphics.ToSvgDocument();
 		}
@@ -1355,7 +1355,7 @@ namespace TalleRen
 				var doc = ReadXmlFromString(reportDefinition);
 				// The string is read with the report's current FormatVersion, and no subreport
 				// resolver is passed.
-				CreateSerializer(doc.Root.GetFirstChild(), GetActualBasePath(this), FormatVersion, null, null);
+				DeserializeImpl(doc.Root.GetFirstChild(), GetActualBasePath(this), FormatVersion, null, null);
 			}
 
 			// Dirty is set before the change notification, so handlers see the new flag.

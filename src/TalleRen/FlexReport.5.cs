@@ -1,3 +1,5 @@
+using TalleRen.ScriptEngine;
+
 namespace TalleRen
 {
 	public partial class FlexReport : C1.Document.C1DocumentSource, C1.Document.Serialization.IC1Serializable, GroupOrSection
@@ -15,19 +17,19 @@ namespace TalleRen
 				RenderStateA.Reset();
 				RenderStateB.Reset();
 			}
-			RenderContext.e();
-			SectionsList.ClearAll();
+			RenderContext.ClearItems();
+			SectionsList.ClearItems();
 			Parameters.ClearWithoutNotify();
-			GroupsList.e();
-			vz.e();
-			vz.g_.Add(new DataSource()
+			GroupsList.ClearItems();
+			_dataSources.ClearItems();
+			_dataSources.Items.Add(new DataSource()
 			{
 				ParentReport = this,
 				fy = "Main",
 			}
 			);
 			CultureNameValue = "Main";
-			FontsList.a();
+			FontsList.ReleaseFonts();
 			LayoutInfo.Reset();
 			BehaviorOptionsValue.Reset();
 			WatermarkValue.Reset();
@@ -71,7 +73,7 @@ namespace TalleRen
 				StaticTextProperties.Clear();
 			}
 			var doc = ReadXmlFromStream(stream);
-			LoadReport(doc, reportName, out converted, true);
+			LoadReportDefinition(doc, reportName, out converted, true);
 		}
 
 		public void Load(System.IO.Stream stream, string reportName)
@@ -91,7 +93,7 @@ namespace TalleRen
 				StaticTextProperties.Clear();
 			}
 			var doc = ReadXmlFromFile(fileName);
-			LoadReport(doc, reportName, out converted, true);
+			LoadReportDefinition(doc, reportName, out converted, true);
 		}
 
 		public void Load(string fileName, string reportName)
@@ -130,7 +132,7 @@ namespace TalleRen
 				StaticTextProperties.Clear();
 			}
 			var node = C1.Document.Serialization.XmlDocumentWrapper.FromXmlDocument(doc);
-			LoadReport(node, reportName, out converted, loadAllReports);
+			LoadReportDefinition(node, reportName, out converted, loadAllReports);
 		}
 
 		public void Load(System.Xml.XmlDocument doc, string reportName)
@@ -146,7 +148,7 @@ namespace TalleRen
 				StaticTextProperties.Clear();
 			}
 			var node = C1.Document.Serialization.XDocumentWrapper.FromXDocument(doc);
-			LoadReport(node, reportName, out converted, true);
+			LoadReportDefinition(node, reportName, out converted, true);
 		}
 
 		public void Load(System.Xml.Linq.XDocument doc, string reportName)
@@ -170,7 +172,7 @@ namespace TalleRen
 				writer.Flush();
 				if (saveAll)
 				{
-					bz();
+					CacheReportDefinition();
 					foreach (var kvp in StaticTextProperties)
 					{
 						var r = System.Text.Encoding.UTF8.GetBytes(kvp.Value);
@@ -209,7 +211,7 @@ namespace TalleRen
 		public void CopyDefinitionFrom(FlexReport source)
 		{
 			Clear();
-			FontsList.ae(source.FontsList);
+			FontsList.CopyFrom(source.FontsList);
 			LayoutInfo.AssignFrom(source.LayoutInfo);
 			BehaviorOptionsValue.AssignFrom(source.BehaviorOptionsValue);
 			WatermarkValue.AssignFrom(source.WatermarkValue);
@@ -234,11 +236,11 @@ namespace TalleRen
 			CustomFieldSuffix = source.CustomFieldSuffix;
 			RightToLeftValue = source.RightToLeftValue;
 			Parameters.AssignFrom(source.Parameters);
-			vz.w(source.vz);
-			GroupsList.w(source.GroupsList);
-			SectionsList.CopyFrom(source.SectionsList);
-			RenderContext.w(source.RenderContext);
-			bz();
+			_dataSources.AssignItems(source._dataSources);
+			GroupsList.AssignItems(source.GroupsList);
+			SectionsList.AssignItems(source.SectionsList);
+			RenderContext.AssignItems(source.RenderContext);
+			CacheReportDefinition();
 			OnReportDefinitionChanged();
 		}
 
@@ -274,7 +276,7 @@ namespace TalleRen
 		{
 			try
 			{
-				ReportScriptContextValue.Parse(expression);
+				ReportScriptContextValue.ParseExpression(expression);
 				return null;
 			}
 			catch (System.Exception exc)
@@ -504,8 +506,8 @@ namespace TalleRen
 
 		void C1.Document.Serialization.IC1Serializable.Deserialize( C1.Document.Serialization.C1ReaderBase reader )
 		{
-			SectionsList.ClearAll();
-			vz.e();
+			SectionsList.ClearItems();
+			_dataSources.ClearItems();
 			GetPropsTable().Deserialize( reader, this );
 		}
 
@@ -795,17 +797,17 @@ namespace TalleRen
 			var xn = reportNode.SelectSingleNode("ReportInfo");
 			if (xn != null)
 			{
-				ReportInfoValue.a(xn);
+				ReportInfoValue.ReadFromNode(xn);
 			}
 			xn = reportNode.SelectSingleNode("DataSource");
 			if (xn != null)
 			{
-				vz[0].Import(xn);
+				_dataSources[0].Import(xn);
 			}
 			xn = reportNode.SelectSingleNode("Layout");
 			if (xn != null)
 			{
-				LayoutInfo.h(xn);
+				LayoutInfo.ReadLegacyXml(xn);
 			}
 			Legacy.Utils.ReadFont(Font, reportNode, "Font");
 			int i;
@@ -815,7 +817,7 @@ namespace TalleRen
 				for (i = 0; i < nodes.Count; i++)
 				{
 					var xn2 = new FontData(new FontHolder(null), FontEmbedType.None);
-					xn2.g(nodes[i]);
+					xn2.Import(nodes[i]);
 					FontsList.Add(xn2);
 				}
 			}
@@ -832,7 +834,7 @@ namespace TalleRen
 			ignoreScriptErrors = Legacy.Utils.ReadBool( reportNode, "IgnoreScriptErrors", true );
 			IsRendering = Legacy.Utils.ReadBool( reportNode, "ExposeScriptObjects", false );
 			CurrentPageIndex = Legacy.Utils.ReadInt( reportNode, "RecordsPerPage", 0 );
-			RightToLeftValue = Legacy.Utils.ReadNullableBool( xn, "RightToLeft", null );
+			RightToLeftValue = Legacy.Utils.ReadNullableBool( reportNode, "RightToLeft", null );
 			BehaviorOptions.EnableAggregatesOnReportFields = true;
 			xn = reportNode.SelectSingleNode("CompatibilityOptions");
 			if (xn != null)
@@ -854,7 +856,7 @@ namespace TalleRen
 						ParentReport = this
 					};
 					xn3.Import(nodes[i]);
-					GroupsList.g_.Add(xn3);
+					GroupsList.Items.Add(xn3);
 				}
 			}
 			nodes = reportNode.SelectNodes("Sections/Section");
@@ -876,7 +878,7 @@ namespace TalleRen
 					if (type < 0 || type >= SectionsList.Count)
 					{
 						section = new Section(this, (SectionTypeEnum)(type), null, true);
-						SectionsList.g_.Add(section);
+						SectionsList.Items.Add(section);
 					}
 					else
 						section = SectionsList[type];
@@ -946,7 +948,7 @@ namespace TalleRen
 			foreach(var group in this.GroupsList)
 			{
 				var header = group.SectionHeader;
-				if (!header.Visible || Report.Rendering.FloatComparison.LessOrEqual(header.Height, 0))
+				if (!header.Visible || TalleRen.Rendering.FloatComparison.LessOrEqual(header.Height, 0))
 					group.OutlineLabel.Value = null;
 			}
 		}

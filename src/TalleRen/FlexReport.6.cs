@@ -11,7 +11,7 @@ namespace TalleRen
 	{
 		#region Serialization
 
-		internal partial class FlexReportPropsTable<T> : C1PropsTable<T> where T : FlexReport
+		internal partial class FlexReportPropsTable<T0> : C1PropsTable<T0> where T0 : FlexReport
 		{
 			/// <summary>
 			/// Each setting is registered under the name it is stored by, with one delegate to
@@ -20,8 +20,8 @@ namespace TalleRen
 			public FlexReportPropsTable()
 			{
 				// Text settings are skipped when null or empty.
-				RegisterProp("Name", (C1WriterBase w, T rep) => w.WriteIfNotNullOrEmpty("Name", rep.ReportNameValue),
-							 (C1ReaderBase r, T rep) => rep.ReportNameValue = r.ReadString());
+				RegisterProp("Name", (C1WriterBase w, T0 rep) => w.WriteIfNotNullOrEmpty("Name", rep.ReportNameValue),
+							 (C1ReaderBase r, T0 rep) => rep.ReportNameValue = r.ReadString());
 				RegisterProp("DataSourceName", (w, rep) => w.WriteString("DataSourceName", rep.CultureNameValue),
 							 (r, rep) => rep.CultureNameValue = r.ReadString());
 				// The last argument is the default value: 0 here is not written, and a missing

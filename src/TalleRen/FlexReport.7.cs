@@ -553,16 +553,16 @@ internal class FieldList : TalleRen.FieldCollection
 		_report = report;
 	}
 
-	internal override void b(object obj)
+	internal override void AddUntyped(object obj)
 	{
 		TalleRen.FieldBase item = (TalleRen.FieldBase)obj;
 		item.ParentReport = _report;
 		_items.Add(item);
-		// Only this add path raises the serialize-added notification. Path c only sets the parent.
+		// Only this add path raises the serialize-added notification. AddItem only sets the parent.
 		item.NotifySerializeAdded();
 	}
 
-	internal override void c(TalleRen.FieldBase item)
+	internal override void AddItem(TalleRen.FieldBase item)
 	{
 		item.ParentReport = Report;
 		_items.Add(item);
@@ -572,13 +572,13 @@ internal class FieldList : TalleRen.FieldCollection
 	/// Detaches the item's parent report before removing it, so a removed field no longer refers to
 	/// the report.
 	/// </summary>
-	internal override void d(int index)
+	internal override void RemoveItemAt(int index)
 	{
 		_items[index].ParentReport = null;
 		_items.RemoveAt(index);
 	}
 
-	internal override void e()
+	internal override void ClearItems()
 	{
 		foreach (TalleRen.FieldBase item in _items)
 		{

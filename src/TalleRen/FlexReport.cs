@@ -67,10 +67,11 @@ namespace TalleRen
 		bool doEvents = true;
 		bool ignoreScriptErrors = true;
 		bool IsRendering = false;
-		ReportFieldCollection RenderContext;
+		FieldList RenderContext;
 		SectionCollection SectionsList;
 		GroupCollection GroupsList;
 		FontDataCollection FontsList;
+		DataSourceCollection _dataSources;
 		Layout LayoutInfo;
 		BehaviorOptions BehaviorOptionsValue;
 		ReportInfo ReportInfoValue;
@@ -105,6 +106,7 @@ namespace TalleRen
 		bool IsDataBound;
 		bool IsPagesLoaded;
 		private DataHandler DataHandlerValue;
+		private DataSource ActiveDataSource;
 		private GroupNodeList GroupNodes;
 		private DataScope dataScope;
 		private GroupRenderNode RenderScopeValue;
@@ -277,7 +279,7 @@ namespace TalleRen
 
 		private void ResetFonts()
 		{
-			FontsList.a();
+			FontsList.ReleaseFonts();
 		}
 
 		private object ReadUnsupportedField(C1ReaderBase reader, string name)
@@ -331,7 +333,7 @@ namespace TalleRen
 		{
 			base.Dispose(disposing);
 			ResetState();
-			FontHolder.a();
+			FontHolder.ReleaseFontFiles();
 			DeleteFontTempFiles();
 		}
 
@@ -441,9 +443,7 @@ namespace TalleRen
 				if (i == brick.CommonInfo.Rows.Count - 1 || ro.BordersSplitVertMode != BordersSplitMode.Default)
 				{
 					minRowHeight -= borderThicknessProp.Bottom;
-					// The content height subtracts the top border thickness here, not the bottom
-					// one, next to the bottom padding.
-					maxRowHeight2 -= borderThicknessProp.Top + paddingProp.Bottom;
+					maxRowHeight2 -= borderThicknessProp.Bottom + paddingProp.Bottom;
 				}
 
 				minRowWidth = sumRowWidth - borderThicknessProp.Left - borderThicknessProp.Right;
@@ -633,7 +633,7 @@ namespace TalleRen
 			// The section must be laid out and scripted in the report's data scope. The previous
 			// scope is restored after placement.
 			DataScope previousScope = ReportScriptContextValue.SetDataScope(dataScope);
-			this.bp(section);
+			this.DoPrintSection(section);
 			SectionBrick renderTable = section.CreateBrick();
 			section.ApplyStyle(renderTable);
 			this.PlaceSection(renderTable, CurrentColumn, x, y, w, h);
@@ -669,7 +669,7 @@ namespace TalleRen
 					}
 					if (sectionFooter.Visible)
 					{
-						this.bp(sectionFooter);
+						this.DoPrintSection(sectionFooter);
 						SectionBrick renderTable = sectionFooter.CreateBrick();
 						sectionFooter.ApplyStyle(renderTable);
 						double renderHeight = sectionFooter.RenderHeight;
@@ -681,15 +681,14 @@ namespace TalleRen
 				}
 			}
 			// The second pass walks the remaining entries top-down from CurrentBottom and stops
-			// once content reaches the space used by the bottom-aligned footers. It indexes
-			// GroupStackValue[i], the entry where the first pass stopped, not [j].
+			// once content reaches the space used by the bottom-aligned footers.
 			for (int j = 0; j <= i; j++)
 			{
 				if (!FloatComparison.LessThan(CurrentBottom, num))
 				{
 					break;
 				}
-				GroupEntry entry2 = GroupStackValue[i];
+				GroupEntry entry2 = GroupStackValue[j];
 				if (entry2.Kind == GroupKind.Footer)
 				{
 					Section sectionFooter2 = entry2.Group.SectionFooter;
@@ -700,7 +699,7 @@ namespace TalleRen
 					}
 					if (sectionFooter2.Visible)
 					{
-						this.bp(sectionFooter2);
+						this.DoPrintSection(sectionFooter2);
 						SectionBrick renderTable2 = sectionFooter2.CreateBrick();
 						sectionFooter2.ApplyStyle(renderTable2);
 						this.PlaceSection(renderTable2, CurrentColumn, CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.Width, CurrentBottom + sectionFooter2.RenderHeight);
@@ -836,7 +835,7 @@ namespace TalleRen
 				}
 				if (footer.Visible)
 				{
-					this.bp(footer);
+					this.DoPrintSection(footer);
 					// Values are reset so that aggregates in a repeated footer start fresh for
 					// each instance.
 					footer.ResetValues();
@@ -864,7 +863,7 @@ namespace TalleRen
 				}
 				if (footer2.Visible)
 				{
-					this.bp(footer2);
+					this.DoPrintSection(footer2);
 					footer2.ResetValues();
 					SectionBrick ti2 = footer2.CreateBrick();
 					footer2.ApplyStyle(ti2);
@@ -889,7 +888,7 @@ namespace TalleRen
 				// The footer is evaluated at the bookmark recorded for the page, so page-level
 				// fields see the right data row. The restorer puts the previous scope back when it
 				// is disposed.
-				using (DataScopeRestorer restorer = new DataScopeRestorer(ReportScriptContextValue, DataScopeValue))
+				using (DataScopeGuard restorer = new DataScopeGuard(ReportScriptContextValue, DataScopeValue))
 				{
 					DataHandlerValue.SetBookmark(BookmarkIndex);
 					CurrentColumn = CurrentPageState.ColumnLayouts[0];
@@ -930,7 +929,7 @@ namespace TalleRen
 			}
 			if (CurrentPageState.ShowFooter && CurrentPageState.ColumnLayouts.Count > 1)
 			{
-				using (DataScopeRestorer restorer2 = new DataScopeRestorer(ReportScriptContextValue, DataScopeValue))
+				using (DataScopeGuard restorer2 = new DataScopeGuard(ReportScriptContextValue, DataScopeValue))
 				{
 					DataHandlerValue.SetBookmark(BookmarkIndex);
 					// Column 0 already got its footer above. Only the extra horizontal columns
@@ -952,7 +951,7 @@ namespace TalleRen
 		/// <summary>
 		/// Reprints the Repeat group headers at the current position. The call from a real new page
 		/// passes bol=true. For multi-column column-layout headers on such a page, the header is
-		/// then drawn only in ColumnLayoutMode.b.
+		/// then drawn only in ColumnLayoutMode.Row.
 		/// </summary>
 		private void RenderRepeatingHeaders(bool bol, SectionBrick ti3)
 		{
@@ -969,15 +968,15 @@ namespace TalleRen
 				{
 					continue;
 				}
-				using (DataScopeRestorer restorer = new DataScopeRestorer(ReportScriptContextValue, entry.ItemScope))
+				using (DataScopeGuard restorer = new DataScopeGuard(ReportScriptContextValue, entry.ItemScope))
 				{
 					// The header shows the first row of its group's current item scope, not the
 					// row where the break happened.
 					entry.ItemScope.DataHandler.MoveFirst();
 					sectionHeader.LayoutSection(false, true);
-					if (sectionHeader.Visible && (!sectionHeader.UseColumnLayout || CurrentPageState.Columns <= 1 || !bol || CurrentColumnMode == ColumnLayoutMode.b))
+					if (sectionHeader.Visible && (!sectionHeader.UseColumnLayout || CurrentPageState.Columns <= 1 || !bol || CurrentColumnMode == ColumnLayoutMode.Row))
 					{
-						this.bp(sectionHeader);
+						this.DoPrintSection(sectionHeader);
 						double renderHeight = sectionHeader.RenderHeight;
 						SectionBrick ti = sectionHeader.CreateBrick();
 						sectionHeader.ApplyStyle(ti);
@@ -1019,10 +1018,10 @@ namespace TalleRen
 			else
 			{
 				double contentBottom;
-				// In ColumnLayoutMode.b with free columns left, only the group footers are closed.
+				// In ColumnLayoutMode.Row with free columns left, only the group footers are closed.
 				// The layout then moves one column right and restarts at LastColumnBottom, below
 				// the page header and full-width headers, instead of starting a new page.
-				if (CurrentPageState.Columns > 1 && CurrentColumnMode == ColumnLayoutMode.b)
+				if (CurrentPageState.Columns > 1 && CurrentColumnMode == ColumnLayoutMode.Row)
 				{
 					this.RenderGroupFooters();
 					if (bol && ColumnIndex < CurrentPageState.Columns)
@@ -1077,9 +1076,9 @@ namespace TalleRen
 			MaxBottom = CurrentPageState.BodyTop;
 			CurrentLeft = CurrentColumn.MarginLeft;
 			ColumnIndex = 1;
-			// The page and column layouts are loaded again after bs(), and the positions reset to
-			// them, so anything bs() changes in LayoutInfo takes effect on this page.
-			bs();
+			// The page and column layouts are loaded again after DoStartPage(), and the positions reset to
+			// them, so anything DoStartPage() changes in LayoutInfo takes effect on this page.
+			DoStartPage();
 			CurrentPageState.LoadPageLayout(LayoutInfo);
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
 			CurrentBottom = CurrentPageState.BodyTop;
@@ -1167,7 +1166,7 @@ namespace TalleRen
 			CurrentColumn.LastColumnOffset = CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].LastColumnOffset + 1;
 			CurrentColumn.ColumnIndex = SectionCounter;
 			CurrentPageState.ColumnLayouts.Add(CurrentColumn);
-			bs();
+			DoStartPage();
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
 			if (!HasTitlePageFlag && (!HasPageHeaderFlag || LayoutInfo.PageHeader == HdrFtrEnum.AllPages || LayoutInfo.PageHeader == HdrFtrEnum.NotWithReportHdr))
 			{

@@ -397,18 +397,18 @@ namespace TalleRen
     /// </summary>
     protected internal override void Import(XmlNodeWrapperBase node)
     {
-      Name = Utils.ReadString(node, "Name", null);
+      Name = Legacy.Utils.ReadString(node, "Name", null);
 
       // Properties
-      _groupBy = Utils.ReadString(node, "GroupBy", null);
-      _sort = Utils.ReadEnum<SortEnum>(node, "Sort", SortEnum.NoSort);
-      _keepTogether = Utils.ReadEnum<KeepTogetherEnum>(node, "KeepTogether", KeepTogetherEnum.KeepNothing);
+      _groupBy = Legacy.Utils.ReadString(node, "GroupBy", null);
+      _sort = Legacy.Utils.ReadEnum<SortEnum>(node, "Sort", SortEnum.NoSort);
+      _keepTogether = Legacy.Utils.ReadEnum<KeepTogetherEnum>(node, "KeepTogether", KeepTogetherEnum.KeepNothing);
 
       // The legacy format has no outline label, so the group-by expression is used for it. This
       // must run after _groupBy is read.
       _outlineLabel.Expression = GroupBy;
 
-      Tag = Utils.ReadTag(node, "Tag", null);
+      Tag = Legacy.Utils.ReadTag(node, "Tag", null);
     }
 
     #endregion load

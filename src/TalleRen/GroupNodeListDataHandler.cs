@@ -209,7 +209,7 @@ namespace TalleRen
         GroupNodeList g2 = (GroupNodeList)m_GroupNodes[i];
         int idx = m_Indices[i];
         for (int j = 0; j < idx; j++)
-          nStructure += g2[j].List.GetLastRecord();
+          nStructure += g2[j].List.GetRecordCount();
       }
       return nStructure + m_Indices[m_nLevels];
     }

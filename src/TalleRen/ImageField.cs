@@ -53,7 +53,7 @@ namespace TalleRen
 
 			if (m_Picture != null)
 			{
-				m_Picture.AfterRender();
+				m_Picture.ResetParsedImage();
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace TalleRen
 		private void DoGetAutoSize(double? width, double? height,
 			out double autoWidth, out double autoHeight)
 		{
-			C1.Interop.Size imageSize = Utils.ZeroSize;
+			C1.Interop.Size imageSize = C1.Document.Utils.ZeroSize;
 
 			// The picture is evaluated only when a dimension must be measured; a given dimension
 			// is passed through unchanged.

@@ -853,18 +853,18 @@ namespace TalleRen
 
             // The older format keeps the watermark picture, alignment and scaling alongside the
             // layout values, so they are written straight into the report's watermark fields.
-            _rpt.Watermark._picture = TalleRen.Legacy.Utils.ReadPictureHolder(reader, "Picture", _rpt, null);
-            _rpt.Watermark._alignment = TalleRen.Legacy.Utils.ReadEnum<PictureAlignEnum>(reader, "PictureAlign", _kWatermarkAlignmentDefault);
-            _rpt.Watermark._scaling = TalleRen.Legacy.Utils.ReadEnum<PictureScaleEnum>(reader, "PictureScale", _kWatermarkScalingDefault);
+            _rpt.Watermark.picture = TalleRen.Legacy.Utils.ReadPictureHolder(reader, "Picture", _rpt, null);
+            _rpt.Watermark.pictureAlignment = TalleRen.Legacy.Utils.ReadEnum<PictureAlignEnum>(reader, "PictureAlign", _kWatermarkAlignmentDefault);
+            _rpt.Watermark.pictureScale = TalleRen.Legacy.Utils.ReadEnum<PictureScaleEnum>(reader, "PictureScale", _kWatermarkScalingDefault);
 
             // The old show setting maps onto WatermarkVisibility. Any value other than the three
             // listed, AllPages included, gives AllPages.
             switch (TalleRen.Legacy.Utils.ReadEnum<PictureShowEnum>(reader, "PictureShow", _kWatermarkVisibilityDefault))
             {
-                case PictureShowEnum.NoPages: _rpt.Watermark._visibility = WatermarkVisibility.Hidden; break;
-                case PictureShowEnum.FirstPage: _rpt.Watermark._visibility = WatermarkVisibility.FirstPage; break;
-                case PictureShowEnum.AllButFirstPage: _rpt.Watermark._visibility = WatermarkVisibility.AllButFirstPage; break;
-                default: _rpt.Watermark._visibility = WatermarkVisibility.AllPages; break;
+                case PictureShowEnum.NoPages: _rpt.Watermark.visibility = WatermarkVisibility.Hidden; break;
+                case PictureShowEnum.FirstPage: _rpt.Watermark.visibility = WatermarkVisibility.FirstPage; break;
+                case PictureShowEnum.AllButFirstPage: _rpt.Watermark.visibility = WatermarkVisibility.AllButFirstPage; break;
+                default: _rpt.Watermark.visibility = WatermarkVisibility.AllPages; break;
             }
         }
     }

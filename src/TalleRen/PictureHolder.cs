@@ -161,7 +161,7 @@ namespace TalleRen
 			get { return _str; }
 		}
 
-		internal string DictionaryIndex
+		internal string ImageName
 		{
 			get { return _name; }
 		}

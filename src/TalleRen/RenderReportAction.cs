@@ -75,7 +75,7 @@ namespace TalleRen
 				{
 					object vv;
 					if (!viewer._parameterValues.TryGetValue(kvp.Key, out vv)) return false;
-					if (!Document.Utils.AreObjectsEqual(kvp.Value, vv)) return false;
+					if (!C1.Document.Utils.AreObjectsEqual(kvp.Value, vv)) return false;
 				}
 			}
 

@@ -32,7 +32,7 @@ namespace TalleRen
         }
         void ResetAllowedValuesDefinition()
         {
-            _allowedValuesDef.Clear();
+            _allowedValuesDef.ResetAll();
         }
 
 		/// <summary>
@@ -177,7 +177,7 @@ namespace TalleRen
         /// </summary>
         internal bool DependsOn(ReportParameter rp)
         {
-            if (_allowedValuesDef.Binding.DependsOnParameter(rp))
+            if (_allowedValuesDef.Binding.ReferencesParameter(rp))
                 return true;
             foreach (var lv in _allowedValuesDef.Values)
             {

@@ -139,7 +139,7 @@ namespace TalleRen
         /// </summary>
         /// <returns>True if the Value property has been modified.</returns>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public bool ShouldSerialize(T defValue)
+        public bool ShouldSerialize(T defValue = default(T))
         {
             // For a constant the check is against defValue; for an expression, any non-empty text
             // is written.

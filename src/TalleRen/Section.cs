@@ -38,7 +38,7 @@ namespace TalleRen
         private int _flags = flags_default;
         private FlexReport _rpt;
         private SubSectionCollection _subsects;
-        private SectionFieldCollection _fields;
+        private SectionFieldFilter _fields;
         private AutoSizeBehavior _autoSizeBehavior = AutoSizeBehavior.CanGrow;
         private ForcePageBreakEnum _forcePageBreak = ForcePageBreakEnum.None;
         private double? _calculatedHeight;
@@ -50,7 +50,7 @@ namespace TalleRen
         private Section()
         {
             _subsects = new SubSectionCollection(this);
-            _fields = new SectionFieldCollection(this);
+            _fields = new SectionFieldFilter(this);
         }
 
         /// <summary>
@@ -71,22 +71,22 @@ namespace TalleRen
             var ss = new SubSection() { ParentSection = this };
             // Index 0 must always exist. Import, the Height getter and the Height setter all read
             // SubSections[0] without checking the count.
-            _subsects._items.Add(ss);
+            _subsects.Items.Add(ss);
         }
 
         protected internal override void Import(XmlNodeWrapperBase node)
         {
-            Name = Utils.ReadString(node, "Name");
-            _type = Utils.ReadEnum(node, "Type", _type);
+            Name = Legacy.Utils.ReadString(node, "Name", null);
+            _type = Legacy.Utils.ReadEnum(node, "Type", _type);
 
             // Older layouts describe a single block, so height, split and auto-height settings go
             // only to the first subsection.
-            _subsects[0].Height = Utils.ReadDouble(node, "Height", 0.0);
+            _subsects[0].Height = Legacy.Utils.ReadDouble(node, "Height", 0.0);
             _subsects[0].Name = _subsects.GetUniqueName();
 
             // A missing KeepTogether attribute counts as true. Only an explicit false lets the
             // section split.
-            var keepTogether = Utils.ReadBool(node, "KeepTogether", true);
+            var keepTogether = Legacy.Utils.ReadBool(node, "KeepTogether", true);
             if (keepTogether)
             {
                 _splitBehavior = SplitBehavior.KeepTogether;
@@ -100,22 +100,22 @@ namespace TalleRen
             _subsects[0].SplitBehavior = _splitBehavior;
 
             // use bit-flags
-            Utils.ReadFlag(ref _flags, sfPrintAtPageBottom, node, "PrintAtPageBottom", false);
+            Legacy.Utils.ReadFlag(ref _flags, sfPrintAtPageBottom, node, "PrintAtPageBottom", false);
             // A missing Visible attribute leaves the section visible; missing PrintAtPageBottom
             // and Repeat attributes clear those bits.
-            Utils.ReadFlag(ref _flags, sfVisible, node, "Visible", true);
+            Legacy.Utils.ReadFlag(ref _flags, sfVisible, node, "Visible", true);
 
-            _forcePageBreak = Utils.ReadEnum(node, "ForcePageBreak", ForcePageBreakEnum.None);
-            _autoSizeBehavior = Utils.ReadAutoHeight(node, AutoSizeBehavior.CanGrow);
+            _forcePageBreak = Legacy.Utils.ReadEnum(node, "ForcePageBreak", ForcePageBreakEnum.None);
+            _autoSizeBehavior = Legacy.Utils.ReadAutoHeight(node, AutoSizeBehavior.CanGrow);
             // The imported auto-height is likewise mirrored into the first subsection.
             _subsects[0].AutoHeight = _autoSizeBehavior;
 
             ((C1SolidBrush)Background).SetColor(FlexReport.LegacyUtils.ReadColor(node, "BackColor", C1Colors.Transparent));
-            Utils.ReadFlag(ref _flags, sfRepeat, node, "Repeat", false);
-            Tag = Utils.ReadTag(node, "Tag");
+            Legacy.Utils.ReadFlag(ref _flags, sfRepeat, node, "Repeat", false);
+            Tag = Legacy.Utils.ReadTag(node, "Tag", null);
 
-            _scriptFormat = Utils.ReadString(node, "OnFormat");
-            _scriptPrint = Utils.ReadString(node, "OnPrint");
+            _scriptFormat = Legacy.Utils.ReadString(node, "OnFormat", null);
+            _scriptPrint = Legacy.Utils.ReadString(node, "OnPrint", null);
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace TalleRen
 
         internal void PrecalculateFieldValues()
         {
-            foreach (FieldBase fld in ParentReport.AllFields)
+            foreach (FieldBase fld in ParentReport.FieldList)
             {
                 // Fields are matched by section type, so every field in the report is scanned on
                 // each call.
@@ -182,18 +182,18 @@ namespace TalleRen
             Bookmark.ResetValue();
 
             foreach (var subsect in _subsects)
-                subsect.Reset();
+                subsect.ResetRenderState();
         }
 
         internal void LayoutSection(bool keepTogether, bool updateObsoleteFieldProps = true)
         {
             ResetValues();
 
-            // Obsolete field properties are pushed into the fields before the cached text is
-            // reset, so the new values take part in the measurement.
+            // The StartSection event and the OnFormat script run before the cached text is
+            // reset, so the values they set take part in the measurement.
             if (updateObsoleteFieldProps)
-                ParentReport.InitializeObsoleteFieldProps(this);
-            foreach (FieldBase fld in ParentReport.AllFields)
+                ParentReport.FormatSection(this);
+            foreach (FieldBase fld in ParentReport.FieldList)
             {
                 if (fld.Section == Type)
                 {
@@ -209,7 +209,7 @@ namespace TalleRen
             {
                 if (subsect.Visible)
                 {
-                    subsect.Calculate();
+                    subsect.ArrangeFieldsForRender();
                     _calculatedHeight += subsect.RenderHeight;
                 }
             }
@@ -223,7 +223,7 @@ namespace TalleRen
         {
             var rsec = new SectionBrick(this);
             rsec.SectionType = Type;
-            rsec.SplitBehavior = SplitBehavior;
+            rsec.SplitMode = SplitBehavior;
             rsec.PrintOnBottom = Repeat;
             rsec.KeepTogether = PrintAtPageBottom;
             // Report and page headers and footers never take part in the multi-column layout,
@@ -257,7 +257,7 @@ namespace TalleRen
             {
                 if (subsect.Visible)
                 {
-                    var rss = subsect.GetRenderSubsection(rsec);
+                    var rss = subsect.CreateBrick(rsec);
                     rsec.SubSections.Add(rss);
                     // adjust y to the bottom
                     var bounds = rss.Bounds;
@@ -301,7 +301,7 @@ namespace TalleRen
 
             // render the subsections
             foreach (SubSectionBrick rss in rsec.SubSections)
-                rss.SubSection.RenderToStyleRenderer(rss);
+                rss.SubSection.ApplyRenderStyle(rss);
 
             // Source is cleared only after the subsections have rendered their styles.
             rsec.Source = null;
@@ -314,7 +314,7 @@ namespace TalleRen
         public void CalculateSize()
         {
             // Passes false twice: cached text is reset without keep-together handling, and
-            // obsolete field properties are left as they are.
+            // the StartSection event and the OnFormat script do not run.
             LayoutSection(false, false);
         }
 
@@ -334,7 +334,7 @@ namespace TalleRen
                 _autoSizeBehavior = src._autoSizeBehavior;
 
                 // Subsections are copied through the collection, not shared with the source.
-                _subsects.AssignFrom(src._subsects);
+                _subsects.AssignItems(src._subsects);
             }
         }
 

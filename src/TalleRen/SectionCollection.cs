@@ -18,33 +18,33 @@ namespace TalleRen
         }
 
         // Remove all sections from collection (non publuc version).
-        internal override void ClearAll()
+        internal override void ClearItems()
         {
             // Detaches every section before clearing, so removed sections no longer point at this
             // report.
-            foreach (Section sec in _items)
+            foreach (Section sec in Items)
                 sec.ParentReport = null;
-            _items.Clear();
+            Items.Clear();
         }
         internal override void AddItem(Section value)
         {
             value.ParentReport = _report;
-            _items.Add(value);
+            Items.Add(value);
         }
         internal override void RemoveItemAt(int index)
         {
-            _items[index].ParentReport = null;
-            _items.RemoveAt(index);
+            Items[index].ParentReport = null;
+            Items.RemoveAt(index);
         }
-        internal override void DisallowInsert(Section value)
+        internal override void AddAndNotify(Section value)
         {
             throw new InvalidOperationException();
         }
-        internal override void DisallowReplace(int index)
+        internal override void RemoveAtAndNotify(int index)
         {
             throw new InvalidOperationException();
         }
-        internal override void DisallowClear()
+        internal override void ClearAndNotify()
         {
             throw new InvalidOperationException();
         }
@@ -54,7 +54,7 @@ namespace TalleRen
             var sectionNames = new string[] { "Detail", "Header", "Footer", "PageHeader", "PageFooter" };
             // Only the missing sections are added, so calling this again with a larger groupCount
             // extends the list. Existing sections are never removed, even when groupCount shrinks.
-            int startIndex = _items.Count;
+            int startIndex = Items.Count;
             // Five fixed sections, then a header and a footer per group: groupCount 2 gives 9
             // sections, indexes 0 to 8.
             int count = 5 + 2 * groupCount;
@@ -68,13 +68,13 @@ namespace TalleRen
                 var sec = new Section(_report, (SectionTypeEnum)i, name, false);
                 // The sections are built with _report, so they are added directly, without
                 // AddItem.
-                _items.Add(sec);
+                Items.Add(sec);
             }
         }
 
-        internal override void CopyFrom(ReportObjectCollection<Section> sections)
+        internal override void AssignItems(ReportObjectCollection<Section> sections)
         {
-            ClearAll();
+            ClearItems();
             foreach (var section in sections)
             {
                 var sec2 = (Section)section.CreateSame();
@@ -93,9 +93,9 @@ namespace TalleRen
         public Section FindSection(SectionTypeEnum sectionType)
         {
             // Returns null for a type out of range, where the indexer below would throw instead.
-            if ((int)sectionType < 0 || (int)sectionType >= _items.Count)
+            if ((int)sectionType < 0 || (int)sectionType >= Items.Count)
                 return null;
-            return _items[(int)sectionType];
+            return Items[(int)sectionType];
         }
         /// <summary>
         /// Gets report.
@@ -111,7 +111,7 @@ namespace TalleRen
         /// <param name="index">Section type</param>
         public Section this[SectionTypeEnum index]
 		{
-            get { return _items[(int)index]; }
+            get { return Items[(int)index]; }
 		}
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace TalleRen
                     }
 
                     if (i - start - 1 == ident.Length &&
-                        Utils.Compare(s, start + 1, ident, 0, ident.Length, prms.IgnoreCase) == 0)
+                        C1.Document.Utils.Compare(s, start + 1, ident, 0, ident.Length, prms.IgnoreCase) == 0)
                     {
                         return start + 1;
                     }
@@ -130,7 +130,7 @@ namespace TalleRen
                     for (; i < s.Length && IsIdentChar(s[i]); i++)
                         ;
                     if (i - start == ident.Length &&
-                        Utils.Compare(s, start, ident, 0, ident.Length, prms.IgnoreCase) == 0)
+                        C1.Document.Utils.Compare(s, start, ident, 0, ident.Length, prms.IgnoreCase) == 0)
                     {
                         return start;
                     }
@@ -177,7 +177,7 @@ namespace TalleRen
                     { // no close bracket
                         sb.Append(s.Substring(start));
                         break;
-                    }else if (i - start - 1 == ident.Length && Utils.Compare(s, start + 1, ident, 0, ident.Length, prms.IgnoreCase) == 0)
+                    }else if (i - start - 1 == ident.Length && C1.Document.Utils.Compare(s, start + 1, ident, 0, ident.Length, prms.IgnoreCase) == 0)
                     {
                         sb.Append(newStr);
                     }
@@ -191,7 +191,7 @@ namespace TalleRen
                     int start = i;
                     for (; i < s.Length && StringParser.IsIdentChar(s[i]); i++);
                     if (i - start == ident.Length &&
-                        Utils.Compare(s, start, ident, 0, ident.Length, prms.IgnoreCase) == 0)
+                        C1.Document.Utils.Compare(s, start, ident, 0, ident.Length, prms.IgnoreCase) == 0)
                     {
                         sb.Append(newStr);
                     }
@@ -237,7 +237,7 @@ namespace TalleRen
                 {
                     sQuoter = s[i];
                 }
-                else if (Utils.Compare(s, i, oldStr, 0, oldStr.Length, prms.IgnoreCase) == 0)
+                else if (C1.Document.Utils.Compare(s, i, oldStr, 0, oldStr.Length, prms.IgnoreCase) == 0)
                 {
                     sbResult.Append(newStr);
                     i += oldStr.Length;
@@ -275,7 +275,7 @@ namespace TalleRen
                 {
                     sQuoter = s[i];
                 }
-                else if (Utils.Compare(s, i, str, 0, str.Length, prms.IgnoreCase) == 0)
+                else if (C1.Document.Utils.Compare(s, i, str, 0, str.Length, prms.IgnoreCase) == 0)
                 {
                     return i;
                 }

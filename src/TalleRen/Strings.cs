@@ -1181,8 +1181,7 @@ namespace TalleRen
         {
             get
             {
-                // Both brackets in this fallback read argument {1}. {0} is the expression.
-                return C1.Util.Localization.StringsManager.GetString(global::System.Reflection.MethodBase.GetCurrentMethod(), "Expression [{0}] specified for {1}th YExpression of [{1}] series is invalid.");
+                return C1.Util.Localization.StringsManager.GetString(global::System.Reflection.MethodBase.GetCurrentMethod(), "Expression [{0}] specified for {1}th YExpression of [{2}] series is invalid.");
             }
         }
         /// <summary>

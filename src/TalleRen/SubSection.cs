@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
-using TalleRen.Drawing;
 using TalleRen.Design;
 using C1.Document;
 using C1.Document.Tables;
@@ -328,7 +327,7 @@ namespace TalleRen {
 						if (!FloatComparison.GreaterThan(fb.Right, fc.Left)) {
 							// поле fb расположено левее fc
 							// игнорируем очень близкие поля или ровно одно над другим
-							if (ParentReport.GrowShrinkMode == GrowShrinkMode.IncludingSiblingFields ||
+							if (ParentReport.GrowShrinkMode == GrowShrinkModeEnum.IncludingSiblingFields ||
 								(!FloatComparison.LessOrEqual(fb.Bottom, fc.Top) && !FloatComparison.GreaterOrEqual(fb.Top, fc.Bottom)))
 							{
 								if (FloatComparison.GreaterOrEqual(fb.m_RenderBounds.Right, maxr)) {
@@ -389,7 +388,7 @@ namespace TalleRen {
 						if (!FloatComparison.GreaterThan(g.Bottom, f.Top)) {
 							// поле g расположено выше f
 							// игнорируем очень близкие поля или ровно одно слева другого
-							if (ParentReport.GrowShrinkMode == GrowShrinkMode.IncludingSiblingFields ||
+							if (ParentReport.GrowShrinkMode == GrowShrinkModeEnum.IncludingSiblingFields ||
 								(!FloatComparison.LessOrEqual(g.Right, f.Left) && !FloatComparison.GreaterOrEqual(g.Left, f.Right)))
 							{
 								if (FloatComparison.GreaterOrEqual(g.m_RenderBounds.Bottom, t)) {

@@ -124,10 +124,10 @@ namespace TalleRen
 			{
 				try
 				{
-					// While parentSubreport is set, the subreport sends its output and outline
+					// While PageBuilder is set, the subreport sends its output and outline
 					// calls back to this field. The finally block clears it even when rendering
 					// fails.
-					m_subreport.parentSubreport = this;
+					m_subreport.PageBuilder = this;
 					m_subreport.InternalRenderSubreport(null, m_subreportFilter.Value, m_parameterValues);
 				}
 				catch(Exception ex)
@@ -138,7 +138,7 @@ namespace TalleRen
 				}
 				finally
 				{
-					m_subreport.parentSubreport = null;
+					m_subreport.PageBuilder = null;
 				}
 			}
 		}
@@ -204,7 +204,7 @@ namespace TalleRen
 			if (m_renderedSubreport is Rendering.TextBrick)
 			{
 				var fragment = (RenderTextFragment)m_renderedSubreport.RenderFragment;
-				var ctx = ParentReport.TextMeasurementContext;
+				var ctx = ParentReport.MeasureContext;
 				var layout = ctx.TextLayout;
 				fragment.BuildTextLayout(ctx, layout, ctx.ToPixelsX(width, UnitTypeEnum.Document), null, null, false, UnitTypeEnum.Document);
 				layout.MeasureAutoSize();
@@ -393,7 +393,7 @@ namespace TalleRen
 					return false;
 				// This prepares the subreport's data source with the current filter and
 				// parameters, and can therefore do real data work on every read.
-				return m_subreport.PrepareSubreportDataSource(this.m_subreportFilter.Value, this.m_parameterValues);
+				return m_subreport.IsSubreportEmpty(this.m_subreportFilter.Value, this.m_parameterValues);
 			}
 		}
 
@@ -497,7 +497,7 @@ namespace TalleRen
 			tb.Bricks.Add(child);
 			child.Parent = tb;
 			if (m_outlinesVisible)
-				brick.MasterContext.inheritChild(child);
+				brick.MasterContext.ProcessBrick(child);
 			// Children are stacked vertically. Each one is placed at the content's current height,
 			// and then both the content and the outer brick grow by the child's height.
 			child.Bounds = new Rect(0, tb.Height, 0, child.Height);
@@ -512,13 +512,13 @@ namespace TalleRen
 			// When outlines are hidden, begin and end calls are both ignored, so the master
 			// outline stays balanced.
 			if(m_outlinesVisible)
-				((FieldContainerBrick)m_renderedSubreport).MasterContext.beginItem(oi, null);
+				((FieldContainerBrick)m_renderedSubreport).MasterContext.BeginOutline(oi, null);
 		}
 
 		void IReportBrickHost.SubreportEndOutlineItem()
 		{
 			if(m_outlinesVisible)
-				((FieldContainerBrick)m_renderedSubreport).MasterContext.endItem();
+				((FieldContainerBrick)m_renderedSubreport).MasterContext.EndOutline();
 		}
 		#endregion
 

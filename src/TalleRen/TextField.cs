@@ -5,6 +5,7 @@ using C1.Document.Serialization;
 using C1.Document.Util;
 using TalleRen.Rendering;
 using GrapeCity.Documents.Drawing;
+using TalleRen.ScriptEngine;
 
 namespace TalleRen
 {
@@ -154,8 +155,8 @@ namespace TalleRen
                 sk.StyleColor = ForeColor;
                 // Make the font resource available for the text being shown before its data is
                 // taken into the style key.
-                ParentReport?.EnsureFontResource(Font, GetText());
-                sk.FontData = Font.l_?.Data;
+                ParentReport?.AssignFontData(Font, GetText());
+                sk.FontData = Font._fontData?.Data;
                 sk.StyleFont = Font.Font;
                 try
                 {
@@ -214,11 +215,11 @@ namespace TalleRen
             brick.Bounds = m_RenderBounds;
             // if the text has an expression, then evaluate it in second run
             if (_text.HasTwoPassDependency && ParentReport.ScriptContext.PrepareForSecondPass(_text.CompiledExpression,
-                                     new SecondPassContext(brick.RenderFragment, ParentReport.utCollector),
-                                     ParentReport.MasterReport.CurrentRawItem,
+                                     new SecondPassContext(brick.RenderFragment, ParentReport.CurrentSectionState),
+                                     ParentReport.MasterReport.CurrentSectionState,
                                      out string customPageFormat))
             {
-                ParentReport.MasterReport.AddDeferredOperation(new DeferredPageNumber()
+                ParentReport.MasterReport.AddInterruptor(new DeferredPageNumber()
                 {
                     ScriptExpression = _text.CompiledExpression,
                     TargetFragment = (RenderValueFragment)brick.RenderFragment,
@@ -248,7 +249,7 @@ namespace TalleRen
             out double width,
             out double height)
         {
-            IC1TextMeasurementContext tmc = ParentReport.utMeasurementContext;
+            IC1TextMeasurementContext tmc = ParentReport.MeasureContext;
 
             GetFormattedValue(out string strVal, out object resultVal);
 
@@ -264,10 +265,10 @@ namespace TalleRen
             C1TextLayout textLayout = tmc.TextLayout;
             textLayout.Clear();
 
-            // The layout works in pixels while the bounds are in points, so convert both ways. A
+            // The layout works in pixels while the bounds are in twips, so convert both ways. A
             // null bound leaves that direction unconstrained.
-            textLayout.MaxWidth = maxWidth == null ? default(double?) : tmc.ToPixelsX(maxWidth.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Point);
-            textLayout.MaxHeight = maxHeight == null ? default(double?) : tmc.ToPixelsY(maxHeight.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Point);
+            textLayout.MaxWidth = maxWidth == null ? default(double?) : tmc.ToPixelsX(maxWidth.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
+            textLayout.MaxHeight = maxHeight == null ? default(double?) : tmc.ToPixelsY(maxHeight.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
             textLayout.GdiCompatible = false; // GdiCompatible=true doesn't measure properly
             textLayout.WordWrap = WordWrap;
             textLayout.RightToLeft = ActualRightToLeft;
@@ -288,8 +289,8 @@ namespace TalleRen
 
             // In a direction that was given a bound, that bound is returned as is; only the free
             // direction comes from measurement.
-            width = maxWidth ?? tmc.FromPixelsX(textLayout.Width, (C1.Document.UnitTypeEnum)UnitTypeEnum.Point);
-            height = maxHeight ?? tmc.FromPixelsY(textLayout.Height, (C1.Document.UnitTypeEnum)UnitTypeEnum.Point);
+            width = maxWidth ?? tmc.FromPixelsX(textLayout.Width, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
+            height = maxHeight ?? tmc.FromPixelsY(textLayout.Height, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
         }
 
         /// <summary>
@@ -679,7 +680,7 @@ namespace TalleRen
             public RenderValueFragment TargetFragment;
             public string FormatString;
 
-            public void ApplyToReport(FlexReport report)
+            public override void Execute(FlexReport report)
             {
                 object value;
                 // If evaluation fails, the fragment keeps the value from the first pass.

@@ -169,6 +169,17 @@ namespace TalleRen
 
 			return align;
 		}
+		public static GrapeCity.Documents.Barcode.CodeType BarCodeEnumToCodeType(C1.Document.BarCodeEnum codeType)
+		{
+			// Code128_Alpha (what legacy barcode fields load as) is measured as automatic Code 128; every
+			// other kind has the code type of the same name (Qrcode is QRCode).
+			if (codeType == C1.Document.BarCodeEnum.Code128_Alpha)
+				return GrapeCity.Documents.Barcode.CodeType.Code_128auto;
+			GrapeCity.Documents.Barcode.CodeType result;
+			if (System.Enum.TryParse(codeType.ToString(), true, out result))
+				return result;
+			return GrapeCity.Documents.Barcode.CodeType.None;
+		}
 		public static bool TryColorFromString(string s, System.Globalization.CultureInfo culture, out System.Drawing.Color v)
 		{
 			// Null or empty text counts as a successful parse to transparent, not as a failure.

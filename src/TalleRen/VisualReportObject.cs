@@ -1,3 +1,5 @@
+using TalleRen.ScriptEngine;
+
 namespace TalleRen
 {
 	public abstract class VisualReportObject : ReportObject, IScriptContextProvider

@@ -172,10 +172,10 @@ namespace TalleRen
           key.ForeColor7 = OpacizeColor(this.ForeColor);
           // The font holder is updated with the text before its data is read, so the key captures
           // the font actually used for this text.
-          _owner?.UpdateFontHolder(this.Font, this.Text);
+          _owner?.AssignFontData(this.Font, this.Text);
           // FontData may be null when the holder has no report font; the key then relies on
           // FontInfo alone.
-          key.FontData = this.Font._reportFont?.Data;
+          key.FontData = this.Font._fontData?.Data;
           key.FontInfo = this.Font.Font;
           key.TextAngle4 = this.TextAngle;
           key.LineSpacing4 = this.LineSpacing;

@@ -84,10 +84,10 @@ namespace TalleRen.FlexChart
 			// Each style is created once here and never replaced. AssignFrom, ResetAll and the
 			// props table reader all work on these same instances, so a reference returned by a
 			// style getter stays valid for the life of the axis.
-			_style = new ChartStyle(this, owner.Font);
-			_majorGridStyle = new ChartStyle(this, owner.Font);
-			_minorGridStyle = new ChartStyle(this, owner.Font);
-			_titleStyle = new ChartStyle(this, owner.Font);
+			_style = new ChartStyle(this, owner?.Font);
+			_majorGridStyle = new ChartStyle(this, owner?.Font);
+			_minorGridStyle = new ChartStyle(this, owner?.Font);
+			_titleStyle = new ChartStyle(this, owner?.Font);
 		}
 		#endregion
 

@@ -53,10 +53,10 @@ namespace TalleRen.FlexChart
         {
             get
             {
-                FlexChartFieldBase field = Field;
-                if (field != null)
+                FlexChartFieldBase @field = Field;
+                if (@field != null)
                 {
-                    return field.ParentReport;
+                    return @field.ParentReport;
                 }
                 // An object with no field has no parent report.
                 return null;

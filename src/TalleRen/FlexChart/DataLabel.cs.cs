@@ -86,11 +86,11 @@ namespace TalleRen.FlexChart
     #region Protected & internal methods
 
     /// <summary>
-    /// Copy properties to the destination <see cref="Document.FlexChart.DataLabelBase"/> (And all the inherited objects).
+    /// Copy properties to the destination <see cref="C1.Document.FlexChart.DataLabelBase"/> (And all the inherited objects).
     /// </summary>
     /// <param name="dst">The destination object.</param>
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    public override void CopyTo(Document.FlexChart.DataLabelBase dst)
+    public override void CopyTo(C1.Document.FlexChart.DataLabelBase dst)
     {
       // The cast below throws if dst is not a C1.Document DataLabel, and by then the base values
       // have already been copied.

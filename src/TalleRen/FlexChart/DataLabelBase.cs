@@ -33,8 +33,8 @@ namespace TalleRen.FlexChart
     internal DataLabelBase(FlexChartFieldBase owner)
     {
       base.Owner = owner;
-      _style = new ChartStyle(this, owner.Font);
-      _borderStyle = new ChartStyle(this, owner.Font);
+      _style = new ChartStyle(this, owner?.Font);
+      _borderStyle = new ChartStyle(this, owner?.Font);
     }
 
     #region private

@@ -35,8 +35,8 @@ namespace TalleRen.FlexChart
     internal Legend(FlexChartFieldBase owner)
     {
       base.Owner = owner;
-      _style = new ChartStyle(this, owner.Font);
-      _titleStyle = new ChartStyle(this, owner.Font);
+      _style = new ChartStyle(this, owner?.Font);
+      _titleStyle = new ChartStyle(this, owner?.Font);
     }
 
     #region private

@@ -597,7 +597,7 @@ namespace TalleRen.FlexChart
 		#region Serializable
 		private static readonly SeriesPropsTable<Series> _sPropsTable = new SeriesPropsTable<Series>();
 
-		internal class SeriesPropsTable<T0> : ChartNamedObject.PropsTable<T0>
+		internal class SeriesPropsTable<T0> : ChartNamedObject.NamePropsTable<T0>
 			where T0 : Series
 		{
 			const string secYExps = "YExpressions";

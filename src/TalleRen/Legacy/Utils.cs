@@ -36,10 +36,10 @@ namespace TalleRen.Legacy
         /// </summary>
         /// <param name="node">Node to read from.</param>
         /// <param name="name">Node name.</param>
-        /// <param name="report"><see cref="TalleRen.Legacy.FlexReport"/>.</param>
+        /// <param name="report"><see cref="TalleRen.FlexReport"/>.</param>
         /// <param name="defValue">Default value.</param>
         /// <returns>Value.</returns>
-        public static PictureHolder ReadPictureHolder(XmlNodeWrapperBase node, string name, TalleRen.Legacy.FlexReport report, PictureHolder defValue)
+        public static PictureHolder ReadPictureHolder(XmlNodeWrapperBase node, string name, TalleRen.FlexReport report, PictureHolder defValue)
         {
             // The element is always looked up as "Picture", whatever name is passed in.
             XmlNodeWrapperBase subNode = node.SelectSingleNode("Picture");
@@ -66,7 +66,7 @@ namespace TalleRen.Legacy
             }
             else
             {
-                return PictureHolder.FromObject(subNode.GetInnerText(), TalleRen.Legacy.FlexReport.GetActualBasePath(report));
+                return PictureHolder.FromObject(subNode.GetInnerText(), TalleRen.FlexReport.GetActualBasePath(report));
             }
             return pictureHolder;
         }
@@ -437,7 +437,7 @@ namespace TalleRen.Legacy
                 style |= C1.Util.FontStyle.Strikethrough;
             }
 
-            fontHolder.i = new C1.Util.Font(fontName, fontSize, style);
+            fontHolder.Font = new C1.Util.Font(fontName, fontSize, style);
         }
 
         public static string Unquote(string s)

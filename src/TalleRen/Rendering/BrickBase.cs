@@ -150,8 +150,8 @@ namespace TalleRen.Rendering
             // false is returned.
             splitPosition = rsp.Position;
             contentSplitPosition = splitPosition;
-            // SplitBehavior.None means the brick can never be split at this level.
-            if (splitBehavior == SplitBehavior.None) return false;
+            // SplitBehavior.Never means the brick can never be split at this level.
+            if (splitBehavior == SplitBehavior.Never) return false;
             //
             if (rsp.Break == null && splitBehavior == SplitBehavior.KeepTogether)
             {

@@ -561,7 +561,7 @@ namespace TalleRen.Rendering
 		/// <param name="parentBottomBound">Bottom border of the parent element.</param>
 		public override void VBuildBreaks(FlexReport report, Breaks breaks, double topParentHeight, double offset, double parentTopBound, double parentBottomBound)
 		{
-			if (ForcePageBreak != PageBreaks.NotDefined)
+			if (ForcePageBreak != ForcePageBreakEnum.None)
 				breaks.AddForcePageBreak(ForcePageBreak, topParentHeight, offset, parentTopBound, parentBottomBound, Height);
 
 			if (HasFields)

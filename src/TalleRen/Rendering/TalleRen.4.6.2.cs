@@ -144,7 +144,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     SectionBrick fragment = new SectionBrick(this.Source);
     fragment.RenderObject = this.RenderObject;
     fragment.RenderFragment = new C1.Document.RenderAreaFragment(fragment.RenderObject);
-    fragment.Ordinal = this.Ordinal;
+    fragment.SplitMode = this.SplitMode;
     fragment.SectionType = this.SectionType;
     fragment.PrintOnBottom = this.PrintOnBottom;
     fragment.KeepTogether = this.KeepTogether;
@@ -224,7 +224,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   /// </summary>
   public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double xOffset, double yOffset, double availTop, double availBottom)
   {
-    if ((this.ForcePageBreak != TalleRen.BreakEnum.None))
+    if ((this.ForcePageBreak != C1.Document.ForcePageBreakEnum.None))
           {
               breaks.AddForcePageBreak(this.ForcePageBreak, xOffset, yOffset, availTop, availBottom, this.Height);
     }
@@ -595,6 +595,14 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
   public override TalleRen.Rendering.SplitPositionBase VFindSplitPosition(TalleRen.Rendering.RequestedSplitPosition rsp, TalleRen.Rendering.SplitContext splitContext)
   {
     return null;
+  }
+
+  /// <summary>
+  /// Never reached: VFindSplitPosition finds no split position for a section group.
+  /// </summary>
+  protected override TalleRen.Rendering.BrickBase VSplitInt(TalleRen.Rendering.SplitPositionBase sp)
+  {
+    throw new System.InvalidOperationException();
   }
   
   public override bool HasChildren

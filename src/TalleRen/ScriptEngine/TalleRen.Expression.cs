@@ -407,13 +407,13 @@ namespace TalleRen.ScriptEngine
                         case 1:
                             // With one argument the format string is empty. The third and fourth
                             // arguments are accepted but have no effect on the result.
-                            return Utils.FormatValueTalleRen(string.Empty, m_Script.Culture, this.Parm(0));
+                            return C1.Document.Utils.FormatValueTalleRen(string.Empty, m_Script.Culture, this.Parm(0));
                         case 2:
-                            return Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
+                            return C1.Document.Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
                         case 3:
-                            return Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
+                            return C1.Document.Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
                         case 4:
-                            return Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
+                            return C1.Document.Utils.FormatValueTalleRen(ParmStr(1), m_Script.Culture, this.Parm(0));
                     }
                     break;
                 case TKID.FORMATCURRENCY:
@@ -518,9 +518,9 @@ namespace TalleRen.ScriptEngine
                     return m_Script.TryToDateTime(Parm(0), out d) ? -1 : 0;
                 case TKID.ISEMPTY:
                     // IsEmpty and IsNull share the same test.
-                    return Utils.IsNull(Parm(0)) ? -1 : 0;
+                    return C1.Document.Utils.IsNull(Parm(0)) ? -1 : 0;
                 case TKID.ISNULL:
-                    return Utils.IsNull(Parm(0)) ? -1 : 0;
+                    return C1.Document.Utils.IsNull(Parm(0)) ? -1 : 0;
                 case TKID.ISNUMERIC:
                     double v;
                     return m_Script.TryToDbl(Parm(0), false, out v) ? -1 : 0;

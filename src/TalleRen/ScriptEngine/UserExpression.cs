@@ -422,7 +422,7 @@ namespace TalleRen.ScriptEngine
             }
             else
             {
-              throw new ScriptException(Strings.ScriptEngineInvalidValueNotColor, str);
+              throw new ScriptException(Strings.ScriptEngineInvalidValueNotColor, value);
             }
           }
         }
