@@ -38,12 +38,6 @@ namespace C1.Document.Serialization
             get { return _serializer; }
         }
 
-        /// <summary>The element the reader stands on, or null before the first <see cref="ReadProp"/>.</summary>
-        protected XmlElement CurrentElement
-        {
-            get { return _frame.Current; }
-        }
-
         /// <summary>The property element the reader stands on, as a node (null before the first <see cref="ReadProp"/>).</summary>
         internal XmlNodeWrapperBase CurrentNode
         {

@@ -29,7 +29,7 @@ namespace C1.Document
             EnterBusy();
             try
             {
-                RunExport(filter, new ExecutionContext(this, CancellationToken.None, null));
+                RunExport(filter, new ExecutionContext(this));
             }
             finally
             {

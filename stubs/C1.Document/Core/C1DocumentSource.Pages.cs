@@ -26,20 +26,12 @@ namespace C1.Document
         /// <summary>A page already generated, or null.</summary>
         public abstract C1Page GetLoadedPage(int pageIndex);
 
-        /// <summary>The page at <paramref name="pageIndex"/> (0 to PageCount - 1).</summary>
-        public C1Page GetPage(int pageIndex)
-        {
-            if (pageIndex < 0 || pageIndex >= PageCount)
-                throw new ArgumentOutOfRangeException("pageIndex");
-            return InternalGetPage(pageIndex, new ExecutionContext(this, CancellationToken.None, null));
-        }
-
         protected abstract C1Page InternalGetPage(int pageIndex, IExecutionContext context);
 
         /// <summary>Where a link goes (page and bounds), or null when the target is not found.</summary>
         public C1BookmarkPosition GetLinkTargetPosition(C1LinkTargetBase linkTarget)
         {
-            return InternalGetLinkTargetPosition(linkTarget, new ExecutionContext(this, CancellationToken.None, null));
+            return InternalGetLinkTargetPosition(linkTarget, new ExecutionContext(this));
         }
 
         protected abstract C1BookmarkPosition InternalGetLinkTargetPosition(C1LinkTargetBase linkTarget, IExecutionContext context);
@@ -50,7 +42,7 @@ namespace C1.Document
             EnterBusy();
             try
             {
-                return InternalExecuteAction(action, new ExecutionContext(this, CancellationToken.None, null));
+                return InternalExecuteAction(action, new ExecutionContext(this));
             }
             finally
             {

@@ -21,7 +21,6 @@ namespace C1.Document
         private int _busy;
         private C1DocumentSourceBusyState _busyState;
         private readonly List<LogEntry> _log = new List<LogEntry>();
-        private CancellationTokenSource _cancellation;
 
         protected C1DocumentSource()
         {
@@ -91,12 +90,6 @@ namespace C1.Document
             get { return _log; }
         }
 
-        /// <summary>Raised when <see cref="PageCount"/> changes.</summary>
-        public event EventHandler PageCountChanged;
-
-        /// <summary>Raised when pages have been added to the document: first index and count.</summary>
-        public event EventHandler<PagesLoadedEventArgs> PagesLoaded;
-
         /// <summary>Raised when an asynchronous generation ends (with its error, or cancelled).</summary>
         public event EventHandler<AsyncCompletedEventArgs> GenerateCompleted;
 
@@ -115,18 +108,14 @@ namespace C1.Document
             OnPageCountChanged();
         }
 
+        /// <summary>Tells that <see cref="PageCount"/> changed; the stand-in has no one to tell.</summary>
         protected virtual void OnPageCountChanged()
         {
-            EventHandler h = PageCountChanged;
-            if (h != null)
-                h(this, EventArgs.Empty);
         }
 
+        /// <summary>Tells that pages were added; the stand-in has no one to tell.</summary>
         protected virtual void OnPagesLoaded(int firstPageIndex, int pageCount)
         {
-            EventHandler<PagesLoadedEventArgs> h = PagesLoaded;
-            if (h != null)
-                h(this, new PagesLoadedEventArgs(firstPageIndex, pageCount));
         }
 
         /// <summary>Sets the page count back to zero (and tells so, when it was not zero).</summary>
@@ -140,12 +129,11 @@ namespace C1.Document
 
         /// <summary>
         /// Called as a long operation goes on (<paramref name="complete"/> from 0 to 1); returns false when it should stop.
-        /// The base answers false once the running asynchronous operation has been cancelled.
+        /// The base never asks to stop.
         /// </summary>
         public virtual bool OnLongOperation(double complete, bool canCancel)
         {
-            CancellationTokenSource c = _cancellation;
-            return !(canCancel && c != null && c.IsCancellationRequested);
+            return true;
         }
 
         #region generate
@@ -168,7 +156,7 @@ namespace C1.Document
             EnterBusy();
             try
             {
-                RunGenerate(new ExecutionContext(this, CancellationToken.None, null));
+                RunGenerate(new ExecutionContext(this));
             }
             catch (OperationCanceledException)
             {
@@ -223,17 +211,14 @@ namespace C1.Document
         private void LeaveBusy()
         {
             _busyState = C1DocumentSourceBusyState.None;
-            _cancellation = null;
             Interlocked.Exchange(ref _busy, 0);
         }
 
         private IAsyncActionWithProgress<double> StartAsync(Action<IExecutionContext> work, bool raiseGenerateCompleted)
         {
             EnterBusy();
-            var cts = new CancellationTokenSource();
-            _cancellation = cts;
-            var action = new AsyncAction(cts);
-            var ctx = new ExecutionContext(this, cts.Token, action);
+            var action = new AsyncAction();
+            var ctx = new ExecutionContext(this);
             action.Task = Task.Run(() =>
             {
                 Exception error = null;
@@ -266,64 +251,30 @@ namespace C1.Document
             return action;
         }
 
-        /// <summary>The context of an operation of this source: progress goes to <see cref="OnLongOperation"/> (and the async handle).</summary>
+        /// <summary>The context of an operation of this source: progress goes to <see cref="OnLongOperation"/>.</summary>
         private sealed class ExecutionContext : IExecutionContext
         {
             private readonly C1DocumentSource _source;
-            private readonly CancellationToken _token;
-            private readonly AsyncAction _action;
 
-            public ExecutionContext(C1DocumentSource source, CancellationToken token, AsyncAction action)
+            public ExecutionContext(C1DocumentSource source)
             {
                 _source = source;
-                _token = token;
-                _action = action;
             }
 
             public bool OnLongOperation(double progress, bool canCancel)
             {
-                if (_action != null)
-                    _action.Report(progress);
                 return _source.OnLongOperation(progress, canCancel);
             }
 
             public CancellationToken CancellationToken
             {
-                get { return _token; }
+                get { return CancellationToken.None; }
             }
         }
 
         private sealed class AsyncAction : IAsyncActionWithProgress<double>
         {
-            private readonly CancellationTokenSource _cts;
-            private double _progress;
-
-            public AsyncAction(CancellationTokenSource cts)
-            {
-                _cts = cts;
-            }
-
             public Task Task;
-
-            public double Progress
-            {
-                get { return _progress; }
-            }
-
-            public event EventHandler<double> ProgressChanged;
-
-            public void Report(double progress)
-            {
-                _progress = progress;
-                EventHandler<double> h = ProgressChanged;
-                if (h != null)
-                    h(this, progress);
-            }
-
-            public void Cancel()
-            {
-                _cts.Cancel();
-            }
 
             public Task AsTask()
             {
@@ -342,18 +293,5 @@ namespace C1.Document
         protected virtual void Dispose(bool disposing)
         {
         }
-    }
-
-    /// <summary>Which pages were added: the index of the first and how many.</summary>
-    public class PagesLoadedEventArgs : EventArgs
-    {
-        public PagesLoadedEventArgs(int firstPageIndex, int pageCount)
-        {
-            FirstPageIndex = firstPageIndex;
-            PageCount = pageCount;
-        }
-
-        public int FirstPageIndex { get; private set; }
-        public int PageCount { get; private set; }
     }
 }

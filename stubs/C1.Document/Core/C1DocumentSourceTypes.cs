@@ -57,18 +57,9 @@ namespace C1.Document
         }
     }
 
-    /// <summary>A running asynchronous action that reports progress and can be cancelled.</summary>
+    /// <summary>A running asynchronous action.</summary>
     public interface IAsyncActionWithProgress<TProgress>
     {
-        /// <summary>The last progress reported.</summary>
-        TProgress Progress { get; }
-
-        /// <summary>Raised on every progress report.</summary>
-        event EventHandler<TProgress> ProgressChanged;
-
-        /// <summary>Asks the action to stop.</summary>
-        void Cancel();
-
         /// <summary>The task that completes with the action.</summary>
         Task AsTask();
     }

@@ -95,8 +95,6 @@ namespace C1.Document
 
         public string Creator { get; set; }
 
-        public IList<string> Keywords { get { return _keywords; } }
-
         /// <summary>Sets the keywords from a text (separated by commas or semicolons).</summary>
         public void SetKeywordsAsText(string text)
         {
@@ -109,12 +107,6 @@ namespace C1.Document
                 if (t.Length > 0)
                     _keywords.Add(t);
             }
-        }
-
-        /// <summary>The keywords as one text, separated by commas.</summary>
-        public string GetKeywordsAsText()
-        {
-            return string.Join(", ", _keywords);
         }
     }
 

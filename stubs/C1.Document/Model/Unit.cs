@@ -18,8 +18,6 @@ namespace C1.Document
 
         public double Value { get { return _value; } }
 
-        public UnitTypeEnum Units { get { return _units; } }
-
         /// <summary>Gets this value converted to the specified units.</summary>
         public double Convert(UnitTypeEnum units)
         {

@@ -1,0 +1,115 @@
+using System;
+using C1.Document;
+using TalleRen;
+using Xunit;
+
+namespace TalleRen.Tests
+{
+    public class ParameterTests
+    {
+        const string InvalidParameters = "Values specified for report parameters are invalid, or values for some of the parameters are missing.";
+
+        static string Texts(FlexReport r) => string.Join("|", TestReports.RenderTexts(r));
+
+        static ReportParameter AddParameter(FlexReport r, string name, object value)
+        {
+            var p = new ReportParameter
+            {
+                Name = name,
+                DataType = value is int ? ParameterType.Int : ParameterType.String,
+                MultiValue = value is Array,
+                Value = value,
+            };
+            r.Parameters.Add(p);
+            return p;
+        }
+
+        [Theory]
+        [InlineData("select Name from People where Age >= P order by Age", false, 30, "Ann|Cid|Eve")]
+        [InlineData("select Name from People where City in (P) order by Name", false, new[] { "Rome", "Paris" }, "Bob|Dan")]
+        [InlineData("select Name from People where City = [P] order by Name", true, "Oslo", "Ann|Cid|Eve")]
+        public void ParameterValueNarrowsTheSqlQuery(string sql, bool literal, object value, string expected)
+        {
+            using var files = new DataTests.DataFiles();
+            var r = files.Report("Data Source={db}", sql);
+            AddParameter(r, "P", value);
+            if (literal)
+            {
+                r.DataSource.ParameterPassingMode = ParameterPassingMode.Literal;
+                r.DataSource.EncloseParameterValues = true;
+            }
+            Assert.Equal(expected, Texts(r));
+        }
+
+        [Fact]
+        public void ParameterNameInAnExpressionGivesItsValue()
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Iif(Age >= MinAge, Name, \"-\")");
+            r.DataSource.Recordset = TestReports.People();
+            AddParameter(r, "MinAge", 30);
+            Assert.Equal("Ann|-|Cid|-|Eve", Texts(r));
+        }
+
+        [Fact]
+        public void ValueOutsideAllowedValuesFromADataSourceStopsTheRender()
+        {
+            using var files = new DataTests.DataFiles();
+            var r = files.Report("Data Source={db}", "select Name from People where City = CityP order by Name");
+            r.DataSources.Add(new DataSource { Name = "Cities", ConnectionString = "Data Source=" + files.Db, RecordSource = "select distinct City from People" });
+            var p = AddParameter(r, "CityP", "Rome");
+            p.AllowedValuesDefinition.Binding.DataSourceName = "Cities";
+            p.AllowedValuesDefinition.Binding.ValueExpression = "City";
+            p.AllowedValuesDefinition.Binding.LabelExpression = "\"in \" & City";
+            Assert.Equal("Bob|Dan", Texts(r));
+            Assert.Equal("in Rome", p.DisplayText);
+
+            p.Value = "Paris";
+            var e = Assert.ThrowsAny<Exception>(() => r.Render());
+            Assert.Equal(InvalidParameters, e.Message);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void NullValueStopsTheRenderUnlessNullable(bool nullable)
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            r.DataSource.Recordset = TestReports.People();
+            var p = AddParameter(r, "P", "x");
+            p.Nullable = nullable;
+            p.Value = null;
+            if (nullable)
+                Assert.Equal("Ann|Bob|Cid|Dan|Eve", Texts(r));
+            else
+                Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);
+        }
+
+        [Fact]
+        public void SubreportReceivesAParameterFromItsMaster()
+        {
+            using var files = new DataTests.DataFiles();
+            var master = TestReports.New();
+            TestReports.AddText(master, SectionTypeEnum.Detail, "\"M \" & City");
+            var cities = new System.Data.DataTable();
+            cities.Columns.Add("City");
+            cities.Rows.Add("Oslo");
+            cities.Rows.Add("Rome");
+            master.DataSource.Recordset = cities;
+
+            var sub = files.Report("Data Source={db}", "select Name from People where City = CityP order by Name");
+            sub.ReportName = "Sub";
+            AddParameter(sub, "CityP", "none");
+
+            var sf = new SubreportField { Name = "sf", Left = 0, Top = 300, Width = 5000, Height = 300, Section = SectionTypeEnum.Detail };
+            sf.Subreport = sub;
+            var pv = new ReportParameterValue { Name = "CityP" };
+            pv.Value.Expression = "City";
+            sf.ParameterValues.Add(pv);
+            master.Sections.Detail.Height = 600;
+            master.Fields.Add(sf);
+            Assert.Equal("M Oslo|Ann|Cid|Eve|M Rome|Bob|Dan", Texts(master));
+        }
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using TalleRen;
+using Xunit;
+
+namespace TalleRen.Tests
+{
+    /// <summary>Expressions and scripts: FlexReport.Evaluate/Execute/ParseExpression and the scripts a rendered report runs.</summary>
+    public class ScriptingTests
+    {
+        static string Eval(FlexReport r, string expression)
+        {
+            return Convert.ToString(r.Evaluate(expression), CultureInfo.InvariantCulture);
+        }
+
+        // One row a job: arithmetic, concatenation, and a built-in function of each family.
+        [Theory]
+        [InlineData("1+2*3", "7")]
+        [InlineData("\"a\" & 5", "a5")]
+        [InlineData("Mid(\"abcdef\", 2, 3)", "bcd")]
+        [InlineData("DateDiff(\"d\", #1/1/2020#, DateSerial(2020, 3, 1))", "60")]
+        [InlineData("Sqr(16) + Abs(-2)", "6")]
+        [InlineData("CInt(\"42\") + 1", "43")]
+        [InlineData("Format(DateSerial(2021, 3, 4), \"yyyy-MM-dd\")", "2021-03-04")]
+        [InlineData("IIf(2 > 1, \"big\", \"small\")", "big")]
+        public void Evaluate_GivesValue(string expression, string expected)
+        {
+            Assert.Equal(expected, Eval(TestReports.New(), expression));
+        }
+
+        // The rules the operators rest on, each a separate branch of the engine.
+        [Theory]
+        [InlineData("1 < 2", "-1")]                              // comparisons give -1/0, not bool
+        [InlineData("\"b\" = \"a\"", "0")]                       // non-numeric sides go through Compare
+        [InlineData("(1 < 2) And 6", "6")]                       // And is bitwise on integers
+        [InlineData("-2 ^ 2", "-4")]                             // ^ binds tighter than unary minus
+        [InlineData("7 \\ 2 + 7 Mod 3", "4")]                    // integer division and Mod
+        [InlineData("\"1\" + 2", "3")]                           // + adds when both sides are numbers
+        [InlineData("\"a\" + 2", "a2")]                          // ... and concatenates otherwise
+        [InlineData("&H1F", "31")]                               // hex literal
+        [InlineData("\"Ann\" Like \"A%\"", "True")]              // Like takes % as its wildcard
+        [InlineData("2 In (1, 2, 3)", "True")]
+        [InlineData("IIf(1 < 2, \"ok\", CInt(\"abc\"))", "ok")] // only the chosen argument is evaluated
+        public void Evaluate_FollowsOperatorRules(string expression, string expected)
+        {
+            Assert.Equal(expected, Eval(TestReports.New(), expression));
+        }
+
+        [Fact]
+        public void Evaluate_ReturnsTextOfFailingExpression()
+        {
+            var r = TestReports.New();
+            Assert.Equal("CInt(\"abc\")", r.Evaluate("CInt(\"abc\")"));
+        }
+
+        sealed class CallerNames : TalleRen.ScriptEngine.IReportScriptContext
+        {
+            public bool IsDefined(string name) { return name == "k"; }
+            public object GetObjectByName(string name) { return 21; }
+        }
+
+        [Fact]
+        public void Evaluate_WithCallerContext_SeesCallerAndReportNames()
+        {
+            var r = TestReports.New();
+            r.Execute("j = 1");
+            Assert.Equal("43", Convert.ToString(r.Evaluate("k * 2 + j", new CallerNames()), CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void ParseExpression_ReportsSyntaxErrorWithPosition()
+        {
+            var r = TestReports.New();
+            Assert.Null(r.ParseExpression("1+2"));
+            Assert.EndsWith("(near '*' at line 1, column 5)", r.ParseExpression("1 + * 2").Message);
+            // lines count in a script
+            Assert.EndsWith("(near '*' at line 2, column 9)", r.ParseStatement("x = 1\r\ny = 2 + * 3").Message);
+        }
+
+        // Statements through Execute; the script leaves its result in a variable read back by Evaluate.
+        [Theory]
+        [InlineData("s = 0\r\nFor i = 1 To 10 Step 3\r\ns = s + i\r\nNext", "s", "22")]
+        [InlineData("t = \"\"\r\nFor j = 3 To 1 Step -1\r\nt = t & j\r\nNext j", "t", "321")]
+        [InlineData("k = 0\r\nWhile k < 5\r\nk = k + 2\r\nWend", "k", "6")]
+        [InlineData("v = 25\r\nIf v > 100 Then\r\nr = \"a\"\r\nElseIf v > 20 Then\r\nr = \"b\"\r\nElse\r\nr = \"c\"\r\nEnd If", "r", "b")]
+        [InlineData("v = 5\r\nIf v > 100 Then\r\nr = \"a\"\r\nElseIf v > 20 Then\r\nr = \"b\"\r\nElse\r\nr = \"c\"\r\nEnd If", "r", "c")]
+        [InlineData("[my total] = 5", "[my total] * 2", "10")]
+        public void Execute_RunsStatements(string script, string expression, string expected)
+        {
+            var r = TestReports.New();
+            r.Execute(script);
+            Assert.Equal(expected, Eval(r, expression));
+        }
+
+        [Fact]
+        public void GlobalFunction_IsCalledFromFieldExpression()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            r.GlobalScripts = "Function Twice(a)\r\nTwice = a * 2\r\nEnd Function";
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name & \"=\" & Twice(Age)");
+            var texts = TestReports.RenderTexts(r);
+            Assert.Contains("Ann=62", texts);
+            Assert.Contains("Dan=38", texts);
+        }
+
+        [Fact]
+        public void Aggregates_InGroupFooter_MatchGroupRecords()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            var g = r.Groups.Add("ByCity", "City", SortEnum.Ascending);
+            g.SectionFooter.Visible = true;
+            g.SectionFooter.Height = 300;
+            TestReports.AddText(r, g.SectionFooter.Type, "City & \": \" & Sum(Age) & \"/\" & Count(Age)");
+            r.Sections.Footer.Visible = true;
+            r.Sections.Footer.Height = 300;
+            TestReports.AddText(r, SectionTypeEnum.Footer, "\"All: \" & Sum(Age) & \"/\" & Count(Age)");
+            var texts = TestReports.RenderTexts(r);
+            Assert.Contains("Oslo: 123/3", texts);
+            Assert.Contains("Rome: 44/2", texts);
+            Assert.Contains("All: 167/5", texts);
+        }
+
+        [Fact]
+        public void PageAndPages_InPageFooter_NumberEveryPage()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            r.Sections.Detail.Height = 5000;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            r.Sections.PageFooter.Visible = true;
+            r.Sections.PageFooter.Height = 300;
+            TestReports.AddText(r, SectionTypeEnum.PageFooter, "\"Page \" & Page & \" of \" & Pages");
+            var pages = TestReports.Render(r);
+            Assert.True(pages.Count > 1, "expected several pages, got " + pages.Count);
+            for (int i = 0; i < pages.Count; i++)
+                Assert.Contains("Page " + (i + 1) + " of " + pages.Count, pages[i]);
+        }
+
+        [Fact]
+        public void OnFormat_HidesFieldForSomeRecords()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            var age = TestReports.AddText(r, SectionTypeEnum.Detail, "\"age \" & Age", 300);
+            r.Sections.Detail.Height = 600;
+            r.Sections.Detail.OnFormat = age.Name + ".Visible = Age > 30";
+            var texts = TestReports.RenderTexts(r);
+            Assert.Contains("Dan", texts);
+            Assert.Equal(new[] { "age 31", "age 40", "age 52" }, texts.Where(t => t.StartsWith("age ")).ToArray());
+        }
+
+        // A runtime error in a section script goes to ReportError, fatal unless IgnoreScriptErrors.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ScriptError_RaisesReportError(bool ignoreScriptErrors)
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            r.IgnoreScriptErrors = ignoreScriptErrors;
+            r.Sections.Detail.OnFormat = "x = CInt(Name)";
+            var errors = new List<ReportErrorEventArgs>();
+            var handledOnArrival = new List<bool>();
+            r.ReportError += (s, e) => { errors.Add(e); handledOnArrival.Add(e.Handled); e.Handled = true; };
+            TestReports.Render(r);
+            Assert.NotEmpty(errors);
+            Assert.Contains("OnFormat", errors[0].Exception.Message);
+            Assert.All(handledOnArrival, h => Assert.Equal(ignoreScriptErrors, h));
+        }
+
+        [Fact]
+        public void ScriptError_WithoutHandler_StopsRenderingWhenNotIgnored()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            r.IgnoreScriptErrors = false;
+            r.Sections.Detail.OnFormat = "x = CInt(Name)";
+            var ex = Assert.ThrowsAny<Exception>(() => r.Render());
+            Assert.Contains("OnFormat", ex.Message);
+        }
+    }
+}
