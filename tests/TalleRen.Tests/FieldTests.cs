@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using C1.Document;
+using C1.Interop;
+using SkiaSharp;
+using TalleRen;
+using Xunit;
+using ChartTrendLine = TalleRen.FlexChart.TrendLine;
+using DocChart = C1.Document.FlexChart.Chart;
+using ReportSeries = TalleRen.FlexChart.Series;
+
+namespace TalleRen.Tests
+{
+    /// <summary>Each field kind rendered into a report and read back from the pages.</summary>
+    public class FieldTests
+    {
+        /// <summary>A PNG of w x h pixels (SkiaSharp writes no resolution, so it is read at 96 dpi: 15 twips a pixel).</summary>
+        static byte[] Png(int w, int h)
+        {
+            using var bmp = new SKBitmap(w, h);
+            bmp.Erase(SKColors.SteelBlue);
+            using var img = SKImage.FromBitmap(bmp);
+            using var data = img.Encode(SKEncodedImageFormat.Png, 100);
+            return data.ToArray();
+        }
+
+        /// <summary>Renders the report and returns the fragments of type T of all pages, in page order.</summary>
+        static List<T> Rendered<T>(FlexReport r) where T : RenderFragment
+        {
+            r.Render();
+            var all = new List<T>();
+            for (int i = 0; i < r.PageCount; i++)
+                all.AddRange(r.GetLoadedPage(i).GetAllFragments().OfType<T>());
+            return all;
+        }
+
+        static T Add<T>(FlexReport r, T f, double left, double top, double width, double height, SectionTypeEnum section = SectionTypeEnum.Detail) where T : FieldBase
+        {
+            f.Name = "f" + r.Fields.Count;
+            f.Left = left;
+            f.Top = top;
+            f.Width = width;
+            f.Height = height;
+            f.Section = section;
+            r.Fields.Add(f);
+            return f;
+        }
+
+        static FlexReport People()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            return r;
+        }
+
+        [Theory]
+        [InlineData("Age / 3", "0.00", "en-US", "10.33")]
+        [InlineData("Age * 1000 / 3", "#,##0.00", "de-DE", "10.333,33")]
+        public void TextFieldShowsItsValueInItsFormatAndTheReportCulture(string expression, string format, string culture, string expected)
+        {
+            var r = People();
+            r.Culture = new CultureInfo(culture);
+            TestReports.AddText(r, SectionTypeEnum.Detail, expression).Format = format;
+            Assert.Equal(expected, TestReports.RenderTexts(r)[0]);
+        }
+
+        [Fact]
+        public void ImageFieldTakesTheSizeOfAPictureFromAFileOrFromBytesOfTheRecord()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "talleren-img-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string file = Path.Combine(dir, "pic.png");
+                File.WriteAllBytes(file, Png(96, 48));
+                var photos = new DataTable();
+                photos.Columns.Add("Photo", typeof(byte[]));
+                photos.Rows.Add(Png(32, 16));
+                photos.Rows.Add(Png(64, 80));
+
+                var r = TestReports.New();
+                r.DataSource.Recordset = photos;
+                foreach (var (picture, left) in new[] { ((object)file, 0d), ("Photo", 3000d) })
+                {
+                    var f = Add(r, new ImageField(), left, 0, 100, 100);
+                    f.Picture = picture;
+                    f.AutoWidth = AutoSizeBehavior.GrowAndShrink;
+                    f.AutoHeight = AutoSizeBehavior.GrowAndShrink;
+                }
+
+                // file picture on both records: 96 x 48 px; the record's bytes: 32 x 16 px, then 64 x 80 px
+                Assert.Equal(new[] { (1440d, 720d), (480d, 240d), (1440d, 720d), (960d, 1200d) },
+                    Rendered<RenderImageFragment>(r).Select(i => (Math.Round(i.Bounds.Width, 3), Math.Round(i.Bounds.Height, 3))));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Theory]
+        [InlineData(BarCodeEnum.Qrcode)]
+        [InlineData(BarCodeEnum.Code_128auto)]
+        public void BarCodeIsSizedFromItsContent(BarCodeEnum type)
+        {
+            var codes = new DataTable();
+            codes.Columns.Add("Code");
+            codes.Rows.Add("A1");
+            codes.Rows.Add("TALLEREN-0123456789-TALLEREN-0123456789");
+            var r = TestReports.New();
+            r.DataSource.Recordset = codes;
+            var f = Add(r, new BarCodeField { BarCode = type }, 0, 0, 10, 10);
+            f.Text.Expression = "Code";
+            f.AutoWidth = AutoSizeBehavior.GrowAndShrink;
+            f.AutoHeight = AutoSizeBehavior.GrowAndShrink;
+
+            var bars = Rendered<RenderBarCodeFragment>(r);
+            Assert.Equal(new[] { "A1", "TALLEREN-0123456789-TALLEREN-0123456789" }, bars.Select(b => b.RenderObject.Text));
+            Assert.All(bars, b => Assert.Equal(type, b.RenderObject.BarCodeType));
+            Rect small = bars[0].Bounds, big = bars[1].Bounds;
+            Assert.True(big.Width > small.Width, $"{big.Width} > {small.Width}");
+            if (type == BarCodeEnum.Qrcode)
+            {
+                // a square symbol of more modules
+                Assert.Equal(small.Width, small.Height, 3);
+                Assert.Equal(big.Width, big.Height, 3);
+                Assert.True(big.Height > small.Height);
+            }
+            else
+            {
+                // a linear code keeps its bar height, only the width follows the content
+                Assert.Equal(small.Height, big.Height, 3);
+            }
+        }
+
+        [Fact]
+        public void CheckBoxIsCheckedOrNotByItsValueExpression()
+        {
+            var r = People();
+            var f = Add(r, new CheckBoxField(), 0, 0, 3000, 300);
+            f.Value.Expression = "Age > 30";
+            f.Text.Expression = "Name";
+            // the symbols of CheckMarkStyle.CheckBox: checked box, empty box
+            const string on = "\uF0FE", off = "\uF0A8";
+            Assert.Equal(new[] { on, "Ann", off, "Bob", on, "Cid", off, "Dan", on, "Eve" },
+                Rendered<RenderValueFragment>(r).OrderBy(t => t.GetPageBounds().Y).ThenBy(t => t.GetPageBounds().X).Select(t => t.GetText()));
+        }
+
+        [Theory]
+        [InlineData(ShapeType.Rectangle)]
+        [InlineData(ShapeType.Ellipse)]
+        public void ShapeFieldDrawsItsShapeWithItsLineAndFill(ShapeType type)
+        {
+            var r = TestReports.New();
+            var f = Add(r, new ShapeField { ShapeType = type }, 200, 50, 2000, 250);
+            f.Line = new Line(30, Color.Blue, DashStyle.Dash);
+            f.ShapeBackColor = Color.Yellow;
+
+            var shape = Assert.Single(Rendered<RenderShapeFragment>(r));
+            Assert.Equal(type, shape.RenderObject.Shape?.ShapeType ?? ShapeType.Rectangle);
+            Assert.Equal((2000d, 250d), (shape.Bounds.Width, shape.Bounds.Height));
+            Style s = shape.RenderObject.Style;
+            Assert.Equal((30d, Color.Blue.ToArgb(), DashStyle.Dash), (s.ShapeLine.Width, s.ShapeLine.Color.ToArgb(), s.ShapeLine.Style));
+            Assert.Equal(Color.Yellow.ToArgb(), s.ShapeFillColor.ToArgb());
+        }
+
+        [Fact]
+        public void ParagraphShowsItsRunsEachWithItsValueFormatAndLook()
+        {
+            var r = People();
+            var p = Add(r, new ParagraphField(), 0, 0, 5000, 300);
+            p.Content.Add("Name: ");
+            var name = new ParagraphText { ForeColor = Color.Red };
+            name.Text.Expression = "Name";
+            name.Font.Font = new C1.Util.Font("Arial", 14, C1.Util.FontStyle.Bold);
+            p.Content.Add(name);
+            var age = new ParagraphText { Format = "(00.0)" };
+            age.Text.Expression = "Age";
+            p.Content.Add(age);
+
+            var paragraphs = Rendered<RenderParagraphFragment>(r);
+            Assert.Equal(new[] { "Name: Ann(31.0)", "Name: Bob(25.0)", "Name: Cid(40.0)", "Name: Dan(19.0)", "Name: Eve(52.0)" },
+                paragraphs.Select(f => f.GetText()));
+            var runs = paragraphs[1].RenderObject.Content;
+            Assert.Equal(new[] { "Name: ", "Bob", "(25.0)" }, runs.Select(x => x.GetText()));
+            Assert.Equal(Color.Red.ToArgb(), runs[1].Style.ForeColor.ToArgb());
+            Assert.Equal((14f, C1FontWeight.Bold), (runs[1].Style.FontSize, runs[1].Style.FontWeight));
+            Assert.NotEqual(Color.Red.ToArgb(), runs[2].Style.ForeColor.ToArgb());
+            Assert.NotEqual(C1FontWeight.Bold, runs[2].Style.FontWeight);
+        }
+
+        [Fact]
+        public void SubreportShowsOnlyItsMastersRecordsAndUsesTheParameterPassedIn()
+        {
+            var cities = new DataTable();
+            cities.Columns.Add("City");
+            cities.Columns.Add("Min", typeof(int));
+            cities.Rows.Add("Oslo", 35);
+            cities.Rows.Add("Rome", 20);
+            var master = TestReports.New();
+            master.DataSource.Recordset = cities;
+            master.Sections.Detail.Height = 600;
+            TestReports.AddText(master, SectionTypeEnum.Detail, "City");
+
+            var sub = new FlexReport("sub");
+            sub.ReportName = "People";
+            sub.Sections.Detail.Visible = true;
+            sub.Sections.Detail.Height = 300;
+            sub.DataSource.Recordset = TestReports.People();
+            sub.Parameters.Add(new ReportParameter { Name = "MinAge", DataType = ParameterType.Int, Value = 0 });
+            TestReports.AddText(sub, SectionTypeEnum.Detail, "Name & Iif(Age >= MinAge, \" +\", \" -\")");
+
+            var sf = Add(master, new SubreportField { Subreport = sub }, 0, 300, 5000, 300);
+            sf.SubreportFilter.Expression = "\"City = '\" & City & \"'\"";
+            var pv = new ReportParameterValue { Name = "MinAge" };
+            pv.Value.Expression = "Min";
+            sf.ParameterValues.Add(pv);
+
+            Assert.Equal("Oslo|Ann -|Cid +|Eve +|Rome|Bob +|Dan -", string.Join("|", TestReports.RenderTexts(master)));
+        }
+
+        [Fact]
+        public void ChartSeriesHoldTheDataValuesAndTheTrendLineItsFit()
+        {
+            var r = People();
+            r.Sections.Header.Visible = true;
+            r.Sections.Header.Height = 3000;
+            var chart = Add(r, new FlexChartField(), 0, 0, 5000, 3000, SectionTypeEnum.Header);
+            chart.XLabelExpression = "Name";
+            chart.Series.Add(new ReportSeries { Name = "S1", YExpression = "Age", Label = "Ages" });
+            var trend = new ChartTrendLine { Name = "S2", YExpression = "Age", FitType = C1.Chart.FitType.Linear };
+            chart.Series.Add(trend);
+
+            var c = Assert.IsType<DocChart>(Assert.Single(Rendered<RenderFlexChartFragment>(r)).RenderObject.Chart);
+            Assert.Equal(new object[] { "Ann", "Bob", "Cid", "Dan", "Eve" }, c.XItems);
+            // a series without a label is named after its Y expression
+            Assert.Equal(new[] { "Ages", "Age" }, c.Series.Select(s => s.Text));
+            Assert.Equal(new[] { 31d, 25, 40, 19, 52 }, c.Series[0].Columns[0].Values);
+            // ages against the point indices 0..4: Age = 26.2 + 3.6 x
+            double[] coeffs = c.Series[1].TrendLineCalculator.Coeffs;
+            Assert.Equal(2, coeffs.Length);
+            Assert.Equal(26.2, coeffs[0], 9);
+            Assert.Equal(3.6, coeffs[1], 9);
+            Assert.Equal(coeffs, trend.Coefficients);
+        }
+
+        [Theory]
+        [InlineData(false, WatermarkVisibility.AllPages, "111")]
+        [InlineData(false, WatermarkVisibility.FirstPage, "100")]
+        [InlineData(false, WatermarkVisibility.AllButFirstPage, "011")]
+        [InlineData(false, WatermarkVisibility.Hidden, "000")]
+        [InlineData(true, WatermarkVisibility.AllButFirstPage, "011")]
+        public void WatermarkAndOverlayShowOnThePagesTheyAreSetFor(bool overlay, WatermarkVisibility visibility, string pages)
+        {
+            var r = TestReports.New();
+            var t = TestReports.People();
+            while (t.Rows.Count > 3)
+                t.Rows.RemoveAt(3);
+            r.DataSource.Recordset = t;
+            r.Sections.Detail.ForcePageBreak = ForcePageBreakEnum.After;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            Watermark w = overlay ? r.Overlay : r.Watermark;
+            w.Text = "DRAFT";
+            w.Visibility = visibility;
+
+            r.Render();
+            Assert.Equal(3, r.PageCount);
+            var texts = Enumerable.Range(0, 3).Select(i => r.GetLoadedPage(i).GetAllFragments()
+                .Select(f => f.GetText()).Where(s => !string.IsNullOrEmpty(s)).ToList()).ToList();
+            Assert.Equal(pages, string.Concat(texts.Select(p => p.Contains("DRAFT") ? "1" : "0")));
+            // the watermark is laid under the page's content, the overlay over it
+            foreach (var p in texts.Where(p => p.Contains("DRAFT")))
+                Assert.Equal(overlay ? p.Count - 1 : 0, p.IndexOf("DRAFT"));
+        }
+    }
+}
