@@ -5,6 +5,9 @@ using C1.Document;
 using C1.Interop;
 using TalleRen;
 
+// Reports share their loaded definitions through static state, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TalleRen.Tests
 {
     /// <summary>Reports built in code for the tests; every report starts behind the licence check.</summary>
