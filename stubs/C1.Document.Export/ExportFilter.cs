@@ -5,30 +5,31 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using C1.Interop;
 
 namespace C1.Document.Export
 {
     /// <summary>
     /// Exports pages of a document. The document source sets <see cref="Pages"/>, <see cref="Document"/> and
-    /// <see cref="PageSettings"/> and calls <see cref="Export(IExecutionContext)"/>; the output goes to
-    /// <see cref="Stream"/> when set, else to the file <see cref="FileName"/>. The output is a CSV listing:
+    /// <see cref="PageSettings"/> and calls <see cref="Export(IExecutionContext)"/>; the output goes to the file
+    /// <see cref="FileName"/>. The output is a CSV listing:
     /// the header <c>Page,Kind,X,Y,Width,Height,Text</c>, then one row per fragment showing text, page by page,
     /// top to bottom and left to right, with its bounds on the page.
     /// </summary>
     public class ExportFilter
     {
         private readonly bool _paginated;
+        private readonly string _defaultExtension;
 
-        internal ExportFilter(bool paginated)
+        internal ExportFilter(bool paginated, string defaultExtension)
         {
             _paginated = paginated;
+            _defaultExtension = defaultExtension;
         }
 
-        /// <summary>The file written (when <see cref="Stream"/> is null).</summary>
+        /// <summary>The file written.</summary>
         public string FileName { get; set; }
 
-        /// <summary>The stream written instead of a file (left open).</summary>
+        /// <summary>The stream written when no <see cref="FileName"/> is set.</summary>
         public Stream Stream { get; set; }
 
         /// <summary>At most this many pages are exported (null: all).</summary>
@@ -42,11 +43,8 @@ namespace C1.Document.Export
 
         public C1PageSettings PageSettings { get; set; }
 
-        /// <summary>The provider that made the filter.</summary>
-        public ExportProvider ExportProvider { get; internal set; }
-
         /// <summary>The usual file extension of the format (without the dot).</summary>
-        public string DefaultExtension { get { return ExportProvider != null ? ExportProvider.DefaultExtension : ""; } }
+        public string DefaultExtension { get { return _defaultExtension; } }
 
         /// <summary>Whether the filter exports the paginated pages (else the document laid out as one flow).</summary>
         public bool IsPaginated()
@@ -54,31 +52,18 @@ namespace C1.Document.Export
             return _paginated;
         }
 
-        /// <summary>Writes the pages to <see cref="Stream"/> or to <see cref="FileName"/>.</summary>
+        /// <summary>Writes the pages (at most <see cref="MaxPageNumber"/>) to <see cref="FileName"/> or <see cref="Stream"/>.</summary>
         public void Export(IExecutionContext context)
         {
             if (Pages == null)
                 throw new InvalidOperationException("No pages to export.");
-            if (Stream == null && string.IsNullOrEmpty(FileName))
+            if (string.IsNullOrEmpty(FileName) && Stream == null)
                 throw new InvalidOperationException("Neither FileName nor Stream is set.");
-            int count = Pages.Count;
-            if (MaxPageNumber.HasValue && MaxPageNumber.Value < count)
-                count = Math.Max(0, MaxPageNumber.Value);
-            if (Stream != null)
-            {
-                Write(Stream, count, context);
-                return;
-            }
-            string dir = Path.GetDirectoryName(Path.GetFullPath(FileName));
-            if (!string.IsNullOrEmpty(dir))
-                Directory.CreateDirectory(dir);
-            using (FileStream fs = new FileStream(FileName, FileMode.Create, FileAccess.Write))
-                Write(fs, count, context);
-        }
-
-        private void Write(Stream output, int pageCount, IExecutionContext context)
-        {
-            using (StreamWriter w = new StreamWriter(output, new UTF8Encoding(false), 4096, true))
+            int pageCount = Pages.Count;
+            if (MaxPageNumber.HasValue && MaxPageNumber.Value < pageCount)
+                pageCount = Math.Max(0, MaxPageNumber.Value);
+            using (StreamWriter w = string.IsNullOrEmpty(FileName) ? new StreamWriter(Stream, new UTF8Encoding(false), 1024, true)
+                : new StreamWriter(FileName, false, new UTF8Encoding(false)))
             {
                 w.WriteLine("Page,Kind,X,Y,Width,Height,Text");
                 for (int i = 0; i < pageCount; i++)

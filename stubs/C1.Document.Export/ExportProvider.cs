@@ -1,28 +1,31 @@
 // Stand-in for the outside document library's C1.Document.Export.ExportProvider: a named export format that makes its filter.
 namespace C1.Document.Export
 {
-    /// <summary>An export format: its key, its usual extension and whether its filter exports the paginated pages.</summary>
+    /// <summary>An export format: its name, its usual extension and whether its filter exports the paginated pages.</summary>
     public class ExportProvider
     {
+        private readonly string _defaultExtension;
         private readonly bool _paginated;
 
-        private ExportProvider(string formatKey, string defaultExtension, bool paginated)
+        /// <param name="defaultExtension">The usual file extension (without the dot).</param>
+        /// <param name="paginated">Whether the filter exports the paginated pages (else the one-flow layout).</param>
+        private ExportProvider(string formatName, string defaultExtension, bool paginated)
         {
-            FormatKey = formatKey;
-            DefaultExtension = defaultExtension;
+            FormatName = formatName;
+            _defaultExtension = defaultExtension;
             _paginated = paginated;
         }
 
-        /// <summary>A short key of the format.</summary>
-        public string FormatKey { get; private set; }
+        /// <summary>The name of the format.</summary>
+        public string FormatName { get; private set; }
 
-        /// <summary>The usual file extension (without the dot).</summary>
-        public string DefaultExtension { get; private set; }
+        /// <summary>The usual file extension of the format (without the dot).</summary>
+        public string DefaultExtension { get { return _defaultExtension; } }
 
         /// <summary>Makes a new filter for this format.</summary>
         public ExportFilter NewExporter()
         {
-            return new ExportFilter(_paginated) { ExportProvider = this };
+            return new ExportFilter(_paginated, _defaultExtension);
         }
 
         public static readonly ExportProvider PdfExportProviderC1Pdf = new ExportProvider("C1PDF", "pdf", true);

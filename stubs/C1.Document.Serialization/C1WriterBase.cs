@@ -28,12 +28,6 @@ namespace C1.Document.Serialization
             get { return _serializer; }
         }
 
-        /// <summary>The underlying XML writer.</summary>
-        protected XmlWriter Xml
-        {
-            get { return _xml; }
-        }
-
         private void WriteElement(string name, string text)
         {
             _xml.WriteStartElement(name);

@@ -157,7 +157,7 @@ namespace GrapeCity.Documents.Svg
             sb.AppendFormat("<svg xmlns=\"http://www.w3.org/2000/svg\" version=\"1.1\" width=\"{0}\" height=\"{1}\" viewBox=\"0 0 {0} {1}\">\n", N(Width), N(Height));
             sb.Append(_body);
             sb.Append("</svg>\n");
-            return new GcSvgDocument(sb.ToString(), Width, Height);
+            return new GcSvgDocument(sb.ToString());
         }
     }
 
@@ -166,35 +166,13 @@ namespace GrapeCity.Documents.Svg
     {
         private readonly string _xml;
 
-        public GcSvgDocument(string xml, float width, float height)
+        internal GcSvgDocument(string xml)
         {
             _xml = xml;
-            Width = width;
-            Height = height;
         }
-
-        public float Width { get; private set; }
-
-        public float Height { get; private set; }
 
         /// <summary>The SVG text.</summary>
         public string GetXml()
-        {
-            return _xml;
-        }
-
-        public void Save(Stream stream)
-        {
-            byte[] b = new UTF8Encoding(false).GetBytes(_xml);
-            stream.Write(b, 0, b.Length);
-        }
-
-        public void Save(string fileName)
-        {
-            File.WriteAllText(fileName, _xml, new UTF8Encoding(false));
-        }
-
-        public override string ToString()
         {
             return _xml;
         }

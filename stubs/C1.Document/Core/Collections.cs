@@ -1,47 +1,12 @@
 // Stand-in for the outside document library's collection base types: NotifyCollection<T>, OwnedCollection<T>, NamedCollection<T> (C1.Document).
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 
 namespace C1.Document
 {
-    /// <summary>A collection that raises <see cref="CollectionChanged"/> after every change.</summary>
-    public class NotifyCollection<T> : Collection<T>, INotifyCollectionChanged
+    /// <summary>The base of the library's collections: a plain collection (the stand-in tells no one of changes).</summary>
+    public class NotifyCollection<T> : Collection<T>
     {
-        public event NotifyCollectionChangedEventHandler CollectionChanged;
-
-        protected virtual void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
-        {
-            NotifyCollectionChangedEventHandler h = CollectionChanged;
-            if (h != null)
-                h(this, e);
-        }
-
-        protected override void ClearItems()
-        {
-            base.ClearItems();
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-        }
-
-        protected override void InsertItem(int index, T item)
-        {
-            base.InsertItem(index, item);
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            T item = this[index];
-            base.RemoveItem(index);
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            T old = this[index];
-            base.SetItem(index, item);
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, old, index));
-        }
     }
 
     /// <summary>

@@ -205,12 +205,10 @@ namespace C1.Document
     {
         public LabeledValue(Parameter parameter, object value, string label)
         {
-            Parameter = parameter;
             Value = value;
             Label = label;
         }
 
-        public Parameter Parameter { get; private set; }
         public object Value { get; private set; }
         public string Label { get; private set; }
 
@@ -231,26 +229,14 @@ namespace C1.Document
         }
     }
 
-    /// <summary>Why a parameter's value was refused.</summary>
+    /// <summary>Why a parameter's value was refused; the callers read only which parameter it was.</summary>
     public class ParameterValidationError
     {
         public ParameterValidationError(Parameter parameter, object value, string message)
         {
             Parameter = parameter;
-            Value = value;
-            Message = message;
         }
 
         public Parameter Parameter { get; private set; }
-
-        /// <summary>The value refused (one element of a multi-value).</summary>
-        public object Value { get; private set; }
-
-        public string Message { get; private set; }
-
-        public override string ToString()
-        {
-            return Message;
-        }
     }
 }

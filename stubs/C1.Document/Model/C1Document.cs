@@ -36,7 +36,7 @@ namespace C1.Document
         private readonly DocumentBody _body = new DocumentBody();
         private readonly CompatibilityOptions _compatibilityOptions = new CompatibilityOptions();
         private readonly Dictionary _dictionary = new Dictionary();
-        private readonly OutlineNodeCollection _outlines = new OutlineNodeCollection(null);
+        private readonly OutlineNodeCollection _outlines = new OutlineNodeCollection();
         private readonly Style _style;
         private DocumentInfo _documentInfo = new DocumentInfo();
 
@@ -214,7 +214,7 @@ namespace C1.Document
 
         public OutlineNode()
         {
-            _children = new OutlineNodeCollection(this);
+            _children = new OutlineNodeCollection();
         }
 
         public string Caption { get; set; }
@@ -232,14 +232,5 @@ namespace C1.Document
     /// <summary>Outline entries (top level of a document, or children of an entry).</summary>
     public class OutlineNodeCollection : Collection<OutlineNode>
     {
-        private readonly OutlineNode _parent;
-
-        public OutlineNodeCollection(OutlineNode parent)
-        {
-            _parent = parent;
-        }
-
-        /// <summary>The entry holding these entries (null at the top level).</summary>
-        public OutlineNode Parent { get { return _parent; } }
     }
 }

@@ -141,7 +141,7 @@ namespace C1.Document
                 if (tf != null && ro is RenderTextBase)
                     DrawText(tf, s, WithOffset(content, f.ContentOffset), content);
                 else if (ro is RenderImage)
-                    DrawImage((RenderImage)ro, s, WithOffset(content, f.ContentOffset), content);
+                    DrawImage((RenderImage)ro, s, WithOffset(content, f.ContentOffset));
                 else if (ro is RenderShape)
                     DrawShape((RenderShape)ro, s, r);
                 else if (ro is RenderBarCode)
@@ -261,21 +261,19 @@ namespace C1.Document
                     if (l.Text.Length > 0)
                     {
                         double x = box.X;
-                        double modelWidth = l.Width * k;
-                        double? drawn = _g.MeasureString(l.Text, s.FontName, size, bold, italic);
-                        double lineWidth = drawn.HasValue ? Math.Min(drawn.Value, modelWidth) : modelWidth;
+                        double lineWidth = l.Width * k;
                         if (s.TextAlignHorz == AlignHorzEnum.Center)
                             x += (box.Width - lineWidth) / 2;
                         else if (s.TextAlignHorz == AlignHorzEnum.Right)
                             x += box.Width - lineWidth;
                         // baseline at about 80% of the line height
-                        _g.DrawString(l.Text, s.FontName, size, bold, italic, s.ForeColor, (float)x, (float)(y + lineHeight * 0.8), s.TextAngle, textClip, (float)modelWidth);
+                        _g.DrawString(l.Text, s.FontName, size, bold, italic, s.ForeColor, (float)x, (float)(y + lineHeight * 0.8), s.TextAngle, textClip, (float)lineWidth);
                     }
                     y += lineHeight;
                 }
             }
 
-            private void DrawImage(RenderImage ri, Style s, Rect content, Rect visible)
+            private void DrawImage(RenderImage ri, Style s, Rect content)
             {
                 GrapeCity.Documents.Drawing.IImage img = ri.GetImage(_document);
                 RectangleF box = ToDevice(content);
@@ -307,7 +305,7 @@ namespace C1.Document
                 else if (a.AlignHorz == ImageAlignHorzEnum.Right) x += box.Width - w;
                 if (a.AlignVert == ImageAlignVertEnum.Center) y += (box.Height - h) / 2;
                 else if (a.AlignVert == ImageAlignVertEnum.Bottom) y += box.Height - h;
-                _g.DrawImage(img, new RectangleF((float)x, (float)y, (float)w, (float)h), VisibleBox(visible));
+                _g.DrawImage(img, new RectangleF((float)x, (float)y, (float)w, (float)h));
             }
 
             private void DrawShape(RenderShape rs, Style s, Rect r)

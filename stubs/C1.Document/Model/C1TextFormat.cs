@@ -17,8 +17,6 @@ namespace C1.Document
 
         public C1FontStretch FontStretch { get; set; }
 
-        public C1TextDecoration TextDecoration { get; set; }
-
         public CultureInfo Culture { get; set; }
 
         public bool? RightToLeft { get; set; }
@@ -43,7 +41,6 @@ namespace C1.Document
             f.FontWeight = style.FontWeight;
             f.FontStyle = style.FontStyle;
             f.FontStretch = C1FontStretch.Medium;
-            f.TextDecoration = style.TextDecoration;
             f.Culture = style.Culture;
             f.RightToLeft = style.RightToLeft;
             return f;

@@ -55,15 +55,13 @@ namespace C1.Document
         {
         }
 
+        /// <summary>A link to <paramref name="linkTarget"/>; the status text is for a viewer, which the stand-in has not.</summary>
         public C1Hyperlink(C1LinkTargetBase linkTarget, string statusText)
         {
             LinkTarget = linkTarget;
-            StatusText = statusText;
         }
 
         public C1LinkTargetBase LinkTarget { get; private set; }
-
-        public string StatusText { get; private set; }
 
         public override string ToString()
         {

@@ -261,8 +261,6 @@ namespace C1.Document
         public RenderSectionFragment(RenderObject renderObject) : base(renderObject)
         {
         }
-
-        public new RenderSection RenderObject { get { return (RenderSection)base.RenderObject; } }
     }
 
     /// <summary>A fragment of a text object: the characters from <see cref="FirstCharIndex"/>, <see cref="Length"/> of them (-1: to the end).</summary>
@@ -358,8 +356,6 @@ namespace C1.Document
         public RenderImageFragment(RenderObject renderObject) : base(renderObject)
         {
         }
-
-        public new RenderImage RenderObject { get { return (RenderImage)base.RenderObject; } }
     }
 
     public class RenderBarCodeFragment : RenderFragment

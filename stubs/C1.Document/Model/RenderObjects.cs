@@ -284,32 +284,15 @@ namespace C1.Document
     /// <summary>A run showing a value.</summary>
     public class RenderParagraphValue : RenderParagraphObject
     {
-        private object _value;
         private string _text;
-
-        public object Value
-        {
-            get { return _value; }
-            set
-            {
-                _value = value;
-                _text = value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.CurrentCulture);
-            }
-        }
 
         public string Format { get; set; }
 
-        public string Text
-        {
-            get { return _text; }
-            set { _text = value; }
-        }
-
         public object SpecialInfo { get; set; }
 
+        /// <summary>Sets the value shown; the run shows <paramref name="text"/>, the value as formatted by the caller.</summary>
         public void SetValue(object value, string text, string format)
         {
-            _value = value;
             _text = text;
             Format = format;
         }

@@ -16,8 +16,6 @@ namespace C1.Document
             _units = units;
         }
 
-        public double Value { get { return _value; } }
-
         /// <summary>Gets this value converted to the specified units.</summary>
         public double Convert(UnitTypeEnum units)
         {

@@ -15,33 +15,22 @@ namespace C1.Util.Localization
         }
     }
 
-    /// <summary>A category whose name would be looked up in <see cref="StringsType"/>; keeps the given name.</summary>
+    /// <summary>A category whose name would be looked up in the strings class <paramref name="stringsType"/>; keeps the given name.</summary>
     [AttributeUsage(AttributeTargets.All)]
     public class C1CategoryAttribute : CategoryAttribute
     {
         public C1CategoryAttribute(Type stringsType, string categoryName) : base(categoryName)
         {
-            StringsType = stringsType;
         }
-
-        /// <summary>The strings class the category name would be localized from.</summary>
-        public Type StringsType { get; private set; }
     }
 
-    /// <summary>A description whose text would be looked up by <see cref="Key"/> in <see cref="StringsType"/>; keeps the given text.</summary>
+    /// <summary>A description whose text would be looked up by its key in the strings class; keeps the given text.</summary>
     [AttributeUsage(AttributeTargets.All)]
     public class C1DescriptionAttribute : DescriptionAttribute
     {
         public C1DescriptionAttribute(Type stringsType, string key, string description) : base(description)
         {
-            StringsType = stringsType;
-            Key = key;
         }
-
-        public Type StringsType { get; private set; }
-
-        /// <summary>The look-up key, e.g. "C1FlexReport.Culture".</summary>
-        public string Key { get; private set; }
     }
 
     /// <summary>Marks a string property as one an end user may localize. Carries no data.</summary>
