@@ -154,6 +154,28 @@ namespace TalleRen.Tests
             Assert.Equal(new[] { "age 31", "age 40", "age 52" }, texts.Where(t => t.StartsWith("age ")).ToArray());
         }
 
+        // The report's event scripts run at their points: OnOpen before the data, OnPage per page, a section's OnPrint per
+        // print, OnClose at the end; OnNoData on a report without records. They write to an object the caller hands in.
+        [Theory]
+        [InlineData(true, "open;page;Ann;Bob;Cid;Dan;Eve;close")]
+        [InlineData(false, "no data;page;close")]
+        public void EventScripts_RunAtTheirPoints(bool hasData, string expected)
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = hasData ? TestReports.People() : TestReports.People().Clone();
+            var log = new List<string>();
+            r.GetScriptObject += (s, e) => { if (e.Name == "Sink") e.Object = log; };
+            r.OnOpen = "Sink.Add(\"open\")";
+            r.OnPage = "Sink.Add(\"page\")";
+            r.Sections.Detail.OnPrint = "Sink.Add(Name)";
+            r.OnClose = "Sink.Add(\"close\")";
+            r.OnNoData = "Sink.Clear()\r\nSink.Add(\"no data\")";
+            r.IgnoreScriptErrors = false;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            r.Render();
+            Assert.Equal(expected, string.Join(";", log));
+        }
+
         // A runtime error in a section script goes to ReportError, fatal unless IgnoreScriptErrors.
         [Theory]
         [InlineData(false)]
