@@ -8,7 +8,7 @@ using TalleRen;
 // What a caller does: make a report, load its definition, render it, look at the pages and export them.
 public static class Example
 {
-    public static int Main()
+    public static void Main()
     {
         FlexReport report;
         try
@@ -19,10 +19,9 @@ public static class Example
         {
             // The licence check refuses: nothing runs past it.
             Console.WriteLine(ex.Message);
-            return 1;
+            return;
         }
         Run(report, AppContext.BaseDirectory, Path.Combine(Path.GetTempPath(), "Products"));
-        return 0;
     }
 
     /// <summary>Loads Products.flxr from <paramref name="dir"/>, renders it, prints each page and exports it as CSV.</summary>
