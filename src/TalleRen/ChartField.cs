@@ -1,6 +1,4 @@
-using System;
 using System.ComponentModel;
-using C1.Document.Serialization;
 
 namespace TalleRen
 {

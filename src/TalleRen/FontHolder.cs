@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using C1.Document.Serialization;
 

@@ -1,5 +1,3 @@
-using System;
-
 using TalleRen;
 
 #if ClientDebug

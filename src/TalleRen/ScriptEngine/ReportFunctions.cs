@@ -40,11 +40,6 @@ namespace TalleRen.ScriptEngine
             _functions["Pages"] = new PagesTag(this);
         }
 
-        internal ReportScriptContextBase Context
-        {
-            get { return _context; }
-        }
-
         internal object GetFunction(string name)
         {
             object o;

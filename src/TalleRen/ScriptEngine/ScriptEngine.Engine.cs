@@ -90,15 +90,6 @@ namespace TalleRen.ScriptEngine
             return parser.ParseScript();
         }
 
-        /// <summary>
-        /// Parses and runs a script.
-        /// </summary>
-        internal void Execute(string text, ScriptEngineContext context, bool isGlobal)
-        {
-            Statement st = ParseStatement(text, context, isGlobal);
-            st.Execute(this);
-        }
-
         #endregion
 
         #region Names

@@ -4,7 +4,7 @@ namespace TalleRen.ScriptEngine
 {
     /// <summary>
     /// What the first pass keeps for an expression that is evaluated again in the second pass:
-    /// the rendered fragment showing its value and the state it was rendered in.
+    /// the page the value was rendered on.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class SecondPassContext
@@ -14,19 +14,7 @@ namespace TalleRen.ScriptEngine
         /// </summary>
         public SecondPassContext(object fragment, object state)
         {
-            Fragment = fragment;
-            State = state;
         }
-
-        /// <summary>
-        /// The fragment that shows the value.
-        /// </summary>
-        public object Fragment { get; private set; }
-
-        /// <summary>
-        /// The render state the fragment belongs to.
-        /// </summary>
-        public object State { get; private set; }
 
         /// <summary>
         /// The page number current when the fragment was rendered.

@@ -1,4 +1,3 @@
-using System;
 using C1.Document.Serialization;
 
 namespace TalleRen.Serialization
