@@ -525,8 +525,10 @@ namespace TalleRen
 				return EmptyDataHandler.Instance;
 
 			DataTable table = data as DataTable;
+			// DataTableSource adds calculated columns to, and filters rows out of, the table it is
+			// given; the caller's table (or the one cached from the link) gets a copy.
 			if (table != null)
-				return new DataTableSource(this, table, filter);
+				return new DataTableSource(this, table.Copy(), filter);
 
 			DataView view = data as DataView;
 			if (view != null)

@@ -22,7 +22,7 @@ namespace TalleRen
 		public DataTableSource(DataSource src, DataTable table, string rowFilter)
 			: base(src)
 		{
-			m_Table = table.Copy();
+			m_Table = table;
 			int statColumn = m_Table.Columns.Count;
 
 			// append calculated fields

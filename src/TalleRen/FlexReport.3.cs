@@ -542,24 +542,12 @@ namespace TalleRen {
 		/// Generates next lookup parameter name 
 		/// </summary>
 		/// <returns>Next lookup parameter name</returns>
-		internal string NextParameterName() {
+		internal string CreateNewAnchor() {
 			const string val_prefix = "@FLXR@";
 			// The counter is incremented before use. Worked example: a counter of 0 yields
 			// "@FLXR@1".
 			ReportSectionIndex++;
 			return val_prefix + ReportSectionIndex.ToString();
-		}
-
-		/// <summary>
-		/// Generates a new bookmark name, unique within the current rendering, for a brick that
-		/// an outline entry or a link points at.
-		/// </summary>
-		/// <returns>New bookmark name</returns>
-		internal string CreateNewAnchor() {
-			const string anchor_prefix = "@FLXR_ANCHOR@";
-			// Shares the counter with NextParameterName; the prefixes keep the two apart.
-			ReportSectionIndex++;
-			return anchor_prefix + ReportSectionIndex.ToString();
 		}
 
 		internal void DeserializeImpl(C1.Document.Serialization.XmlNodeWrapperBase node, string basePath, C1.Document.Serialization.C1FormatVersion fmtVersion, IList<C1.Document.Serialization.XmlNodeWrapperBase> nodes, TalleRen.Serialization.TalleRenSerializer.SubreportResolver nameCorrector = null) {

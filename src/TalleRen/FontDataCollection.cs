@@ -179,7 +179,6 @@ namespace TalleRen
             FontData fontData = item as FontData;
             if (!Contains(fontData))
             {
-                fontData.PropertyChanged += this.PropertyChanged;
                 this.Add(fontData);
             }
         }

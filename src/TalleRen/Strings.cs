@@ -1175,7 +1175,7 @@ namespace TalleRen
             }
         }
         /// <summary>
-        /// Looks up a localized string similar to Expression [{0}] specified for {1}th YExpression of [{1}] series is invalid..
+        /// Looks up a localized string similar to Expression [{0}] specified for {1}th YExpression of [{2}] series is invalid..
         /// </summary>
         public static string FlexChartFieldInvalidSeriesYExpression
         {
