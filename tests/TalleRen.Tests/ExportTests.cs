@@ -122,6 +122,18 @@ namespace TalleRen.Tests
         }
 
         [Fact]
+        public void UrlLinkIsWorkedOutForEachRecord()
+        {
+            var r = CityPages();
+            var detail = r.Fields.Cast<FieldBase>().Single(f => f.Section == SectionTypeEnum.Detail);
+            detail.Hyperlink.LinkTarget = new ReportLinkTargetUrl("=\"https://example.com/\" & Name");
+            r.Render();
+            foreach (var name in new[] { "Ann", "Dan" })
+                Assert.Equal("https://example.com/" + name,
+                    Assert.IsType<C1LinkTargetFile>(FindText(r, name).fragment.RenderObject.Hyperlink.LinkTarget).FileName);
+        }
+
+        [Fact]
         public void GroupOutlineHasOneEntryPerGroupLeadingToItsPage()
         {
             var r = CityPages();

@@ -69,8 +69,37 @@ namespace TalleRen.Tests
             Assert.Equal(expected, TestReports.RenderTexts(r)[0]);
         }
 
+        // Alignment, word wrap, the text direction and the font (the report's, unless the field sets its own) reach the
+        // rendered text; an auto-width field takes the width of its text.
         [Fact]
-        public void ImageFieldTakesTheSizeOfAPictureFromAFileOrFromBytesOfTheRecord()
+        public void TextFieldLaysOutItsTextByAlignmentWrapDirectionAndAutoWidth()
+        {
+            var r = TestReports.New();
+            r.RightToLeft = true;
+            r.Font.Font = new C1.Util.Font("Courier New", 20);
+            var a = TestReports.AddText(r, SectionTypeEnum.Detail, "\"a\"");
+            a.Align = FieldAlignEnum.RightMiddle;
+            a.WordWrap = false;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"b\"", 300).RightToLeft = false;
+            foreach (var (text, top) in new[] { ("short", 600), ("a much longer text", 900) })
+            {
+                var w = TestReports.AddText(r, SectionTypeEnum.Detail, "\"" + text + "\"", top);
+                w.Width = 100;
+                w.AutoWidth = AutoSizeBehavior.CanGrow;
+            }
+            r.Sections.Detail.Height = 1200;
+            var frags = Rendered<RenderFragment>(r).Where(f => !string.IsNullOrEmpty(f.GetText())).ToDictionary(f => f.GetText());
+            Style sa = frags["a"].RenderObject.Style, sb = frags["b"].RenderObject.Style;
+            Assert.Equal((AlignHorzEnum.Right, AlignVertEnum.Center, false, true), (sa.TextAlignHorz, sa.TextAlignVert, sa.WordWrap, sa.RightToLeft));
+            Assert.Equal((true, false), (sb.WordWrap, sb.RightToLeft));
+            // the report's font is the fields' font
+            Assert.Equal(("Courier New", 20f), (sb.FontName, sb.FontSize));
+            double shortWidth = frags["short"].GetPageBounds().Width, longWidth = frags["a much longer text"].GetPageBounds().Width;
+            Assert.True(shortWidth > 100 && longWidth > 2 * shortWidth, $"{shortWidth} {longWidth}");
+        }
+
+        [Fact]
+        public void ImageFieldTakesTheSizeOfAPictureFromAFileBytesAnExpressionOrBytesOfTheRecord()
         {
             string dir = Path.Combine(Path.GetTempPath(), "talleren-img-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -85,7 +114,7 @@ namespace TalleRen.Tests
 
                 var r = TestReports.New();
                 r.DataSource.Recordset = photos;
-                foreach (var (picture, left) in new[] { ((object)file, 0d), ("Photo", 3000d) })
+                foreach (var (picture, left) in new[] { ((object)file, 0d), ("Photo", 3000d), (Png(16, 8), 5000d), ("=\"" + file + "\"", 6000d) })
                 {
                     var f = Add(r, new ImageField(), left, 0, 100, 100);
                     f.Picture = picture;
@@ -93,14 +122,32 @@ namespace TalleRen.Tests
                     f.AutoHeight = AutoSizeBehavior.GrowAndShrink;
                 }
 
-                // file picture on both records: 96 x 48 px; the record's bytes: 32 x 16 px, then 64 x 80 px
-                Assert.Equal(new[] { (1440d, 720d), (480d, 240d), (1440d, 720d), (960d, 1200d) },
+                // file picture (also through the expression) on both records: 96 x 48 px; the record's bytes: 32 x 16 px,
+                // then 64 x 80 px; the field's own bytes: 16 x 8 px
+                Assert.Equal(new[] { (1440d, 720d), (480d, 240d), (240d, 120d), (1440d, 720d), (1440d, 720d), (960d, 1200d), (240d, 120d), (1440d, 720d) },
                     Rendered<RenderImageFragment>(r).Select(i => (Math.Round(i.Bounds.Width, 3), Math.Round(i.Bounds.Height, 3))));
             }
             finally
             {
                 Directory.Delete(dir, true);
             }
+        }
+
+        // The picture fills the field by its scale and sits where its alignment puts it.
+        [Theory]
+        [InlineData(PictureScaleEnum.Clip, false, true, false)]
+        [InlineData(PictureScaleEnum.Stretch, true, false, false)]
+        [InlineData(PictureScaleEnum.Scale, true, true, false)]
+        [InlineData(PictureScaleEnum.Tile, false, true, true)]
+        public void ImageFieldScalesAndAlignsItsPicture(PictureScaleEnum scale, bool stretch, bool keepAspectRatio, bool tile)
+        {
+            var r = TestReports.New();
+            Add(r, new ImageField { Picture = Png(10, 20), PictureScale = scale, PictureAlign = PictureAlignEnum.RightBottom }, 0, 0, 3000, 3000);
+            var image = Assert.Single(Rendered<RenderImageFragment>(r));
+            ImageAlign a = image.RenderObject.Style.ImageAlign;
+            Assert.Equal((3000d, 3000d), (image.Bounds.Width, image.Bounds.Height));
+            Assert.Equal((ImageAlignHorzEnum.Right, ImageAlignVertEnum.Bottom), (a.AlignHorz, a.AlignVert));
+            Assert.Equal((stretch, stretch, keepAspectRatio, tile), (a.StretchHorz, a.StretchVert, a.KeepAspectRatio, a.TileHorz));
         }
 
         [Theory]
@@ -235,6 +282,10 @@ namespace TalleRen.Tests
             chart.Series.Add(new ReportSeries { Name = "S1", YExpression = "Age", Label = "Ages" });
             var trend = new ChartTrendLine { Name = "S2", YExpression = "Age", FitType = C1.Chart.FitType.Linear };
             chart.Series.Add(trend);
+            chart.Header.Content = "People";
+            chart.AxisX.Title = "Name";
+            chart.AxisY.Max = 60;
+            chart.Legend.Position = C1.Chart.Position.Bottom;
 
             var c = Assert.IsType<DocChart>(Assert.Single(Rendered<RenderFlexChartFragment>(r)).RenderObject.Chart);
             Assert.Equal(new object[] { "Ann", "Bob", "Cid", "Dan", "Eve" }, c.XItems);
@@ -247,6 +298,41 @@ namespace TalleRen.Tests
             Assert.Equal(26.2, coeffs[0], 9);
             Assert.Equal(3.6, coeffs[1], 9);
             Assert.Equal(coeffs, trend.Coefficients);
+            // title, axes and legend as set
+            Assert.Equal(("People", "Name", 60d, C1.Chart.Position.Bottom), (c.Header.Content, c.AxisX.Title, c.AxisY.Max, c.Legend.Position));
+        }
+
+        // Values grouped by a category expression, or read from a data source of the chart's own.
+        [Theory]
+        [InlineData(false, "Oslo,Rome", "123,44")]
+        [InlineData(true, "a,b", "1,4")]
+        public void ChartSeriesHoldGroupedValuesOrTheValuesOfItsDataSource(bool ownDataSource, string x, string y)
+        {
+            var r = People();
+            r.Sections.Header.Visible = true;
+            r.Sections.Header.Height = 3000;
+            var chart = Add(r, new FlexChartField(), 0, 0, 5000, 3000, SectionTypeEnum.Header);
+            if (ownDataSource)
+            {
+                var t = new DataTable();
+                t.Columns.Add("X");
+                t.Columns.Add("Y", typeof(int));
+                t.Rows.Add("a", 1);
+                t.Rows.Add("b", 4);
+                r.DataSources.Add(new DataSource { Name = "Other", Recordset = t });
+                chart.DataSourceName = "Other";
+                chart.XLabelExpression = "X";
+                chart.Series.Add(new ReportSeries { Name = "S1", YExpression = "Y" });
+            }
+            else
+            {
+                chart.CategoryGroups.Add(new TalleRen.FlexChart.DataGroup { GroupExpression = "City" });
+                chart.Series.Add(new ReportSeries { Name = "S1", YExpression = "Sum(Age)" });
+            }
+
+            var c = Assert.IsType<DocChart>(Assert.Single(Rendered<RenderFlexChartFragment>(r)).RenderObject.Chart);
+            Assert.Equal(x, string.Join(",", c.XItems));
+            Assert.Equal(y, string.Join(",", Assert.Single(c.Series).Columns[0].Values));
         }
 
         [Theory]
@@ -276,6 +362,21 @@ namespace TalleRen.Tests
             // the watermark is laid under the page's content, the overlay over it
             foreach (var p in texts.Where(p => p.Contains("DRAFT")))
                 Assert.Equal(overlay ? p.Count - 1 : 0, p.IndexOf("DRAFT"));
+        }
+
+        [Fact]
+        public void WatermarkPictureIsLaidOverThePageBodyUnderItsContent()
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"x\"");
+            r.Watermark.Picture = Png(10, 20);
+            r.Watermark.PictureAlign = PictureAlignEnum.CenterMiddle;
+            r.Render();
+            var fragments = r.GetLoadedPage(0).GetAllFragments().ToList();
+            var image = Assert.Single(fragments.OfType<RenderImageFragment>());
+            Assert.True(fragments.IndexOf(image) < fragments.FindIndex(f => f.GetText() == "x"));
+            Assert.Equal((1440d, 1440d, 9360d, 12960d), (image.Bounds.X, image.Bounds.Y, image.Bounds.Width, image.Bounds.Height));
+            Assert.Equal((ImageAlignHorzEnum.Center, ImageAlignVertEnum.Center), (image.RenderObject.Style.ImageAlign.AlignHorz, image.RenderObject.Style.ImageAlign.AlignVert));
         }
     }
 }

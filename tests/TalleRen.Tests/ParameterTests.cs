@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using C1.Document;
 using TalleRen;
 using Xunit;
@@ -69,18 +70,68 @@ namespace TalleRen.Tests
             Assert.Equal(InvalidParameters, e.Message);
         }
 
+        [Fact]
+        public void ValueOutsideAManualListOfAllowedValuesStopsTheRender()
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"P=\" & P");
+            var p = AddParameter(r, "P", "b");
+            p.AllowedValuesDefinition.Values.Add(new ReportLabeledValue("a", "Label A"));
+            p.AllowedValuesDefinition.Values.Add(new ReportLabeledValue("b", "Label B"));
+            Assert.Equal("P=b", Texts(r));
+            Assert.Equal("Label B", p.DisplayText);
+
+            p.Value = "c";
+            Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);
+        }
+
+        // B's allowed values come from a data source filtered by parameter A: they follow A's value, and are
+        // empty while A itself is not valid.
+        [Fact]
+        public void AllowedValuesFollowTheParameterTheyDependOn()
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"B=\" & B");
+            var b = AddParameter(r, "B", 20);
+            var a = AddParameter(r, "A", 2);
+            var values = new System.Data.DataTable();
+            values.Columns.Add("V", typeof(int));
+            values.Columns.Add("K", typeof(int));
+            values.Rows.Add(10, 1);
+            values.Rows.Add(20, 2);
+            values.Rows.Add(11, 1);
+            r.DataSources.Add(new DataSource { Name = "Values", Recordset = values, Filter = "K = A", FilterSyntax = FilterExpressionSyntax.VBScript });
+            b.AllowedValuesDefinition.Binding.DataSourceName = "Values";
+            b.AllowedValuesDefinition.Binding.ValueExpression = "V";
+            b.AllowedValuesDefinition.Binding.LabelExpression = "\"v\" & V";
+            Assert.Equal("B=20", Texts(r));
+
+            a.Value = 1;
+            Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);
+            Assert.Equal(new object[] { 10, 11 }, b.AllowedValues.Select(v => v.Value));
+            a.Value = null;
+            Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);
+            Assert.Empty(b.AllowedValues);
+        }
+
+        // A null value needs Nullable, a blank one AllowBlank.
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void NullValueStopsTheRenderUnlessNullable(bool nullable)
+        [InlineData(null, false)]
+        [InlineData(null, true)]
+        [InlineData("", false)]
+        [InlineData("", true)]
+        public void NullOrBlankValueStopsTheRenderUnlessAllowed(string value, bool allowed)
         {
             var r = TestReports.New();
             TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
             r.DataSource.Recordset = TestReports.People();
             var p = AddParameter(r, "P", "x");
-            p.Nullable = nullable;
-            p.Value = null;
-            if (nullable)
+            if (value == null)
+                p.Nullable = allowed;
+            else
+                p.AllowBlank = allowed;
+            p.Value = value;
+            if (allowed)
                 Assert.Equal("Ann|Bob|Cid|Dan|Eve", Texts(r));
             else
                 Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);

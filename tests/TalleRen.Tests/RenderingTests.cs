@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading.Tasks;
 using C1.Document;
 using C1.Interop;
 using TalleRen;
@@ -104,6 +105,33 @@ namespace TalleRen.Tests
         }
 
         [Fact]
+        public async Task RenderAsync_GivesTheSamePages()
+        {
+            var r = SixtyReport();
+            var pages = TestReports.Render(r);
+            await r.RenderAsync();
+            Assert.Equal(pages.Count, r.PageCount);
+            Assert.Equal(pages, Enumerable.Range(0, r.PageCount).Select(i => TestReports.PageTexts(r.GetLoadedPage(i))));
+        }
+
+        // Changes between BeginUpdate and EndUpdate raise ReportDefinitionChanged once, at the outermost EndUpdate.
+        [Fact]
+        public void BeginUpdate_HoldsTheChangeNotificationUntilTheLastEndUpdate()
+        {
+            var r = TestReports.New();
+            int changed = 0;
+            r.ReportDefinitionChanged += (s, e) => changed++;
+            r.BeginUpdate();
+            r.BeginUpdate();
+            r.SetDirty();
+            r.LabelOffset = 3;
+            r.EndUpdate();
+            Assert.Equal(0, changed);
+            r.EndUpdate();
+            Assert.Equal(1, changed);
+        }
+
+        [Fact]
         public void Groups_HeaderBeforeAndFooterAfterEachGroup()
         {
             Assert.Equal(GroupedTexts(), TestReports.RenderTexts(Grouped()));
@@ -143,6 +171,73 @@ namespace TalleRen.Tests
             Assert.Equal(bob.Y + bob.Height, frags["Cid"].GetPageBounds().Y);
         }
 
+        // A CanShrink field left empty makes its section shorter when the section and its sub-section may shrink.
+        [Fact]
+        public void CanShrinkField_WhenEmpty_MakesSectionShorter()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            r.Sections.Detail.Height = 600;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            TestReports.AddText(r, SectionTypeEnum.Detail, "IIf(Name = \"Bob\", \"\", \"x\")", 300).AutoHeight = AutoSizeBehavior.CanShrink;
+            r.Sections.Detail.AutoHeight = AutoSizeBehavior.GrowAndShrink;
+            r.Sections.Detail.SubSections[0].AutoHeight = AutoSizeBehavior.GrowAndShrink;
+            r.Render();
+            var frags = Fragments(r.GetLoadedPage(0));
+            Assert.Equal(300, frags["Cid"].GetPageBounds().Y - frags["Bob"].GetPageBounds().Y);
+        }
+
+        // A section too tall for the rest of the page is split over two pages, or moved whole to the next one.
+        [Theory]
+        [InlineData(SplitBehavior.SplitIfNeeded, true)]
+        [InlineData(SplitBehavior.KeepTogether, false)]
+        public void SplitBehavior_SplitsOrMovesATallSection(SplitBehavior split, bool splits)
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            r.Sections.Detail.Height = 5000;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"end \" & Name", 4700);
+            r.Sections.Detail.SplitBehavior = split;
+            r.Sections.Detail.SubSections[0].SplitBehavior = split;
+            var pages = TestReports.Render(r);
+            // two records fill 10000 of the 12960 twips of a page; the third does not fit
+            Assert.Equal(splits, pages[0].Contains("Cid"));
+            Assert.Contains("end Cid", pages[1]);
+        }
+
+        // A second sub-section of the detail shows its own fields below the first.
+        [Fact]
+        public void SubSections_StackTheirFieldsInTheSection()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            r.Sections.Detail.SubSections.Add().Height = 400;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"sub \" & Name").SubSectionIndex = 1;
+            r.Render();
+            var frags = Fragments(r.GetLoadedPage(0));
+            Assert.Equal(300, frags["sub Ann"].GetPageBounds().Y - frags["Ann"].GetPageBounds().Y);
+            Assert.Equal(700, frags["Bob"].GetPageBounds().Y - frags["Ann"].GetPageBounds().Y);
+        }
+
+        [Fact]
+        public void PageSettings_GivePaperSizeOrientationAndMargins()
+        {
+            var r = TestReports.New();
+            r.Layout.PaperSize = C1PaperSize.A4;
+            r.Layout.Orientation = OrientationEnum.Landscape;
+            r.Layout.MarginLeft = 720;
+            r.Layout.MarginTop = 360;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"x\"");
+            r.Render();
+            C1Page page = r.GetLoadedPage(0);
+            // A4 is 210 x 297 mm, here turned on its side
+            Assert.Equal((16838d, 11906d), (Math.Round(page.FullWidth), Math.Round(page.FullHeight)));
+            Rect x = Fragments(page)["x"].GetPageBounds();
+            Assert.Equal((720d, 360d), (x.X, x.Y));
+        }
+
         // Two columns 4000 twips wide: AcrossDown fills rows left to right, Down fills the first column first.
         [Theory]
         [InlineData(ColumnLayoutEnum.AcrossDown)]
@@ -171,6 +266,48 @@ namespace TalleRen.Tests
                 Assert.NotEmpty(second);
                 Assert.Equal(Margin, second.Min(b => b.Y));
             }
+        }
+
+        // Labels fill across like AcrossDown; LabelOffset skips the labels already used on the sheet (4 of 3 columns:
+        // one row and one label).
+        [Fact]
+        public void Labels_StartAfterTheLabelOffset()
+        {
+            var r = SixtyReport();
+            r.Layout.Width = 3000;
+            r.Layout.Columns = 3;
+            r.Layout.ColumnLayout = ColumnLayoutEnum.Labels;
+            r.LabelOffset = 4;
+            r.Render();
+            var frags = Fragments(r.GetLoadedPage(0));
+            Assert.Equal(new[] { (Margin + 3000, Margin + 300), (Margin + 6000, Margin + 300), (Margin, Margin + 600) },
+                new[] { "r1", "r2", "r3" }.Select(t => (frags[t].GetPageBounds().X, frags[t].GetPageBounds().Y)));
+        }
+
+        // A field below a growing field moves down with it; IncludingSiblingFields also moves a field below
+        // the grown field's neighbour.
+        [Theory]
+        [InlineData(GrowShrinkModeEnum.TalleRen, false)]
+        [InlineData(GrowShrinkModeEnum.IncludingSiblingFields, true)]
+        public void GrowShrinkMode_DecidesWhichFieldsMoveBelowAGrowingField(GrowShrinkModeEnum mode, bool siblingMoves)
+        {
+            var r = TestReports.New();
+            r.Sections.Detail.Height = 600;
+            string words = string.Join(" ", Enumerable.Repeat("word", 60));
+            var grows = TestReports.AddText(r, SectionTypeEnum.Detail, "\"" + words + "\"");
+            grows.Width = 2000;
+            grows.AutoHeight = AutoSizeBehavior.CanGrow;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "\"below\"", 300).Width = 2000;
+            var right = TestReports.AddText(r, SectionTypeEnum.Detail, "\"right\"");
+            var belowRight = TestReports.AddText(r, SectionTypeEnum.Detail, "\"below right\"", 300);
+            right.Left = belowRight.Left = 3000;
+            right.Width = belowRight.Width = 2000;
+            r.GrowShrinkMode = mode;
+            r.Render();
+            var frags = Fragments(r.GetLoadedPage(0));
+            double grownBottom = frags[words].GetPageBounds().Bottom;
+            Assert.Equal(grownBottom, frags["below"].GetPageBounds().Y);
+            Assert.Equal(siblingMoves ? grownBottom : Margin + 300, frags["below right"].GetPageBounds().Y);
         }
 
         [Fact]

@@ -62,11 +62,34 @@ namespace TalleRen.Tests
         }
 
         [Fact]
-        public void Evaluate_WithCallerContext_SeesCallerAndReportNames()
+        public void EvaluateAndExecute_WithCallerContext_SeeCallerAndReportNames()
         {
             var r = TestReports.New();
             r.Execute("j = 1");
             Assert.Equal("43", Convert.ToString(r.Evaluate("k * 2 + j", new CallerNames()), CultureInfo.InvariantCulture));
+            r.Execute("m = k + j", new CallerNames());
+            Assert.Equal("22", Eval(r, "m"));
+        }
+
+        [Fact]
+        public void ValueToString_WritesInTheReportCulture()
+        {
+            var r = TestReports.New();
+            r.Culture = new CultureInfo("de-DE");
+            Assert.Equal("1,5", r.ValueToString(1.5));
+            Assert.Equal("", r.ValueToString(null));
+        }
+
+        [Fact]
+        public void GlobalScripts_ListTheirSubsAndFunctions()
+        {
+            var r = TestReports.New();
+            r.GlobalScripts = "Sub S1()\r\nx = 1\r\nEnd Sub\r\nFunction F1(a)\r\nF1 = a\r\nEnd Function\r\nSub S2(b)\r\nEnd Sub";
+            Assert.Equal(new[] { "S1", "S2" }, r.GetGlobalSubs());
+            Assert.Equal(new[] { "F1" }, r.GetGlobalFunctions());
+            // a global script parsed again adds its definitions
+            Assert.Null(r.ParseStatement("Function G()\r\nG = 1\r\nEnd Function", FlexReport.c_ScriptNameGlobalScripts, true));
+            Assert.Equal(new[] { "F1", "G" }, r.GetGlobalFunctions());
         }
 
         [Fact]
@@ -107,20 +130,23 @@ namespace TalleRen.Tests
         }
 
         [Fact]
-        public void Aggregates_InGroupFooter_MatchGroupRecords()
+        public void AggregatesAndGroupFunctions_MatchGroupRecords()
         {
             var r = TestReports.New();
             r.DataSource.Recordset = TestReports.People();
             var g = r.Groups.Add("ByCity", "City", SortEnum.Ascending);
             g.SectionFooter.Visible = true;
             g.SectionFooter.Height = 300;
-            TestReports.AddText(r, g.SectionFooter.Type, "City & \": \" & Sum(Age) & \"/\" & Count(Age)");
+            TestReports.AddText(r, g.SectionFooter.Type, "City & \": \" & Sum(Age) & \"/\" & Count(Age) & \"/\" & Avg(Age) & \"/\" & Min(Age) & \"/\" & Max(Age)");
+            TestReports.AddText(r, SectionTypeEnum.Detail, "GroupValue() & \" \" & GroupRow() & \"/\" & GroupRowCount(\"ByCity\") & \" \" & Name");
             r.Sections.Footer.Visible = true;
             r.Sections.Footer.Height = 300;
             TestReports.AddText(r, SectionTypeEnum.Footer, "\"All: \" & Sum(Age) & \"/\" & Count(Age)");
             var texts = TestReports.RenderTexts(r);
-            Assert.Contains("Oslo: 123/3", texts);
-            Assert.Contains("Rome: 44/2", texts);
+            Assert.Contains("Oslo: 123/3/41/31/52", texts);
+            Assert.Contains("Rome: 44/2/22/19/25", texts);
+            Assert.Contains("Oslo 2/3 Cid", texts);
+            Assert.Contains("Rome 2/2 Dan", texts);
             Assert.Contains("All: 167/5", texts);
         }
 
@@ -187,6 +213,10 @@ namespace TalleRen.Tests
             TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
             r.IgnoreScriptErrors = ignoreScriptErrors;
             r.Sections.Detail.OnFormat = "x = CInt(Name)";
+            // the OnError script runs for each error the handler has handled
+            var onError = new List<string>();
+            r.GetScriptObject += (s, e) => { if (e.Name == "Sink") e.Object = onError; };
+            r.OnError = "Sink.Add(\"error\")";
             var errors = new List<ReportErrorEventArgs>();
             var handledOnArrival = new List<bool>();
             r.ReportError += (s, e) => { errors.Add(e); handledOnArrival.Add(e.Handled); e.Handled = true; };
@@ -194,6 +224,7 @@ namespace TalleRen.Tests
             Assert.NotEmpty(errors);
             Assert.Contains("OnFormat", errors[0].Exception.Message);
             Assert.All(handledOnArrival, h => Assert.Equal(ignoreScriptErrors, h));
+            Assert.Equal(errors.Count, onError.Count);
         }
 
         [Fact]

@@ -169,6 +169,44 @@ namespace TalleRen.Tests
         }
 
         [Fact]
+        public void LoadWithoutLoadAll_KeepsOnlyTheLoadedReport()
+        {
+            var doc = new XmlDocument();
+            doc.Load(TwoReportsFile());
+            var r = TestReports.New();
+            r.Load(doc, "Second", out bool converted, false);
+            Assert.Equal(("Second", 4), (r.ReportName, r.Fields.Count));
+            Assert.Throws<ArgumentException>(() => r.Load("First"));
+        }
+
+        // With embedImages the picture of a file travels in the definition; without, the field keeps only the path.
+        [Theory]
+        [InlineData(true, 150d)]
+        [InlineData(false, 0d)]
+        public void SaveWithEmbeddedImages_KeepsThePictureOnceItsFileIsGone(bool embedImages, double width)
+        {
+            string png = PathOf("pic.png");
+            using (var bmp = new SkiaSharp.SKBitmap(10, 20))
+            using (var img = SkiaSharp.SKImage.FromBitmap(bmp))
+            using (var data = img.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(png, data.ToArray());
+            var r = TestReports.New();
+            r.ReportName = "Pictures";
+            r.Fields.Add(new ImageField { Name = "Pic", Width = 100, Height = 100, Section = SectionTypeEnum.Detail, Picture = png,
+                AutoWidth = AutoSizeBehavior.GrowAndShrink, AutoHeight = AutoSizeBehavior.GrowAndShrink });
+            string path = PathOf("pictures.flxr");
+            r.Save(path, embedImages, false);
+            File.Delete(png);
+
+            var loaded = TestReports.New();
+            loaded.Load(path, "Pictures");
+            loaded.Render();
+            // 10 x 20 pixels at 96 dpi
+            var image = Assert.Single(loaded.GetLoadedPage(0).GetAllFragments().OfType<RenderImageFragment>());
+            Assert.Equal((width, 2 * width), (Math.Round(image.Bounds.Width, 3), Math.Round(image.Bounds.Height, 3)));
+        }
+
+        [Fact]
         public void UnknownReportNameOrFileWithoutReports_FailWithTheCodesMessages_AndLeaveTheLoadedReport()
         {
             string path = TwoReportsFile();
