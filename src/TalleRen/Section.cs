@@ -234,8 +234,8 @@ namespace TalleRen
             }
             else if (UseColumnLayout)
             {
-                // AcrossDown maps to Col; every other ColumnLayout value maps to Row.
-                rsec.Owner = (ParentReport.Layout.ColumnLayout == ColumnLayoutEnum.AcrossDown ? ColumnLayoutMode.Col : ColumnLayoutMode.Row);
+                // Down maps to Row; AcrossDown and Labels map to Col.
+                rsec.Owner = (ParentReport.Layout.ColumnLayout != ColumnLayoutEnum.Down ? ColumnLayoutMode.Col : ColumnLayoutMode.Row);
             }
             else
                 rsec.Owner = ColumnLayoutMode.None;

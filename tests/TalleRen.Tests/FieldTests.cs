@@ -196,6 +196,11 @@ namespace TalleRen.Tests
             const string on = "\uF0FE", off = "\uF0A8";
             Assert.Equal(new[] { on, "Ann", off, "Bob", on, "Cid", off, "Dan", on, "Eve" },
                 Rendered<RenderValueFragment>(r).OrderBy(t => t.GetPageBounds().Y).ThenBy(t => t.GetPageBounds().X).Select(t => t.GetText()));
+
+            // the Standard style draws the library's own pictures of a checked and an empty box
+            f.CheckMark.Style = CheckMarkStyle.Standard;
+            Assert.Equal(new[] { "CheckBoxChecked.png", "CheckBoxUnchecked.png", "CheckBoxChecked.png", "CheckBoxUnchecked.png", "CheckBoxChecked.png" },
+                Rendered<RenderImageFragment>(r).OrderBy(i => i.GetPageBounds().Y).Select(i => ((RenderImage)i.RenderObject).ImageName));
         }
 
         [Theory]

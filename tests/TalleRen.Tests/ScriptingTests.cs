@@ -156,14 +156,18 @@ namespace TalleRen.Tests
             var r = TestReports.New();
             r.DataSource.Recordset = TestReports.People();
             r.Sections.Detail.Height = 5000;
-            TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Name & \" p\" & Page");
             r.Sections.PageFooter.Visible = true;
             r.Sections.PageFooter.Height = 300;
             TestReports.AddText(r, SectionTypeEnum.PageFooter, "\"Page \" & Page & \" of \" & Pages");
             var pages = TestReports.Render(r);
             Assert.True(pages.Count > 1, "expected several pages, got " + pages.Count);
             for (int i = 0; i < pages.Count; i++)
+            {
                 Assert.Contains("Page " + (i + 1) + " of " + pages.Count, pages[i]);
+                // a detail that moved on to the next page shows the page it stands on
+                Assert.All(pages[i].Where(t => t.Contains(" p")), t => Assert.EndsWith(" p" + (i + 1), t));
+            }
         }
 
         [Fact]

@@ -314,9 +314,29 @@ namespace TalleRen.ScriptEngine
 
         public override object PrepareForSecondPass(ScriptEngine engine, object firstPassData, object[] args)
         {
-            // the page the value was rendered on
+            // the page the value is placed on, known in the second pass (a section can move to the next page)
             SecondPassContext spc = firstPassData as SecondPassContext;
-            return spc != null && spc.Page > 0 ? spc.Page : _owner.CurrentPage;
+            return spc != null ? new ObjectReference(new PlacedPage(spc, 0)) : (object)_owner.CurrentPage;
+        }
+    }
+
+    /// <summary>
+    /// The number of the page a fragment is placed on, less a page offset.
+    /// </summary>
+    internal class PlacedPage : IFieldValueSource
+    {
+        readonly SecondPassContext _context;
+        readonly int _offset;
+
+        internal PlacedPage(SecondPassContext context, int offset)
+        {
+            _context = context;
+            _offset = offset;
+        }
+
+        public object GetValue()
+        {
+            return _context.PlacedPage - _offset;
         }
     }
 
@@ -368,8 +388,9 @@ namespace TalleRen.ScriptEngine
         public override object PrepareForSecondPass(ScriptEngine engine, object firstPassData, object[] args)
         {
             int[] pages = _owner.FindGroupPages(args);
+            SecondPassContext spc = firstPassData as SecondPassContext;
             if (!_pages)
-                return _owner.CurrentPage - pages[0] + 1;
+                return spc != null ? new ObjectReference(new PlacedPage(spc, pages[0] - 1)) : (object)(_owner.CurrentPage - pages[0] + 1);
             // the last page of the group is known in the second pass
             return new ObjectReference(new GroupPageCount(pages));
         }
