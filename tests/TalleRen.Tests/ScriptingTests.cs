@@ -150,6 +150,26 @@ namespace TalleRen.Tests
             Assert.Contains("All: 167/5", texts);
         }
 
+        // GroupPage counts the pages from the group's first one, GroupPages the pages the group spans.
+        [Fact]
+        public void GroupPageAndGroupPages_CountThePagesOfEachGroup()
+        {
+            var t = new System.Data.DataTable();
+            t.Columns.Add("G");
+            t.Columns.Add("N", typeof(int));
+            for (int i = 0; i < 40; i++)
+                t.Rows.Add(i < 25 ? "A" : "B", i);
+            var r = TestReports.New();
+            r.DataSource.Recordset = t;
+            r.Groups.Add("ByG", "G", SortEnum.Ascending);
+            r.Sections.Detail.Height = 1000;
+            TestReports.AddText(r, SectionTypeEnum.Detail, "G & \" \" & GroupPage & \"/\" & GroupPages & \" \" & Page");
+            var texts = TestReports.RenderTexts(r).Select(s => s.Split(' ')).ToList();
+            Assert.Equal(4, r.PageCount);
+            Assert.All(texts.Where(s => s[0] == "A"), s => Assert.Equal(s[2] + "/3", s[1]));
+            Assert.All(texts.Where(s => s[0] == "B"), s => Assert.Equal((int.Parse(s[2]) - 2) + "/2", s[1]));
+        }
+
         [Fact]
         public void PageAndPages_InPageFooter_NumberEveryPage()
         {
