@@ -50,8 +50,6 @@ namespace TalleRen
 			PageCountValue = 0;
 			GrowShrinkMode2 = GrowShrinkModeEnum.TalleRen;
 			CurrentPageIndex = 0;
-			CustomFieldPrefix = null;
-			CustomFieldSuffix = null;
 
 			SectionsList.AddGroupSections(GroupsList.Count);
 

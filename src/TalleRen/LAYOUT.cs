@@ -473,6 +473,7 @@ namespace TalleRen
                 if (_columns == value)
                     return;
                 _columns = value;
+                InvalidatePageSize();
                 OnChanged();
             }
         }

@@ -236,6 +236,13 @@ namespace TalleRen.Tests
             Assert.Equal((16838d, 11906d), (Math.Round(page.FullWidth), Math.Round(page.FullHeight)));
             Rect x = Fragments(page)["x"].GetPageBounds();
             Assert.Equal((720d, 360d), (x.X, x.Y));
+            // Auto orientation turns the page when two columns no longer fit, also when they are set after a render
+            var auto = TestReports.New();
+            TestReports.AddText(auto, SectionTypeEnum.Detail, "\"x\"");
+            auto.Render();
+            auto.Layout.Columns = 2;
+            auto.Render();
+            Assert.Equal(15840d, auto.GetLoadedPage(0).FullWidth);
         }
 
         // Two columns 4000 twips wide: AcrossDown fills rows left to right, Down fills the first column first.

@@ -37,7 +37,7 @@ namespace TalleRen.Tests
             r.ReportName = name;
             r.ReportInfo.Title = title;
             r.Layout.Orientation = OrientationEnum.Landscape;
-            r.DataSources.Add(new DataSource { Name = "Extra", ConnectionString = "Data Source=people.db", RecordSource = "select * from People" });
+            r.DataSources.Add(new DataSource { Name = "Extra", ConnectionString = "people.xml", RecordSource = "People" });
             r.DataSourceName = "Extra";
             var g = r.Groups.Add("ByCity", "City", SortEnum.Descending);
             g.SectionHeader.Visible = true;
@@ -157,6 +157,12 @@ namespace TalleRen.Tests
             r.Load("Second");
             r.Load("First");
             Assert.Equal(("Edited", 4), (r.ReportInfo.Title, r.Fields.Count));
+            // the switched report still reads its data file beside the definition, from any current directory
+            File.WriteAllText(PathOf("people.xml"), "<Data><People><Name>Ann</Name><Age>31</Age><City>Oslo</City></People></Data>");
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetTempPath());
+            try { Assert.Contains("Ann 31", TestReports.RenderTexts(r)); }
+            finally { Directory.SetCurrentDirectory(cwd); }
 
             string all = PathOf("all.flxr");
             r.Save(all, false, false, true);
