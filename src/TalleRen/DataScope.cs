@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TalleRen;
 
@@ -12,27 +11,21 @@ namespace TalleRen
     {
         static DbFactoriesHelper()
         {
-            Register("System.Data.SQLite", () => System.Data.SQLite.SQLiteFactory.Instance);
-            Register("System.Data.Odbc", () => System.Data.Odbc.OdbcFactory.Instance);
-            Register("System.Data.OleDb", () => System.Data.OleDb.OleDbFactory.Instance);
-            Register("System.Data.SqlClient", () => System.Data.SqlClient.SqlClientFactory.Instance);
+            Register("System.Data.SQLite", System.Data.SQLite.SQLiteFactory.Instance);
+            Register("System.Data.Odbc", System.Data.Odbc.OdbcFactory.Instance);
+            Register("System.Data.OleDb", System.Data.OleDb.OleDbFactory.Instance);
+            Register("System.Data.SqlClient", System.Data.SqlClient.SqlClientFactory.Instance);
         }
 
         /// <summary>
-        /// A name registered already (by the application) is kept; a provider that cannot load on
-        /// this platform is left out.
+        /// A name registered already (by the application) is kept; a provider without a factory on
+        /// this platform (OLE DB off Windows) is left out.
         /// </summary>
-        static void Register(string invariantName, Func<System.Data.Common.DbProviderFactory> factory)
+        static void Register(string invariantName, System.Data.Common.DbProviderFactory factory)
         {
-            try
-            {
-                System.Data.Common.DbProviderFactory f;
-                if (!System.Data.Common.DbProviderFactories.TryGetFactory(invariantName, out f))
-                    System.Data.Common.DbProviderFactories.RegisterFactory(invariantName, factory());
-            }
-            catch
-            {
-            }
+            System.Data.Common.DbProviderFactory f;
+            if (factory != null && !System.Data.Common.DbProviderFactories.TryGetFactory(invariantName, out f))
+                System.Data.Common.DbProviderFactories.RegisterFactory(invariantName, factory);
         }
 
         public static string[] GetFactoryNames()

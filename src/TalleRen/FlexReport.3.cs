@@ -146,7 +146,7 @@ namespace TalleRen {
 			if (bandsRender != null) {
 				DoPrintSection(sect);
 				sect.ApplyStyle(bandsRender);
-				// With several columns, bricks owned by column mode c are queued until a full row
+				// With several columns, bricks owned by ColumnLayoutMode.Col are queued until a full row
 				// exists. With 3 columns, the third brick flushes the row as one group brick, and
 				// Depth grows by 1 for that row.
 				if (Layout.Columns > 1 && bandsRender.Owner == ColumnLayoutMode.Col) {
@@ -539,9 +539,9 @@ namespace TalleRen {
 		}
 
 		/// <summary>
-		/// Generates next lookup parameter name 
+		/// Generates the next bookmark name of the outline
 		/// </summary>
-		/// <returns>Next lookup parameter name</returns>
+		/// <returns>Next bookmark name</returns>
 		internal string CreateNewAnchor() {
 			const string val_prefix = "@FLXR@";
 			// The counter is incremented before use. Worked example: a counter of 0 yields

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 
 namespace TalleRen
@@ -45,8 +44,6 @@ namespace TalleRen
 		/// </summary>
 		internal override void AddAndNotify(Group item)
 		{
-			if (item == null)
-				throw new ArgumentNullException("item");
 			AddItem(item);
 			_report.Sections.AddGroupSections(Count);
 			NotifyChanged();
@@ -58,9 +55,6 @@ namespace TalleRen
 		/// </summary>
 		internal override void RemoveAtAndNotify(int index)
 		{
-			if (index < 0 || index >= Count)
-				throw new ArgumentOutOfRangeException("index");
-
 			int header = 5 + 2 * index;
 			FieldCollection fields = _report.Fields;
 			for (int i = fields.Count - 1; i >= 0; i--)
@@ -92,32 +86,6 @@ namespace TalleRen
 		}
 
 		#endregion
-
-		/// <summary>
-		/// Creates a group, adds it with its header and footer sections, and returns it.
-		/// </summary>
-		/// <param name="name">The name of the group.</param>
-		/// <param name="groupBy">The expression that breaks the records into groups.</param>
-		/// <param name="sort">The order of the groups.</param>
-		/// <returns>The new <see cref="Group"/>.</returns>
-		public Group Add(string name, string groupBy, SortEnum sort)
-		{
-			Group group = new Group();
-			group.Name = name;
-			group.GroupBy = groupBy;
-			group.Sort = sort;
-			AddAndNotify(group);
-			return group;
-		}
-
-		/// <summary>
-		/// Removes the group at the specified index with its header and footer sections.
-		/// </summary>
-		/// <param name="index">The index of the group to remove.</param>
-		public void RemoveAt(int index)
-		{
-			RemoveAtAndNotify(index);
-		}
 
 		/// <summary>
 		/// Gets the <see cref="FlexReport"/> that contains this <see cref="GroupCollection"/>.

@@ -19,9 +19,6 @@ namespace C1.Document.Export
         /// <summary>The name of the format.</summary>
         public string FormatName { get; private set; }
 
-        /// <summary>The usual file extension of the format (without the dot).</summary>
-        public string DefaultExtension { get { return _defaultExtension; } }
-
         /// <summary>Makes a new filter for this format.</summary>
         public ExportFilter NewExporter()
         {

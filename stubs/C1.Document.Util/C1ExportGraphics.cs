@@ -37,43 +37,16 @@ namespace C1.Document.Util
             G.FillRectangle(r, color);
         }
 
-        public void DrawRectangle(RectangleF r, Color color, float width, DashStyle dash)
+        /// <summary>Draws the outline of r, dotted.</summary>
+        public void DrawRectangle(RectangleF r, Color color, float width)
         {
-            G.DrawRectangle(r, color, width, (int)dash);
+            G.DrawRectangle(r, color, width);
         }
 
-        public void DrawRoundRectangle(RectangleF r, float rx, float ry, Color fill, Color stroke, float width, DashStyle dash)
+        /// <summary>Draws one line of text with its baseline at (x, y), clipped to clip.</summary>
+        public void DrawString(string text, string fontName, float fontSizePoints, Color color, float x, float y, RectangleF clip)
         {
-            G.DrawRoundRectangle(r, rx, ry, fill, stroke, width, (int)dash);
-        }
-
-        public void DrawEllipse(RectangleF r, Color fill, Color stroke, float width, DashStyle dash)
-        {
-            G.DrawEllipse(r, fill, stroke, width, (int)dash);
-        }
-
-        public void DrawLine(float x1, float y1, float x2, float y2, Color color, float width, DashStyle dash)
-        {
-            G.DrawLine(x1, y1, x2, y2, color, width, (int)dash);
-        }
-
-        /// <summary>
-        /// Draws one line of text with its baseline at (x, y), rotated by angle degrees around it, clipped to clip;
-        /// <paramref name="width"/> (when above 0) is the width the text measurement model gives it, which the surface keeps to.
-        /// </summary>
-        public void DrawString(string text, string fontName, float fontSizePoints, bool bold, bool italic, Color color, float x, float y, float angle, RectangleF clip, float width)
-        {
-            G.DrawString(text, fontName, fontSizePoints, bold, italic, color, x, y, angle, clip, width);
-        }
-
-        /// <summary>Draws an image into r; an image whose encoded data is not known is drawn as a framed box.</summary>
-        public void DrawImage(GrapeCity.Documents.Drawing.IImage image, RectangleF r)
-        {
-            GrapeCity.Documents.Drawing.Image img = image as GrapeCity.Documents.Drawing.Image;
-            if (img != null && img.Data != null && img.Data.Length > 0)
-                G.DrawImage(img.Data, r);
-            else
-                G.DrawRectangle(r, Color.Gray, 0.5f, (int)DashStyle.Dot);
+            G.DrawString(text, fontName, fontSizePoints, color, x, y, clip);
         }
 
         public void Dispose()

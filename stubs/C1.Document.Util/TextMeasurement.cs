@@ -13,10 +13,6 @@ namespace C1.Document.Util
         /// <summary>The layout engine of the context (shared: clear it before use).</summary>
         C1TextLayout TextLayout { get; }
 
-        double DpiX { get; }
-
-        double DpiY { get; }
-
         double ToPixelsX(double value, UnitTypeEnum units);
 
         double ToPixelsY(double value, UnitTypeEnum units);
@@ -74,17 +70,13 @@ namespace C1.Document.Util
             }
         }
 
-        public double DpiX { get { return DefaultDpi; } }
+        public double ToPixelsX(double value, UnitTypeEnum units) { return Unit.Convert(value, units, DefaultDpi); }
 
-        public double DpiY { get { return DefaultDpi; } }
+        public double ToPixelsY(double value, UnitTypeEnum units) { return Unit.Convert(value, units, DefaultDpi); }
 
-        public double ToPixelsX(double value, UnitTypeEnum units) { return Unit.Convert(value, units, DpiX); }
+        public double FromPixelsX(double value, UnitTypeEnum units) { return Unit.Convert(value, DefaultDpi, units); }
 
-        public double ToPixelsY(double value, UnitTypeEnum units) { return Unit.Convert(value, units, DpiY); }
-
-        public double FromPixelsX(double value, UnitTypeEnum units) { return Unit.Convert(value, DpiX, units); }
-
-        public double FromPixelsY(double value, UnitTypeEnum units) { return Unit.Convert(value, DpiY, units); }
+        public double FromPixelsY(double value, UnitTypeEnum units) { return Unit.Convert(value, DefaultDpi, units); }
 
         public void Dispose()
         {
@@ -152,7 +144,6 @@ namespace C1.Document.Util
         private const double LineHeightEm = 1.2;
         private const double PointsPerInch = 72d;
 
-        private readonly IC1TextMeasurementContext _context;
         private readonly StringBuilder _text = new StringBuilder();
         private readonly List<C1TextFormat> _charFormats = new List<C1TextFormat>();
         private readonly List<C1TextLine> _lines = new List<C1TextLine>();
@@ -160,9 +151,9 @@ namespace C1.Document.Util
         private bool _hasFormat;
         private string _measured = string.Empty;
 
+        /// <summary>A layout for <paramref name="context"/>; every context here measures at 96 dpi.</summary>
         public C1TextLayout(IC1TextMeasurementContext context)
         {
-            _context = context;
             Reset();
         }
 
@@ -279,14 +270,9 @@ namespace C1.Document.Util
                 _charFormats.Add(_lastFormat);
         }
 
-        private double Dpi
-        {
-            get { return _context != null ? _context.DpiX : C1TextMeasurementContext.DefaultDpi; }
-        }
-
         private double EmPixels(C1TextFormat f)
         {
-            return f.ActualFontSize * Dpi / PointsPerInch;
+            return f.ActualFontSize * C1TextMeasurementContext.DefaultDpi / PointsPerInch;
         }
 
         private double CharAdvance(int i)

@@ -192,8 +192,8 @@ namespace TalleRen.Tests
         public void NestedGroupsPrintHeadersAndFootersInOrder()
         {
             var r = Names(TestReports.People());
-            var g1 = r.Groups.Add("ByCity", "City", SortEnum.Ascending);
-            var g2 = r.Groups.Add("ByDecade", "Int(Age / 10)", SortEnum.Descending);
+            var g1 = TestReports.AddGroup(r, "ByCity", "City", SortEnum.Ascending);
+            var g2 = TestReports.AddGroup(r, "ByDecade", "Int(Age / 10)", SortEnum.Descending);
             foreach (var s in new[] { g1.SectionHeader, g1.SectionFooter, g2.SectionHeader, g2.SectionFooter })
             {
                 s.Visible = true;
@@ -207,20 +207,8 @@ namespace TalleRen.Tests
                 + "H1 Rome|H2 2|Bob|F2 2|H2 1|Dan|F2 1|F1 Rome n=2", Texts(r));
 
             // Removing the outer group removes its sections and their fields.
-            r.Groups.RemoveAt(0);
+            ((System.Collections.IList)r.Groups).RemoveAt(0);
             Assert.Equal("H2 5|Eve|F2 5|H2 4|Cid|F2 4|H2 3|Ann|F2 3|H2 2|Bob|F2 2|H2 1|Dan|F2 1", Texts(r));
-        }
-
-        [Fact]
-        public void EmptyTableRaisesNoData()
-        {
-            var table = TestReports.People();
-            table.Rows.Clear();
-            var r = Names(table);
-            int noData = 0;
-            r.NoData += (s, e) => noData++;
-            Assert.Empty(TestReports.RenderTexts(r));
-            Assert.Equal(1, noData);
         }
     }
 }

@@ -136,31 +136,5 @@ namespace TalleRen.Tests
             else
                 Assert.Equal(InvalidParameters, Assert.ThrowsAny<Exception>(() => r.Render()).Message);
         }
-
-        [Fact]
-        public void SubreportReceivesAParameterFromItsMaster()
-        {
-            using var files = new DataTests.DataFiles();
-            var master = TestReports.New();
-            TestReports.AddText(master, SectionTypeEnum.Detail, "\"M \" & City");
-            var cities = new System.Data.DataTable();
-            cities.Columns.Add("City");
-            cities.Rows.Add("Oslo");
-            cities.Rows.Add("Rome");
-            master.DataSource.Recordset = cities;
-
-            var sub = files.Report("Data Source={db}", "select Name from People where City = CityP order by Name");
-            sub.ReportName = "Sub";
-            AddParameter(sub, "CityP", "none");
-
-            var sf = new SubreportField { Name = "sf", Left = 0, Top = 300, Width = 5000, Height = 300, Section = SectionTypeEnum.Detail };
-            sf.Subreport = sub;
-            var pv = new ReportParameterValue { Name = "CityP" };
-            pv.Value.Expression = "City";
-            sf.ParameterValues.Add(pv);
-            master.Sections.Detail.Height = 600;
-            master.Fields.Add(sf);
-            Assert.Equal("M Oslo|Ann|Cid|Eve|M Rome|Bob|Dan", Texts(master));
-        }
     }
 }

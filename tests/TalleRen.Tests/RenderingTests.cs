@@ -39,7 +39,7 @@ namespace TalleRen.Tests
         static FlexReport Grouped()
         {
             var r = SixtyReport();
-            var g = r.Groups.Add("ByG", "G", SortEnum.Ascending);
+            var g = TestReports.AddGroup(r, "ByG", "G", SortEnum.Ascending);
             Show(r, g.SectionHeader, "\"GH \" & G");
             Show(r, g.SectionFooter, "\"GF \" & G");
             return r;

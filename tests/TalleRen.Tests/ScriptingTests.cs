@@ -134,7 +134,7 @@ namespace TalleRen.Tests
         {
             var r = TestReports.New();
             r.DataSource.Recordset = TestReports.People();
-            var g = r.Groups.Add("ByCity", "City", SortEnum.Ascending);
+            var g = TestReports.AddGroup(r, "ByCity", "City", SortEnum.Ascending);
             g.SectionFooter.Visible = true;
             g.SectionFooter.Height = 300;
             TestReports.AddText(r, g.SectionFooter.Type, "City & \": \" & Sum(Age) & \"/\" & Count(Age) & \"/\" & Avg(Age) & \"/\" & Min(Age) & \"/\" & Max(Age)");
@@ -161,11 +161,12 @@ namespace TalleRen.Tests
                 t.Rows.Add(i < 25 ? "A" : "B", i);
             var r = TestReports.New();
             r.DataSource.Recordset = t;
-            r.Groups.Add("ByG", "G", SortEnum.Ascending);
+            TestReports.AddGroup(r, "ByG", "G", SortEnum.Ascending);
             r.Sections.Detail.Height = 1000;
             TestReports.AddText(r, SectionTypeEnum.Detail, "G & \" \" & GroupPage & \"/\" & GroupPages & \" \" & Page");
             var texts = TestReports.RenderTexts(r).Select(s => s.Split(' ')).ToList();
             Assert.Equal(4, r.PageCount);
+            Assert.Equal((25, 15), (texts.Count(s => s[0] == "A"), texts.Count(s => s[0] == "B")));
             Assert.All(texts.Where(s => s[0] == "A"), s => Assert.Equal(s[2] + "/3", s[1]));
             Assert.All(texts.Where(s => s[0] == "B"), s => Assert.Equal((int.Parse(s[2]) - 2) + "/2", s[1]));
         }
@@ -182,6 +183,7 @@ namespace TalleRen.Tests
             TestReports.AddText(r, SectionTypeEnum.PageFooter, "\"Page \" & Page & \" of \" & Pages");
             var pages = TestReports.Render(r);
             Assert.True(pages.Count > 1, "expected several pages, got " + pages.Count);
+            Assert.Equal(5, pages.Sum(p => p.Count(t => t.Contains(" p"))));
             for (int i = 0; i < pages.Count; i++)
             {
                 Assert.Contains("Page " + (i + 1) + " of " + pages.Count, pages[i]);

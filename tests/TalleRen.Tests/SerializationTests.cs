@@ -11,7 +11,7 @@ using Xunit;
 namespace TalleRen.Tests
 {
     /// <summary>
-    /// Loading and saving report definitions and importing the legacy format (issue 4).
+    /// Loading and saving report definitions and importing the legacy format.
     /// FlexReport keeps the reports of the last loaded file in a static cache, which Load(name) reads, so every
     /// test class that loads definitions should share this collection (its tests then never run at the same time).
     /// </summary>
@@ -39,7 +39,7 @@ namespace TalleRen.Tests
             r.Layout.Orientation = OrientationEnum.Landscape;
             r.DataSources.Add(new DataSource { Name = "Extra", ConnectionString = "people.xml", RecordSource = "People" });
             r.DataSourceName = "Extra";
-            var g = r.Groups.Add("ByCity", "City", SortEnum.Descending);
+            var g = TestReports.AddGroup(r, "ByCity", "City", SortEnum.Descending);
             g.SectionHeader.Visible = true;
             g.SectionHeader.Height = 400;
             r.Sections.PageHeader.Visible = true;
@@ -304,7 +304,7 @@ namespace TalleRen.Tests
 </Reports>";
 
         [Fact]
-        public void LegacyDefinition_LoadsConverted_WithItsFieldsInPlace()
+        public void LegacyDefinition_LoadsConverted_ReadingNumbersBooleansAndBgrColoursTheLegacyWay()
         {
             string path = PathOf("legacy.xml");
             File.WriteAllText(path, Legacy);
@@ -323,18 +323,6 @@ namespace TalleRen.Tests
                 "CityBox GroupHeader1 0 0 3000 300 =City",
                 "Person Detail 300 0 4000 300 =Name & \" \" & Age",
             }, r.Fields.Cast<Field>().Select(f => $"{f.Name} {f.Section} {f.Left} {f.Top} {f.Width} {f.Height} {(f.Text.IsExpression ? "=" + f.Text.Expression : f.Text.Value)}"));
-
-            r.Load("New");  // read the legacy way again
-            Assert.Equal(("New", "Only", "x"), (r.ReportName, r.Fields[0].Name, ((Field)r.Fields[0]).Text.Expression));
-        }
-
-        [Fact]
-        public void LegacyImport_ReadsNumbersBooleansAndBgrColours_TheLegacyWay()
-        {
-            string path = PathOf("legacy.xml");
-            File.WriteAllText(path, Legacy);
-            var r = TestReports.New();
-            r.Load(path, "Old");
             var title = (Field)r.Fields["Title"];
             var city = (Field)r.Fields["CityBox"];
             var person = (Field)r.Fields["Person"];
@@ -352,8 +340,10 @@ namespace TalleRen.Tests
             Assert.Equal(0, ((C1SolidBrush)city.Background).Color.A);
             // a definition older than the current version gets normal line spacing; the current one keeps its own
             Assert.Equal(100.0, title.LineSpacing);
-            r.Load("New");
-            Assert.Equal(150.0, ((Field)r.Fields[0]).LineSpacing);
+
+            r.Load("New");  // read the legacy way again
+            var only = (Field)r.Fields[0];
+            Assert.Equal(("New", "Only", "x", 150.0), (r.ReportName, only.Name, only.Text.Expression, only.LineSpacing));
         }
     }
 }

@@ -22,6 +22,14 @@ namespace TalleRen.Tests
             return r;
         }
 
+        /// <summary>Adds a group with its header and footer sections, through the collection's ICollection Add.</summary>
+        public static Group AddGroup(FlexReport r, string name, string groupBy, SortEnum sort)
+        {
+            var g = new Group { Name = name, GroupBy = groupBy, Sort = sort };
+            ((ICollection<Group>)r.Groups).Add(g);
+            return g;
+        }
+
         /// <summary>Adds a text field showing <paramref name="expression"/> to a section.</summary>
         public static TextField AddText(FlexReport r, SectionTypeEnum section, string expression, double top = 0)
         {

@@ -20,7 +20,6 @@ namespace C1.Document
         private bool _paginated = true;
         private int _busy;
         private C1DocumentSourceBusyState _busyState;
-        private readonly List<LogEntry> _log = new List<LogEntry>();
 
         protected C1DocumentSource()
         {
@@ -84,23 +83,12 @@ namespace C1.Document
         /// <summary>The name of the document.</summary>
         public abstract string DocumentName { get; }
 
-        /// <summary>Messages logged while the document was built (warnings and handled errors).</summary>
-        public IList<LogEntry> Log
-        {
-            get { return _log; }
-        }
-
         /// <summary>Raised when an asynchronous generation ends (with its error, or cancelled).</summary>
         public event EventHandler<AsyncCompletedEventArgs> GenerateCompleted;
 
-        /// <summary>Adds a message to <see cref="Log"/>; <paramref name="args"/>, when given, are formatted into it.</summary>
+        /// <summary>Logs a message of the build; nothing reads the log here, so the messages are not kept.</summary>
         public void AddToLog(LogEntrySeverity severity, string message, params object[] args)
         {
-            string text = args != null && args.Length > 0 ? string.Format(message, args) : message;
-            lock (_log)
-            {
-                _log.Add(new LogEntry(severity, text));
-            }
         }
 
         protected void FirePageCountChanged()
@@ -141,10 +129,6 @@ namespace C1.Document
         /// <summary>Prepares a generation; called before the pages are built. Overrides call the base first.</summary>
         public virtual void BeginGenerate()
         {
-            lock (_log)
-            {
-                _log.Clear();
-            }
         }
 
         /// <summary>Builds the pages.</summary>

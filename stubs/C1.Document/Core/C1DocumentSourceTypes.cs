@@ -71,22 +71,4 @@ namespace C1.Document
         Warning,
         Error,
     }
-
-    /// <summary>One entry of a document source's log.</summary>
-    public class LogEntry
-    {
-        public LogEntry(LogEntrySeverity severity, string message)
-        {
-            Severity = severity;
-            Message = message;
-        }
-
-        public LogEntrySeverity Severity { get; private set; }
-        public string Message { get; private set; }
-
-        public override string ToString()
-        {
-            return Severity + ": " + Message;
-        }
-    }
 }

@@ -156,8 +156,6 @@ namespace C1.Document
             _page = page;
         }
 
-        public RenderFragment ParentFragment { get { return _parent; } }
-
         protected override void InsertItem(int index, RenderFragment item)
         {
             base.InsertItem(index, item);

@@ -385,20 +385,6 @@ namespace C1.Document
         {
             return null;
         }
-
-        /// <summary>The image shown: <see cref="Image"/>, else the named image of the document's dictionary.</summary>
-        public GrapeCity.Documents.Drawing.IImage GetImage(C1Document document)
-        {
-            if (Image != null)
-                return Image;
-            if (document != null && !string.IsNullOrEmpty(ImageName))
-            {
-                DictionaryImage di = document.Dictionary[ImageName] as DictionaryImage;
-                if (di != null)
-                    return di.Image;
-            }
-            return null;
-        }
     }
 
     /// <summary>A barcode of some kind showing a text.</summary>

@@ -96,60 +96,13 @@ namespace C1.Document
         public override ShapeType ShapeType { get { return ShapeType.Ellipse; } }
     }
 
-    /// <summary>A rectangle with rounded corners; the radii are fractions of the width and height.</summary>
     public class RoundRectangleShape : ShapeBase
     {
-        private double _radiusX = 0.1, _radiusY = 0.1;
-
         public override ShapeType ShapeType { get { return ShapeType.RoundRectangle; } }
-
-        public double RadiusX
-        {
-            get { return _radiusX; }
-            set { if (_radiusX != value) { _radiusX = value; OnPropertyChanged("RadiusX"); } }
-        }
-
-        public double RadiusY
-        {
-            get { return _radiusY; }
-            set { if (_radiusY != value) { _radiusY = value; OnPropertyChanged("RadiusY"); } }
-        }
-
-        protected override void WriteProps(C1WriterBase w)
-        {
-            w.WriteObject("RadiusX", _radiusX);
-            w.WriteObject("RadiusY", _radiusY);
-        }
-
-        protected override void ReadShapeProp(C1ReaderBase r)
-        {
-            if (r.PropName == "RadiusX") _radiusX = r.ReadDouble();
-            else if (r.PropName == "RadiusY") _radiusY = r.ReadDouble();
-        }
     }
 
-    /// <summary>A straight line across the bounds: from top-left to bottom-right, or bottom-left to top-right when <see cref="Slant"/> is set.</summary>
     public class LineShape : ShapeBase
     {
-        private bool _slant;
-
         public override ShapeType ShapeType { get { return ShapeType.Line; } }
-
-        public bool Slant
-        {
-            get { return _slant; }
-            set { if (_slant != value) { _slant = value; OnPropertyChanged("Slant"); } }
-        }
-
-        protected override void WriteProps(C1WriterBase w)
-        {
-            if (_slant)
-                w.WriteObject("Slant", _slant);
-        }
-
-        protected override void ReadShapeProp(C1ReaderBase r)
-        {
-            if (r.PropName == "Slant") _slant = r.ReadBool();
-        }
     }
 }

@@ -432,8 +432,6 @@ namespace C1.Document
     /// <summary>Base of the brushes that fill backgrounds.</summary>
     public abstract class C1Brush : VisualPrimitive
     {
-        /// <summary>A representative color of the brush (used where only one color can be drawn).</summary>
-        public abstract Color MainColor { get; }
     }
 
     /// <summary>A brush of one color.</summary>
@@ -465,8 +463,6 @@ namespace C1.Document
                 OnPropertyChanged("Color");
             }
         }
-
-        public override Color MainColor { get { return _color; } }
 
         public override bool Compare(VisualPrimitive other)
         {
@@ -511,8 +507,6 @@ namespace C1.Document
             get { return _endPoint; }
             set { _endPoint = value; OnPropertyChanged("EndPoint"); }
         }
-
-        public override Color MainColor { get { return _startColor; } }
 
         public override bool Compare(VisualPrimitive other)
         {
