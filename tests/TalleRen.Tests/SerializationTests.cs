@@ -343,7 +343,7 @@ namespace TalleRen.Tests
 
             r.Load("New");  // read the legacy way again
             var only = (Field)r.Fields[0];
-            Assert.Equal(("New", "Only", "x", 150.0), (r.ReportName, only.Name, only.Text.Expression, only.LineSpacing));
+            Assert.Equal(("New", "Only", "x", 150.0, path), (r.ReportName, only.Name, only.Text.Expression, only.LineSpacing, r.FileName));
         }
     }
 }
