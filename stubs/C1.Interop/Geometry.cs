@@ -85,15 +85,6 @@ namespace C1.Interop
             return r.Left < Right && Left < r.Right && r.Top < Bottom && Top < r.Bottom;
         }
 
-        public static Rect Intersect(Rect a, Rect b)
-        {
-            double l = Math.Max(a.Left, b.Left), t = Math.Max(a.Top, b.Top);
-            double r = Math.Min(a.Right, b.Right), bt = Math.Min(a.Bottom, b.Bottom);
-            if (r < l || bt < t)
-                return new Rect();
-            return new Rect(l, t, r - l, bt - t);
-        }
-
         public bool Equals(Rect other) { return X == other.X && Y == other.Y && Width == other.Width && Height == other.Height; }
         public override bool Equals(object obj) { return obj is Rect && Equals((Rect)obj); }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Width, Height); }

@@ -82,7 +82,7 @@ namespace C1.Document
         /// <summary>
         /// Draws the page onto <paramref name="g"/> plainly: each fragment as a dotted box holding its text (a picture,
         /// shape or chart as its bare box, a bar code as a box with its text). <paramref name="origin"/> is where the page's
-        /// top-left goes (document units); <paramref name="clip"/>, when given, limits drawing to fragments that meet it.
+        /// top-left goes (document units); the whole page is drawn, whatever <paramref name="clip"/> says.
         /// </summary>
         public void Draw(C1ExportGraphics g, Point origin, Rect? clip, object options, DrawAttrs attrs)
         {
@@ -91,7 +91,7 @@ namespace C1.Document
             if ((attrs & DrawAttrs.Whiten) != 0)
                 g.FillRectangle(ToDevice(new Rect(origin.X, origin.Y, FullWidth, FullHeight), scale), Color.White);
             foreach (RenderFragment f in _fragments)
-                DrawFragment(g, scale, f, origin.X, origin.Y, clip);
+                DrawFragment(g, scale, f, origin.X, origin.Y);
         }
 
         private static RectangleF ToDevice(Rect r, double scale)
@@ -100,13 +100,11 @@ namespace C1.Document
         }
 
         /// <summary>Draws a fragment whose parent's top-left is at (ox, oy), then its children.</summary>
-        private static void DrawFragment(C1ExportGraphics g, double scale, RenderFragment f, double ox, double oy, Rect? clip)
+        private static void DrawFragment(C1ExportGraphics g, double scale, RenderFragment f, double ox, double oy)
         {
             if (f == null)
                 return;
             Rect r = new Rect(ox + f.Bounds.X, oy + f.Bounds.Y, f.Bounds.Width, f.Bounds.Height);
-            if (clip.HasValue && !clip.Value.IntersectsWith(r))
-                return;
             Style s = f.RenderObject != null ? f.RenderObject.Style : new Style();
             RectangleF box = ToDevice(r, scale);
             g.DrawRectangle(box, Color.Gray, 0.5f);
@@ -115,7 +113,7 @@ namespace C1.Document
                 g.DrawString(text, s.FontName, s.FontSize, s.ForeColor, box.X, (float)(box.Y + s.FontSize * g.DpiY / 72d), box);
             if (f.HasChildFragments)
                 foreach (RenderFragment c in f.ChildFragments)
-                    DrawFragment(g, scale, c, r.X, r.Y, clip);
+                    DrawFragment(g, scale, c, r.X, r.Y);
         }
 
         #endregion
