@@ -330,7 +330,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
                         }
                         return null;
                     }
-                    return new FlowSplitPosition { Position = adjSplitPosition, Index = childIndex, CarriedBricks = stubBricks }; // it could be split here
+                    return new FlowSplitPosition { Position = adjSplitPosition + TopOffset, Index = childIndex, CarriedBricks = stubBricks }; // it could be split here
                 }
                 else
                 {
