@@ -488,9 +488,9 @@ namespace TalleRen
       // A node without a CustomField child keeps only the base import, and every barcode setting
       // stays at its constructor default.
       if (customField == null) return;
-      // Any imported node that has a CustomField child becomes Code128_Alpha, which replaces the
-      // Qrcode default. The QR settings below are still copied into the options.
-      _BarCode = C1.Document.BarCodeEnum.Code128_Alpha;
+      // Any imported node that has a CustomField child becomes Qrcode, and the QR settings below
+      // are copied into the options.
+      _BarCode = C1.Document.BarCodeEnum.Qrcode;
       // In a legacy report, Calculated decides whether Text is read as a script expression or as a
       // literal value.
       if (Legacy.Utils.ReadBool(node, "Calculated", false))
