@@ -250,6 +250,7 @@ namespace TalleRen {
         _parent.ResetCheckedImageCache();
         _parent.ResetUncheckedImageCache();
         _parent.ResetIndeterminateImageCache();
+        _parent.ResetCheckMarkStyleCache();
         OnPropertyChanged("Style");
       }
     }
