@@ -24,6 +24,7 @@ namespace TalleRen
 		{
 			m_Table = table;
 			int statColumn = m_Table.Columns.Count;
+			List<int> calcColumns = new List<int>();
 
 			// append calculated fields
 			foreach (CalculatedField field in Source.CalculatedFields)
@@ -31,10 +32,11 @@ namespace TalleRen
 				if (m_Table.Columns.IndexOf(field.Name) >= 0)
 				{
 					Report.AddToLog(LogEntrySeverity.Warning, Strings.DataSourceFieldAlreadyExists, field.Name, Source.Name);
+					calcColumns.Add(-1);
 				}
 				else
 				{
-					m_Table.Columns.Add(field.Name, field.Type);
+					calcColumns.Add(m_Table.Columns.Add(field.Name, field.Type).Ordinal);
 				}
 			}
 
@@ -96,7 +98,7 @@ namespace TalleRen
 					for (int i = 0; i < Source.CalculatedFields.Count; i++)
 					{
 						CalculatedField col = Source.CalculatedFields[i];
-						if (!string.IsNullOrEmpty(col.Expression))
+						if (!string.IsNullOrEmpty(col.Expression) && calcColumns[i] >= 0)
 						{
 							statColumnExp[i] = reportScript.Parse(col.Expression);
 							if (statColumnExp[i] == null)
@@ -118,11 +120,11 @@ namespace TalleRen
 								reportScript.Evaluate(statColumnExp[i].Expression, null, out val);
 								if (val == null)
 								{
-									m_View[m_Current][i + statColumn] = DBNull.Value;
+									m_View[m_Current][calcColumns[i]] = DBNull.Value;
 								}
 								else
 								{
-									m_View[m_Current][i + statColumn] = val;
+									m_View[m_Current][calcColumns[i]] = val;
 								}
 							}
 						}
