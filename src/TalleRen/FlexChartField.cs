@@ -887,12 +887,15 @@ namespace TalleRen
 				data_Simple.BuildInto(this, chartData, data_Group == null);
 			if (data_XDocs != null)
 			{
-				// Data-source series supply X labels only when they are the only builders; every
-				// data-source builder is then given the flag, so their labels are appended in
-				// turn.
+				// Data-source series supply X labels only when they are the only builders; only
+				// the first data-source builder is then given the flag, so labels come from one
+				// source.
 				bool xLabelExpressionExpected = data_Group == null && data_Simple == null;
 				foreach (DataSourceSeriesBuilder item in data_XDocs)
+				{
 					item.BuildInto(this, chartData, xLabelExpressionExpected);
+					xLabelExpressionExpected = false;
+				}
 			}
 
 			return chartData;
