@@ -678,8 +678,8 @@ namespace TalleRen
 					FontData fd = FontsList.FindFont(value.Font, true);
 					if (fd != null)
 					{
-						// If the matching entry is the value itself, it is left where it is.
-						if (fd != value)
+						// If the matching entry is already the default, it is left where it is.
+						if (fd != FontsList.Default)
 						{
 							FontsList.Remove(fd);
 							FontsList.Insert(0, fd);
