@@ -60,7 +60,7 @@ namespace TalleRen
 			{
 			    if (fontData.Font.Name.Equals(fontName))
 			    {
-                    if (firstRes != null && fontData.Font.Bold == bold && fontData.Font.Italic == italic)
+                    if (fontData.Font.Bold == bold && fontData.Font.Italic == italic)
                     {
                         return fontData;
                     }
@@ -92,7 +92,7 @@ namespace TalleRen
 
 				if (fontData.Font.Name.Equals(font.Name))
                 {
-                    if (firstRes != null && fontData.Font.Bold == font.Bold && fontData.Font.Italic == font.Italic)
+                    if (fontData.Font.Bold == font.Bold && fontData.Font.Italic == font.Italic)
                     {
                         return fontData;
                     }
