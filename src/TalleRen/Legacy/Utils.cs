@@ -41,8 +41,8 @@ namespace TalleRen.Legacy
         /// <returns>Value.</returns>
         public static PictureHolder ReadPictureHolder(XmlNodeWrapperBase node, string name, TalleRen.FlexReport report, PictureHolder defValue)
         {
-            // The element is always looked up as "Picture", whatever name is passed in.
-            XmlNodeWrapperBase subNode = node.SelectSingleNode("Picture");
+            // The element is looked up by the name that is passed in.
+            XmlNodeWrapperBase subNode = node.SelectSingleNode(name);
             if (subNode == null)
             {
                 return defValue;
