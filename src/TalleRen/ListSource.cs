@@ -47,7 +47,7 @@ namespace TalleRen
 			List<PropertyInfo> list1 = new List<PropertyInfo>();
 			foreach (PropertyInfo pi in props)
 			{
-				if (pi.CanRead)
+				if (pi.CanRead && pi.GetIndexParameters().Length == 0)
 				{
 					list1.Add(pi);
 				}
