@@ -300,7 +300,7 @@ namespace TalleRen
                 return new PictureHolder() { _image = img, _type = PictureHolderType.Image };
 
             string s = value as string;
-            if (!string.IsNullOrEmpty(s))
+            if (!string.IsNullOrWhiteSpace(s))
             {
                 string str = s.Trim();
                 if (str[0] == '=')
