@@ -88,13 +88,14 @@ namespace TalleRen
 		/// <returns>A 32-bit signed integer hash code.</returns>
 		public override int GetHashCode()
 		{
-			// Combines the reference hashes of the dictionary and the array, not their contents,
-			// so two actions that Equals calls equal can still hash differently.
+			// Combines the entry count of the dictionary and the contents of the array,
+			// so two actions that Equals calls equal hash the same.
 			int hc = 0;
 			if (_parameterValues != null)
-				hc ^= _parameterValues.GetHashCode();
+				hc ^= _parameterValues.Count;
 			if (_reportTemplate != null)
-				hc ^= _reportTemplate.GetHashCode();
+				foreach (var b in _reportTemplate)
+					hc = unchecked(hc * 31 + b);
 			return hc;
 		}
 
