@@ -562,7 +562,7 @@ namespace TalleRen.Rendering
         {
             get
             {
-                if (!IsTopEdge && RenderObject.BordersSplitHorzMode == BordersSplitMode.None)
+                if (!IsTopEdge && RenderObject.BordersSplitVertMode == BordersSplitMode.None)
                     return 0d;
                 return Border.Top / 2d + Padding.Top;
             }
@@ -588,7 +588,7 @@ namespace TalleRen.Rendering
         {
             get
             {
-                if (!IsBottomEdge && RenderObject.BordersSplitHorzMode == BordersSplitMode.None)
+                if (!IsBottomEdge && RenderObject.BordersSplitVertMode == BordersSplitMode.None)
                     return 0d;
                 return Border.Bottom / 2d + Padding.Bottom;
             }
