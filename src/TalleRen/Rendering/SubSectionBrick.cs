@@ -130,7 +130,7 @@ namespace TalleRen.Rendering
 					};
 					// When borders are split, the bottom border size is taken off the field's
 					// allowed space after the split.
-					if (RenderObject.BordersSplitVertMode != BordersSplitMode.None)
+					if (bordersSplitMode != BordersSplitMode.None)
 						fieldRsp.AfterPosition -= bottomBorderSize;
 
 					// Only one entry is recorded per field; the dictionary throws if a field is
