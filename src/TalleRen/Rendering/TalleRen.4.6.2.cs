@@ -174,7 +174,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     bounds.Width = p.Position;
     if ((this.RenderObject.BordersSplitHorzMode != C1.Document.BordersSplitMode.None))
           {
-              this.Width = (this.Width + this.LeftOffset);
+              history = (history + this.LeftOffset);
               bounds.Width = (bounds.Width + this.RightOffset);
     }
     fragment.Bounds = bounds;
