@@ -320,7 +320,7 @@ namespace TalleRen {
         /// </summary>
         /// <param name="target">The URL, it may be an expression.</param>
         public ReportLinkTargetUrl(string target) : this() {
-            _url = (ScriptStringValue)target;
+            _url.SetProp((ScriptStringValue)target);
         }
 
         internal override bool ShouldSerialize() {
