@@ -414,7 +414,7 @@ namespace TalleRen.ScriptEngine
             double d;
             if (m_Script.TryToDbl(value, true, out d))
             {
-              int i = (int)m_Script.ToDbl(value);
+              int i = unchecked((int)(long)m_Script.ToDbl(value));
               // Numbers with no alpha byte are read as OLE colours, and those with an alpha byte
               // as OLE colours with alpha.
               Color color = (i & 0xFF000000) == 0 ? C1Colors.FromOle(i) : C1Colors.FromOleAlpha(i);
