@@ -265,7 +265,7 @@ namespace TalleRen
             get { return _expression; }
             set
             {
-                if (_expression == value)
+                if (_isExpression && _expression == value)
                     return;
                 _expression = value;
                 _expressionInfo = null;
