@@ -438,8 +438,12 @@ namespace TalleRen
 					delegate(C1ReaderBase r, ShapeField o)
 					{
 						// Reading writes the field directly, bypassing the Shape setter. The
-						// loaded shape therefore gets no PropertyChanged handler attached here.
+						// PropertyChanged handler is therefore moved to the loaded shape here.
+						if (o.m_shape != null)
+							o.m_shape.PropertyChanged -= o.Shape_PropertyChanged;
 						o.m_shape = r.ReadObject(null, null) as ShapeBase;
+						if (o.m_shape != null)
+							o.m_shape.PropertyChanged += o.Shape_PropertyChanged;
 					});
 				RegisterProp(Key_Line,
 					delegate(C1WriterBase w, ShapeField o)
