@@ -474,10 +474,9 @@ namespace TalleRen
             double sin = Math.Sin(angle * Math.PI / 180);
             double rotatedX = bounds.X * cos - bounds.Y * sin;
             double rotatedY = bounds.X * sin + bounds.Y * cos;
-            // Matrix3x2.CreateRotation takes radians, but it is passed the angle in degrees here,
-            // while cos and sin above use the converted value. Keep both in step with that when
-            // touching either.
-            System.Numerics.Matrix3x2 matrix = System.Numerics.Matrix3x2.CreateRotation(angle);
+            // Matrix3x2.CreateRotation takes radians, so it is passed the converted angle, as are
+            // cos and sin above. Keep both in step when touching either.
+            System.Numerics.Matrix3x2 matrix = System.Numerics.Matrix3x2.CreateRotation((float)(angle * Math.PI / 180));
             double scaleAngle = 0;
             C1.Interop.Point origin = C1.Document.Utils.ZeroPoint;
             // diagonal is the length of the bounds' diagonal, since Height / sin(atan2(H, W)) =
