@@ -12,7 +12,10 @@ internal class GroupBrick : SectionBrickBase
 
     public override TalleRen.Rendering.BrickBase CreateSame()
     {
-        return new GroupBrick();
+        return new GroupBrick()
+        {
+            Bricks = new TalleRen.Rendering.BrickCollection<TalleRen.Rendering.BrickBase>(),
+        };
     }
 
     public override void AssignFrom(TalleRen.Rendering.BrickBase source)
@@ -32,16 +35,9 @@ internal class GroupBrick : SectionBrickBase
 
     public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double pageSize, double y, double top, double bottom)
     {
+        // The base walks the children. Child Y is relative to the area inside the top offset, and
+        // the page limits are narrowed by both offsets before descending.
         base.VBuildBreaks(report, breaks, pageSize, y, top, bottom);
-        if (this.HasChildren == false)
-            return;
-
-        foreach (TalleRen.Rendering.BrickBase i in this.Children)
-        {
-            // Child Y is relative to the area inside the top offset. The page limits are narrowed
-            // by both offsets before descending.
-            i.VBuildBreaks(report, breaks, pageSize, y + this.TopOffset + i.Y, top + this.TopOffset, bottom - this.BottomOffset);
-        }
     }
 
     public override bool HasChildren
