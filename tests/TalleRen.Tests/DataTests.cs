@@ -158,11 +158,12 @@ namespace TalleRen.Tests
         [InlineData("SortDescending", "Eve 52|Cid 40|Ann 31|Bob 25|Dan 19")]
         [InlineData("MaxRecords", "Ann 31|Bob 25")]
         [InlineData("Calculated", "Ann 62|Bob 50|Cid 80|Dan 38|Eve 104")]
+        [InlineData("CalculatedAfterAColumnsName", "Ann 62|Bob 50|Cid 80|Dan 38|Eve 104")]
         public void FilterSortLimitAndCalculatedFieldShapeTheRecords(string kind, string expected)
         {
             var table = TestReports.People();
             var r = TestReports.New();
-            TestReports.AddText(r, SectionTypeEnum.Detail, kind == "Calculated" ? "Name & \" \" & Twice" : "Name & \" \" & Age");
+            TestReports.AddText(r, SectionTypeEnum.Detail, kind.StartsWith("Calculated") ? "Name & \" \" & Twice" : "Name & \" \" & Age");
             var ds = r.DataSource;
             ds.Recordset = table;
             switch (kind)
@@ -172,11 +173,27 @@ namespace TalleRen.Tests
                 case "SortDescending": ds.SortDefinitions.Add(new SortDefinition("Age", SortDirection.Descending)); break;
                 case "MaxRecords": ds.MaxRecords = 2; break;
                 case "Calculated": ds.CalculatedFields.Add(new CalculatedField("Twice", typeof(int), "Age * 2")); break;
+                case "CalculatedAfterAColumnsName":
+                    // a calculated field named like a column of the table is left out; the next one still gets its values
+                    ds.CalculatedFields.Add(new CalculatedField("Age", typeof(int), "0"));
+                    ds.CalculatedFields.Add(new CalculatedField("Twice", typeof(int), "Age * 2"));
+                    break;
             }
             Assert.Equal(expected, Texts(r));
             // The caller's own table keeps its columns and rows.
             Assert.Equal(3, table.Columns.Count);
             Assert.Equal(5, table.Rows.Count);
+        }
+
+        // A filtered list of strings is read into a table of the strings' properties; the indexer is not one of them.
+        [Fact]
+        public void ListOfStringsIsFilteredByTheirLength()
+        {
+            var r = TestReports.New();
+            TestReports.AddText(r, SectionTypeEnum.Detail, "Length");
+            r.DataSource.Recordset = new List<string> { "Ann", "Cora", "Ivan" };
+            r.DataSource.Filter = "Length > 3";
+            Assert.Equal("4|4", Texts(r));
         }
 
         [Fact]

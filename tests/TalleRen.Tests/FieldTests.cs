@@ -285,6 +285,25 @@ namespace TalleRen.Tests
             Assert.Equal(("People", "Name", 60d, C1.Chart.Position.Bottom), (c.Header.Content, c.AxisX.Title, c.AxisY.Max, c.Legend.Position));
         }
 
+        // Series of two data sources: the X labels are read once, from the first source.
+        [Fact]
+        public void ChartSeriesOfTwoDataSourcesShareOneSetOfLabels()
+        {
+            var r = People();
+            r.Sections.Header.Visible = true;
+            r.Sections.Header.Height = 3000;
+            var chart = Add(r, new FlexChartField(), 0, 0, 5000, 3000, SectionTypeEnum.Header);
+            chart.XLabelExpression = "Name";
+            foreach (var name in new[] { "A", "B" })
+            {
+                r.DataSources.Add(new DataSource { Name = name, Recordset = TestReports.People() });
+                chart.Series.Add(new ReportSeries { Name = "S" + name, YExpression = "Age", DataSourceName = name });
+            }
+
+            var c = Assert.IsType<DocChart>(Assert.Single(Rendered<RenderFlexChartFragment>(r)).RenderObject.Chart);
+            Assert.Equal(new object[] { "Ann", "Bob", "Cid", "Dan", "Eve" }, c.XItems);
+        }
+
         // Values grouped by a category expression, or read from a data source of the chart's own.
         [Theory]
         [InlineData(false, "Oslo,Rome", "123,44")]

@@ -14,6 +14,22 @@ namespace TalleRen.Tests
             Assert.Contains("license key is invalid or missing", ex.Message);
         }
 
+        // Setting the report font to a font of its list moves that entry to the front; a font of the same name and
+        // style finds the entry of that style, so no copy is added.
+        [Fact]
+        public void ReportFontTakesTheListedEntryOfItsStyle()
+        {
+            var r = new FlexReport("tests");
+            r.Fonts.Add(new FontData(new C1.Util.Font("Arial", 10), FontEmbedType.None));
+            r.Fonts.Add(new FontData(new C1.Util.Font("Arial", 10, C1.Util.FontStyle.Bold), FontEmbedType.None));
+            r.Fonts.Add(new FontData(new C1.Util.Font("Courier New", 10), FontEmbedType.None));
+
+            r.Font = r.Fonts[2];
+            Assert.Equal("Courier New", r.Font.Font.Name);
+            r.Font = new FontHolder(new C1.Util.Font("Arial", 12, C1.Util.FontStyle.Bold));
+            Assert.Equal((3, "Arial", true), (r.Fonts.Count, r.Font.Font.Name, r.Font.Font.Bold));
+        }
+
         [Fact]
         public void ExampleLoadsRendersAndExports()
         {

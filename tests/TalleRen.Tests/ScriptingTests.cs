@@ -117,6 +117,18 @@ namespace TalleRen.Tests
             Assert.Equal(expected, Eval(r, expression));
         }
 
+        // A constant set over an expression, then the same expression again: the field evaluates it again.
+        [Fact]
+        public void ExpressionSetAgainAfterAConstant_IsEvaluated()
+        {
+            var r = TestReports.New();
+            r.DataSource.Recordset = TestReports.People();
+            var f = TestReports.AddText(r, SectionTypeEnum.Detail, "Name");
+            f.Text.Value = "x";
+            f.Text.Expression = "Name";
+            Assert.Equal("Ann|Bob|Cid|Dan|Eve", string.Join("|", TestReports.RenderTexts(r)));
+        }
+
         [Fact]
         public void GlobalFunction_IsCalledFromFieldExpression()
         {

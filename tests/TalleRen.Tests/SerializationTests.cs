@@ -299,6 +299,7 @@ namespace TalleRen.Tests
     <Name>New</Name>
     <Fields>
       <Field><Name>Only</Name><Section>0</Section><Width>1000</Width><Height>300</Height><Text>x</Text><Calculated>-1</Calculated><LineSpacing>150</LineSpacing></Field>
+      <Field><Name>Code</Name><Section>0</Section><Text>x</Text><CustomField asm=""Legacy.Fields"" class=""Legacy.Fields.QRCode""/></Field>
     </Fields>
   </Report>
 </Reports>";
@@ -344,6 +345,8 @@ namespace TalleRen.Tests
             r.Load("New");  // read the legacy way again
             var only = (Field)r.Fields[0];
             Assert.Equal(("New", "Only", "x", 150.0, path), (r.ReportName, only.Name, only.Text.Expression, only.LineSpacing, r.FileName));
+            // a QR code custom field becomes a QR bar code
+            Assert.Equal(BarCodeEnum.Qrcode, ((BarCodeField)r.Fields[1]).BarCode);
         }
     }
 }
