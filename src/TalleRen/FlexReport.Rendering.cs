@@ -252,10 +252,10 @@ namespace TalleRen {
 			RenderState.RenderStateNode interval = detail.Pop();
 			// Worked example: Level 10 and Bookmark 4 give the header Slot 5 and the footer Slot
 			// -5. The two slots always have opposite signs.
-			if (headerRow != null && headerRow.PrintOnBottom) {
+			if (headerRow != null && headerRow.Repeat) {
 				headerRow.Slot = interval.Level - interval.Bookmark - 1;
 			}
-			if (footer != null && footer.PrintOnBottom) {
+			if (footer != null && footer.Repeat) {
 				footer.Slot = interval.Bookmark - interval.Level + 1;
 			}
 			// An outline level is closed only when one was opened above.

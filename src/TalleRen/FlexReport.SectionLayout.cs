@@ -22,10 +22,10 @@ namespace TalleRen
 
 		private double ComputeSectionHeight(SectionBrick sectionBrick)
 		{
-			// A keep-together section must fit whole. Otherwise only the part up to and including
-			// the first bottom-printed sub-section has to fit, because that sub-section goes to
-			// the page bottom anyway.
-			if (sectionBrick.KeepTogether) return sectionBrick.Height;
+			// A section printed at the page bottom must fit whole. Otherwise only the part up to
+			// and including the first bottom-printed sub-section has to fit, because that
+			// sub-section goes to the page bottom anyway.
+			if (sectionBrick.PrintAtPageBottom) return sectionBrick.Height;
 			// Height up to the first sub-section that is printed at the page bottom.
 			double height = 0;
 			for (int i = 0; i < sectionBrick.SubSections.Count; i++)
@@ -50,10 +50,10 @@ namespace TalleRen
 
 		private void PlaceSection(SectionBrick sectionBrick, ColumnLayoutState column, double left, double top, double right, double bottom)
 		{
-			if (sectionBrick.KeepTogether)
+			if (sectionBrick.PrintAtPageBottom)
 			{
-				// A keep-together section is anchored to the bottom edge and clipped to the
-				// available height.
+				// A section printed at the page bottom is anchored to the bottom edge and clipped to
+				// the available height.
 				double height = Math.Min(bottom - top, sectionBrick.Height);
 				sectionBrick.Bounds = new C1.Interop.Rect(left, bottom - height, right - left, height);
 				double y = 0;

@@ -224,8 +224,8 @@ namespace TalleRen
             var rsec = new SectionBrick(this);
             rsec.SectionType = Type;
             rsec.SplitMode = SplitBehavior;
-            rsec.PrintOnBottom = Repeat;
-            rsec.KeepTogether = PrintAtPageBottom;
+            rsec.Repeat = Repeat;
+            rsec.PrintAtPageBottom = PrintAtPageBottom;
             // Report and page headers and footers never take part in the multi-column layout,
             // whatever UseColumnLayout says.
             if (_type == SectionTypeEnum.Footer || _type == SectionTypeEnum.Header || _type == SectionTypeEnum.PageFooter || _type == SectionTypeEnum.PageHeader)

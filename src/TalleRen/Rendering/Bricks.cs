@@ -103,8 +103,8 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   /// Bit values passed to GetFlag and SetFlag. Each flag needs its own bit, and ExtraFlag takes the
   /// next one.
   /// </summary>
-  private const int FlagKeepTogether = 4;
-  private const int FlagPrintOnBottom = 8;
+  private const int FlagPrintAtPageBottom = 4;
+  private const int FlagRepeat = 8;
   public int Slot;
   internal const int ExtraFlag = 16;
   
@@ -146,8 +146,8 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     fragment.RenderFragment = new C1.Document.RenderAreaFragment(fragment.RenderObject);
     fragment.SplitMode = this.SplitMode;
     fragment.SectionType = this.SectionType;
-    fragment.PrintOnBottom = this.PrintOnBottom;
-    fragment.KeepTogether = this.KeepTogether;
+    fragment.Repeat = this.Repeat;
+    fragment.PrintAtPageBottom = this.PrintAtPageBottom;
     fragment.ForcePageBreak = this.ForcePageBreak;
     fragment.Owner = this.Owner;
     fragment.TopIndex = this.TopIndex;
@@ -188,14 +188,14 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   
   /// <summary>
   /// The base split makes the fragment; the section settings are copied here so both halves keep
-  /// the same keep-together, print-on-bottom, forced-break and owner values.
+  /// the same repeat, print-at-page-bottom, forced-break and owner values.
   /// </summary>
   protected override TalleRen.Rendering.BrickBase VSplitInt(TalleRen.Rendering.SplitPositionBase p)
   {
     SectionBrick fragment = ((SectionBrick)(base.VSplitInt(p)));
     fragment.SectionType = this.SectionType;
-    fragment.PrintOnBottom = this.PrintOnBottom;
-    fragment.KeepTogether = this.KeepTogether;
+    fragment.Repeat = this.Repeat;
+    fragment.PrintAtPageBottom = this.PrintAtPageBottom;
     fragment.ForcePageBreak = this.ForcePageBreak;
     fragment.Owner = this.Owner;
     return fragment;
@@ -299,27 +299,27 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     }
   }
   
-  public bool KeepTogether
+  public bool PrintAtPageBottom
   {
     get
     {
-      return this.GetFlag(FlagKeepTogether);
+      return this.GetFlag(FlagPrintAtPageBottom);
     }
     set
     {
-      this.SetFlag(FlagKeepTogether, value);
+      this.SetFlag(FlagPrintAtPageBottom, value);
     }
   }
   
-  public bool PrintOnBottom
+  public bool Repeat
   {
     get
     {
-      return this.GetFlag(FlagPrintOnBottom);
+      return this.GetFlag(FlagRepeat);
     }
     set
     {
-      this.SetFlag(FlagPrintOnBottom, value);
+      this.SetFlag(FlagRepeat, value);
     }
   }
   
