@@ -32,11 +32,11 @@ namespace TalleRen.Rendering
         {
             double splitPosition;
             double contentSplitPosition;
-            double offsetBefore = operation.GetLeftSpace(this);
-            double offsetAfter = operation.GetTopPadding(this);
+            double offsetBefore = operation.GetNearOffset(this);
+            double offsetAfter = operation.GetFarOffset(this);
             BordersSplitMode mode = operation.GetBordersSplitMode(this);
-            if (!PrepareSplit(rsp, splitContext, operation.GetSplitBehavior(this), mode, operation.GetTopSpace(this),
-                    offsetBefore, operation.GetTopPadding(this), out splitPosition, out contentSplitPosition))
+            if (!PrepareSplit(rsp, splitContext, operation.GetSplitBehavior(this), mode, operation.GetSize(this),
+                    offsetBefore, operation.GetFarOffset(this), out splitPosition, out contentSplitPosition))
                 return null;
 
             FieldSplitPositionBase sp = operation.ComputeFieldSplitPosition(this, contentSplitPosition, rsp, splitContext);
@@ -104,7 +104,7 @@ namespace TalleRen.Rendering
         /// <returns>отрезанная часть блока</returns>
         protected override BrickBase VSplitInt(SplitPositionBase sp)
         {
-            return CommonSplit((FieldSplitPositionBase)sp, BrickLayoutStrategy.Flow);
+            return CommonSplit((FieldSplitPositionBase)sp, BrickLayoutStrategy.Vertical);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace TalleRen.Rendering
         /// <returns>отрезанная часть блока</returns>
         protected override BrickBase HSplitInt(SplitPositionBase sp)
         {
-            return CommonSplit((FieldSplitPositionBase)sp, BrickLayoutStrategy.Section);
+            return CommonSplit((FieldSplitPositionBase)sp, BrickLayoutStrategy.Horizontal);
         }
 
         public override void AssignFrom(BrickBase source)
@@ -156,12 +156,12 @@ namespace TalleRen.Rendering
 
         public override SplitPositionBase VFindSplitPosition(RequestedSplitPosition rsp, SplitContext splitContext)
         {
-            return CommonFindSplitPosition(rsp, splitContext, BrickLayoutStrategy.Flow);
+            return CommonFindSplitPosition(rsp, splitContext, BrickLayoutStrategy.Vertical);
         }
 
         public override SplitPositionBase HFindSplitPosition(RequestedSplitPosition rsp, SplitContext splitContext)
         {
-            return CommonFindSplitPosition(rsp, splitContext, BrickLayoutStrategy.Section);
+            return CommonFindSplitPosition(rsp, splitContext, BrickLayoutStrategy.Horizontal);
         }
     }
 }

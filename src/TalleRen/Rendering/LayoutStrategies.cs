@@ -6,11 +6,10 @@ using TalleRen;
 using TalleRen.Rendering;
 
 /// <summary>
-/// Horizontal split strategy. Members named for the vertical axis map onto horizontal quantities:
-/// top space reads width, Y sets X, height sets width, first and last pieces are the left and right
-/// edges.
+/// Horizontal split strategy: size is width, position is X, the near and far sides are left and
+/// right, and the first and last pieces are the left and right edges.
 /// </summary>
-internal class SectionLayout : BrickLayoutStrategy
+internal class HorizontalLayout : BrickLayoutStrategy
 {
 	public override void ApplyTextBrickFlag(TextBrick textBrick, bool value)
 	{
@@ -32,32 +31,32 @@ internal class SectionLayout : BrickLayoutStrategy
 		return brick.RenderObject.BordersSplitHorzMode;
 	}
 
-	public override double GetTopSpace(BrickBase brick)
+	public override double GetSize(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Width;
 	}
 
-	public override double GetBottomSpace(BrickBase brick)
+	public override double GetClientSize(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Width - brick.LeftOffset - brick.RightOffset;
 	}
 
-	public override double GetLeftSpace(BrickBase brick)
+	public override double GetNearOffset(BrickBase brick)
 	{
 		return brick.LeftOffset;
 	}
 
-	public override double GetRightSpace(BrickBase brick)
+	public override double GetNearEdge(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.X;
 	}
 
-	public override double GetTopPadding(BrickBase brick)
+	public override double GetFarOffset(BrickBase brick)
 	{
 		return brick.RightOffset;
 	}
 
-	public override double GetBottomPadding(BrickBase brick)
+	public override double GetFarEdge(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Right;
 	}
@@ -82,12 +81,12 @@ internal class SectionLayout : BrickLayoutStrategy
 		brick.IsRightEdge = value;
 	}
 
-	public override void SetPositionY(BrickBase brick, double value)
+	public override void SetPosition(BrickBase brick, double value)
 	{
 		brick.X = value;
 	}
 
-	public override void SetPositionX(BrickBase brick, double value)
+	public override void SetSize(BrickBase brick, double value)
 	{
 		brick.Width = value;
 	}
@@ -111,7 +110,7 @@ internal class SectionLayout : BrickLayoutStrategy
 	/// <summary>
 	/// Must agree with the remaining width that ApplySplit gives origBrick.
 	/// </summary>
-	public override double GetSplitHeight(BrickBase brick, SplitPositionBase sp)
+	public override double GetRemainderSize(BrickBase brick, SplitPositionBase sp)
 	{
 		if (brick.RenderObject.BordersSplitHorzMode != BordersSplitMode.NoSplit)
 			return brick.Width - sp.Position + brick.LeftOffset;
@@ -189,12 +188,12 @@ internal class SectionLayout : BrickLayoutStrategy
 		return AnchorEnum.Top;
 	}
 
-	public override double GetFieldTop(FieldBrickBase brick)
+	public override double GetFieldTopAnchorOffset(FieldBrickBase brick)
 	{
 		return 0;
 	}
 
-	public override double GetFieldHeight(FieldBrickBase brick)
+	public override double GetFieldBottomAnchorOffset(FieldBrickBase brick)
 	{
 		return 0;
 	}
@@ -202,9 +201,9 @@ internal class SectionLayout : BrickLayoutStrategy
 }
 
 /// <summary>
-/// Vertical split strategy, mirroring SectionLayout with heights, Y and top and bottom offsets.
+/// Vertical split strategy, mirroring HorizontalLayout with heights, Y and top and bottom offsets.
 /// </summary>
-internal class FlowLayout : BrickLayoutStrategy
+internal class VerticalLayout : BrickLayoutStrategy
 {
 	public override void ApplyTextBrickFlag(TextBrick textBrick, bool value)
 	{
@@ -226,32 +225,32 @@ internal class FlowLayout : BrickLayoutStrategy
 		return brick.RenderObject.BordersSplitVertMode;
 	}
 
-	public override double GetTopSpace(BrickBase brick)
+	public override double GetSize(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Height;
 	}
 
-	public override double GetBottomSpace(BrickBase brick)
+	public override double GetClientSize(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Height - brick.TopOffset - brick.BottomOffset;
 	}
 
-	public override double GetLeftSpace(BrickBase brick)
+	public override double GetNearOffset(BrickBase brick)
 	{
 		return brick.TopOffset;
 	}
 
-	public override double GetRightSpace(BrickBase brick)
+	public override double GetNearEdge(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Y;
 	}
 
-	public override double GetTopPadding(BrickBase brick)
+	public override double GetFarOffset(BrickBase brick)
 	{
 		return brick.BottomOffset;
 	}
 
-	public override double GetBottomPadding(BrickBase brick)
+	public override double GetFarEdge(BrickBase brick)
 	{
 		return brick.RenderFragment.Bounds.Bottom;
 	}
@@ -276,12 +275,12 @@ internal class FlowLayout : BrickLayoutStrategy
 		brick.IsBottomEdge = value;
 	}
 
-	public override void SetPositionY(BrickBase brick, double value)
+	public override void SetPosition(BrickBase brick, double value)
 	{
 		brick.Y = value;
 	}
 
-	public override void SetPositionX(BrickBase brick, double value)
+	public override void SetSize(BrickBase brick, double value)
 	{
 		brick.Height = value;
 	}
@@ -298,7 +297,7 @@ internal class FlowLayout : BrickLayoutStrategy
 		return r;
 	}
 
-	public override double GetSplitHeight(BrickBase brick, SplitPositionBase sp)
+	public override double GetRemainderSize(BrickBase brick, SplitPositionBase sp)
 	{
 		if (brick.RenderObject.BordersSplitVertMode != BordersSplitMode.NoSplit)
 			return brick.Height - sp.Position + brick.TopOffset;
@@ -371,12 +370,12 @@ internal class FlowLayout : BrickLayoutStrategy
 		return brick.Anchor;
 	}
 
-	public override double GetFieldTop(FieldBrickBase brick)
+	public override double GetFieldTopAnchorOffset(FieldBrickBase brick)
 	{
 		return brick.TopAnchorOffset;
 	}
 
-	public override double GetFieldHeight(FieldBrickBase brick)
+	public override double GetFieldBottomAnchorOffset(FieldBrickBase brick)
 	{
 		return brick.BottomAnchorOffset;
 	}

@@ -44,13 +44,13 @@ namespace TalleRen.Rendering
 }
 
 /// <summary>
-/// A pair of singleton strategies, section layout and flow layout, that answer the same questions
-/// about a brick in two different ways.
+/// A pair of singleton strategies, horizontal and vertical, that answer the same questions about a
+/// brick along the two axes.
 /// </summary>
 abstract class BrickLayoutStrategy
 {
-	public static readonly SectionLayout Section = new SectionLayout();
-	public static readonly FlowLayout Flow = new FlowLayout();
+	public static readonly HorizontalLayout Horizontal = new HorizontalLayout();
+	public static readonly VerticalLayout Vertical = new VerticalLayout();
 
 	/// <summary>
 	/// The peers are linked in the static constructor because each needs the other instance to
@@ -58,8 +58,8 @@ abstract class BrickLayoutStrategy
 	/// </summary>
 	static BrickLayoutStrategy()
 	{
-		Section.Peer = Flow;
-		Flow.Peer = Section;
+		Horizontal.Peer = Vertical;
+		Vertical.Peer = Horizontal;
 	}
 	/// <summary>
 	/// Points to the other strategy of the pair, so code can switch layout mode without having to
@@ -70,22 +70,22 @@ abstract class BrickLayoutStrategy
 	public abstract void ApplyBrickFlag(BrickBase brick, bool value);
 	public abstract bool IsBrickSplittable(BrickBase brick);
 	public abstract BordersSplitMode GetBordersSplitMode(BrickBase brick);
-	public abstract double GetTopSpace(BrickBase brick);
-	public abstract double GetBottomSpace(BrickBase brick);
-	public abstract double GetLeftSpace(BrickBase brick);
-	public abstract double GetRightSpace(BrickBase brick);
-	public abstract double GetTopPadding(BrickBase brick);
-	public abstract double GetBottomPadding(BrickBase brick);
+	public abstract double GetSize(BrickBase brick);
+	public abstract double GetClientSize(BrickBase brick);
+	public abstract double GetNearOffset(BrickBase brick);
+	public abstract double GetNearEdge(BrickBase brick);
+	public abstract double GetFarOffset(BrickBase brick);
+	public abstract double GetFarEdge(BrickBase brick);
 	public abstract bool IsFirstPieceVisible(BrickBase brick);
 	public abstract bool IsLastPieceVisible(BrickBase brick);
 	public abstract void SetFirstPieceVisible(BrickBase brick, bool visible);
 	public abstract void SetLastPieceVisible(BrickBase brick, bool visible);
-	public abstract void SetPositionY(BrickBase brick, double y);
-	public abstract void SetPositionX(BrickBase brick, double x);
+	public abstract void SetPosition(BrickBase brick, double position);
+	public abstract void SetSize(BrickBase brick, double size);
 	public abstract bool CanMergeWith(BrickBase brick, BrickBase other);
 	public abstract BrickBase SplitBrickAt(BrickBase brick, SplitPositionBase splitPosition);
 	public abstract Rect GetSplitBounds(BrickBase brick, SplitPositionBase splitPosition);
-	public abstract double GetSplitHeight(BrickBase brick, SplitPositionBase splitPosition);
+	public abstract double GetRemainderSize(BrickBase brick, SplitPositionBase splitPosition);
 	public abstract void ApplySplit(BrickBase brick, BrickBase piece, SplitPositionBase splitPosition);
 	public abstract SplitPositionBase ComputeSplitPosition(BrickBase brick, RequestedSplitPosition requested, SplitContext context);
 	public abstract FieldBrickBase SplitFieldBrick(FieldBrickBase field, FieldBrickBase.FieldSplitPositionBase splitPosition);
@@ -93,6 +93,6 @@ abstract class BrickLayoutStrategy
 	public abstract FieldBrickBase.FieldSplitPositionBase ComputeFieldSplitPosition(FieldBrickBase field, double offset, RequestedSplitPosition requested, SplitContext context);
 	public abstract SplitBehavior GetSplitBehavior(SubSectionBrick subSection);
 	public abstract AnchorEnum GetFieldAnchor(FieldBrickBase field);
-	public abstract double GetFieldTop(FieldBrickBase field);
-	public abstract double GetFieldHeight(FieldBrickBase field);
+	public abstract double GetFieldTopAnchorOffset(FieldBrickBase field);
+	public abstract double GetFieldBottomAnchorOffset(FieldBrickBase field);
 }

@@ -53,18 +53,18 @@ namespace TalleRen.Rendering
 			public bool SplitPositionIntersectsWithFields;
 		}
 
-		private SplitPositionBase PrepareSplitPositionVH(RequestedSplitPosition rsp, SplitContext splitContext, BrickLayoutStrategy lrtb)
+		private SplitPositionBase PrepareSplitPositionVH(RequestedSplitPosition rsp, SplitContext splitContext, BrickLayoutStrategy layout)
 		{
 			double location;
 			double size;
 			// If the base preparation rejects the request, no split is offered and the brick is
 			// not cut at this break.
-			if (!PrepareSplit(rsp, splitContext, lrtb.GetSplitBehavior(this), lrtb.GetBordersSplitMode(this), lrtb.GetTopSpace(this), lrtb.GetLeftSpace(this), lrtb.GetTopPadding(this), out location, out size))
+			if (!PrepareSplit(rsp, splitContext, layout.GetSplitBehavior(this), layout.GetBordersSplitMode(this), layout.GetSize(this), layout.GetNearOffset(this), layout.GetFarOffset(this), out location, out size))
 				return null;
 
-			double topBorderSize = lrtb.GetLeftSpace(this);
-			double bottomBorderSize = lrtb.GetTopPadding(this);
-			BordersSplitMode bordersSplitMode = lrtb.GetBordersSplitMode(this);
+			double topBorderSize = layout.GetNearOffset(this);
+			double bottomBorderSize = layout.GetFarOffset(this);
+			BordersSplitMode bordersSplitMode = layout.GetBordersSplitMode(this);
 
 			bool intersectsWithFields = false;
 			Dictionary<FieldBrickBase, FieldBrickBase.FieldSplitPositionBase> fieldSplitPositions = null;
@@ -82,8 +82,8 @@ namespace TalleRen.Rendering
 				intersectsWithFields = false;
 				foreach (var field in Fields)
 				{
-					double top = lrtb.GetRightSpace(field);
-					double bottom = lrtb.GetBottomPadding(field);
+					double top = layout.GetNearEdge(field);
+					double bottom = layout.GetFarEdge(field);
 
 					double deltaPos;
 					// Tracks the field edge that lies above the split and closest to it, as a
@@ -135,7 +135,7 @@ namespace TalleRen.Rendering
 
 					// Only one entry is recorded per field; the dictionary throws if a field is
 					// added twice.
-					if (lrtb.ComputeSplitPosition(field, fieldRsp, splitContext) is FieldBrickBase.FieldSplitPositionBase splitPosition)
+					if (layout.ComputeSplitPosition(field, fieldRsp, splitContext) is FieldBrickBase.FieldSplitPositionBase splitPosition)
 					{
 						onAllFields = true;
 						fieldSplitPositions.Add(field, splitPosition);
@@ -180,7 +180,7 @@ namespace TalleRen.Rendering
 
 				// For the horizontal strategy, the first piece must hold at least one field or
 				// field fragment, otherwise no split is offered.
-				if (ReferenceEquals(lrtb, BrickLayoutStrategy.Section) && !onAllFields)
+				if (ReferenceEquals(layout, BrickLayoutStrategy.Horizontal) && !onAllFields)
 					return null;
 
 				if (newFragmentSize != null)
@@ -192,7 +192,7 @@ namespace TalleRen.Rendering
 					{
 						foreach (var field in Fields)
 						{
-							double bottom = lrtb.GetBottomPadding(field);
+							double bottom = layout.GetFarEdge(field);
 
 							if (FloatComparison.GreaterOrEqual(size, bottom))
 							{
@@ -218,8 +218,8 @@ namespace TalleRen.Rendering
 				var changed = false;
 				foreach (var field in Fields)
 				{
-					double top = lrtb.GetRightSpace(field);
-					double bottom = lrtb.GetBottomPadding(field);
+					double top = layout.GetNearEdge(field);
+					double bottom = layout.GetFarEdge(field);
 
 					if (FloatComparison.LessOrEqual(size, bottom))
 					{
@@ -249,26 +249,26 @@ namespace TalleRen.Rendering
 			public double Offset;
 		}
 
-		private void performPreRest(List<FieldBrickBase> preRestFields, BrickLayoutStrategy lrtb)
+		private void performPreRest(List<FieldBrickBase> preRestFields, BrickLayoutStrategy layout)
 		{
 			foreach (var field in preRestFields)
 			{
-				var alignment = lrtb.GetFieldAnchor(field);
+				var alignment = layout.GetFieldAnchor(field);
 				if (alignment == AnchorEnum.Bottom)
 				{
 					// A bottom-anchored field is placed so that it ends at the parent's extent
 					// less its field height and spacing.
-					lrtb.SetPositionY(field, lrtb.GetBottomSpace(field.Parent) - lrtb.GetFieldHeight(field) -
-											 lrtb.GetTopSpace(field));
+					layout.SetPosition(field, layout.GetClientSize(field.Parent) - layout.GetFieldBottomAnchorOffset(field) -
+											 layout.GetSize(field));
 				}
 				else if (alignment == AnchorEnum.TopAndBottom)
 				{
-					lrtb.SetPositionX(field, lrtb.GetBottomSpace(field.Parent) - lrtb.GetFieldHeight(field) - lrtb.GetRightSpace(field));
+					layout.SetSize(field, layout.GetClientSize(field.Parent) - layout.GetFieldBottomAnchorOffset(field) - layout.GetNearEdge(field));
 				}
 			}
 		}
 
-		private BrickBase PerformSplit(SplitPositionBase splitPositionBase, BrickLayoutStrategy lrtb)
+		private BrickBase PerformSplit(SplitPositionBase splitPositionBase, BrickLayoutStrategy layout)
 		{
 			// This cast assumes the position came from PrepareSplitPositionVH on this brick type.
 			var sp = (SplitPosition)splitPositionBase;
@@ -284,15 +284,15 @@ namespace TalleRen.Rendering
 				PrintAtPageBottom = PrintAtPageBottom,
 				ForcePageBreak = ForcePageBreak
 			};
-			lrtb.SetFirstPieceVisible(brick, lrtb.IsFirstPieceVisible(this));
-			lrtb.SetLastPieceVisible(brick, lrtb.IsLastPieceVisible(this));
+			layout.SetFirstPieceVisible(brick, layout.IsFirstPieceVisible(this));
+			layout.SetLastPieceVisible(brick, layout.IsLastPieceVisible(this));
 
-			brick.Bounds = lrtb.GetSplitBounds(this, splitPositionBase);
+			brick.Bounds = layout.GetSplitBounds(this, splitPositionBase);
 
 			// With no crossing fields, this brick's extent is set directly from the split height.
 			// Otherwise it is recomputed later from the field gaps.
 			if (!sp.SplitPositionIntersectsWithFields)
-				lrtb.SetPositionX(this, lrtb.GetSplitHeight(this, splitPositionBase));
+				layout.SetSize(this, layout.GetRemainderSize(this, splitPositionBase));
 
 			if (HasFields)
 			{
@@ -305,7 +305,7 @@ namespace TalleRen.Rendering
 				{
 					// Gaps are recorded before any field moves, so the spacing can be restored in
 					// the remainder.
-					double height = lrtb.GetBottomSpace(this);
+					double height = layout.GetClientSize(this);
 
 					distances = new Dictionary<FieldBrickBase, List<FieldOffset>>();
 					rightFieldsDistances = new List<FieldOffset>();
@@ -322,13 +322,13 @@ namespace TalleRen.Rendering
 							if (ReferenceEquals(upperField, lowerField))
 								continue;
 
-							double upperFieldH = lrtb.GetBottomPadding(lowerField);
-							double lowerFieldH = lrtb.GetRightSpace(upperField);
+							double upperFieldH = layout.GetFarEdge(lowerField);
+							double lowerFieldH = layout.GetNearEdge(upperField);
 							// This keeps pairs where the other field ends at or above this field's
 							// top. Offset is the gap between them.
 							if (!FloatComparison.GreaterThan(upperFieldH, lowerFieldH))
 							{
-								if (GrowShrinkMode != GrowShrinkModeEnum.None || lrtb.Peer.CanMergeWith(upperField, lowerField))
+								if (GrowShrinkMode != GrowShrinkModeEnum.None || layout.Peer.CanMergeWith(upperField, lowerField))
 								{
 									// Gaps are only kept if the section can grow or shrink, or if
 									// the peer allows merging.
@@ -337,7 +337,7 @@ namespace TalleRen.Rendering
 							}
 						}
 
-						double currentFieldH = lrtb.GetBottomPadding(upperField);
+						double currentFieldH = layout.GetFarEdge(upperField);
 						// This records the gap from the field's bottom to the brick's extent, so
 						// trailing space is kept.
 						rightFieldsDistances.Add(new FieldOffset { Field = upperField, Offset = height - currentFieldH });
@@ -345,13 +345,13 @@ namespace TalleRen.Rendering
 				}
 
 				//and split the fields
-				var splitPos = sp.Position - lrtb.GetLeftSpace(this);
+				var splitPos = sp.Position - layout.GetNearOffset(this);
 
 				for (int i = 0; i < _fields.Count; )
 				{
 					var field = _fields[i];
-					double bottomField = lrtb.GetBottomPadding(field);
-					double topField = lrtb.GetRightSpace(field);
+					double bottomField = layout.GetFarEdge(field);
+					double topField = layout.GetNearEdge(field);
 
 					// Fields that end before the split move to the first piece, together with
 					// their render fragments.
@@ -372,7 +372,7 @@ namespace TalleRen.Rendering
 						// Fields that lie wholly after the split shift up by splitPos. For
 						// example, a top of 120 with splitPos 100 gives 20.
 						var newBottom = topField - splitPos;
-						lrtb.SetPositionY(field, newBottom);
+						layout.SetPosition(field, newBottom);
 						++i;
 						continue;
 					}
@@ -383,16 +383,16 @@ namespace TalleRen.Rendering
 					{
 						// The split-off part goes to the first piece at the field's old top. The
 						// remainder starts at 0 in this brick.
-						var newFieldPart = (FieldBrickBase)lrtb.SplitBrickAt(field, sizePos);
+						var newFieldPart = (FieldBrickBase)layout.SplitBrickAt(field, sizePos);
 						brick.Fields.Add(newFieldPart);
 						newFieldPart.Parent = brick;
 						brick.RenderFragment.ChildFragments.Add(newFieldPart.RenderFragment);
 
-						lrtb.SetPositionY(newFieldPart, topField);
-						lrtb.SetPositionY(field, 0);
+						layout.SetPosition(newFieldPart, topField);
+						layout.SetPosition(field, 0);
 						// Anchored fields are repositioned only after the remainder's extent is
 						// final.
-						if (lrtb.GetFieldAnchor(field) != AnchorEnum.None)
+						if (layout.GetFieldAnchor(field) != AnchorEnum.None)
 						{
 							preRestFields.Add(field);
 							preRestFields.Add(newFieldPart);
@@ -404,7 +404,7 @@ namespace TalleRen.Rendering
 					{
 						//this field does not create any fragment and should be added
 						//to the next page, so it's position should be zeroed
-						lrtb.SetPositionY(field, 0);
+						layout.SetPosition(field, 0);
 						++i;
 					}
 				}
@@ -423,7 +423,7 @@ namespace TalleRen.Rendering
 							{
 								if (ReferenceEquals(pair.Field.Parent, this))
 								{
-									var hNew = lrtb.GetBottomPadding(pair.Field) + pair.Offset;
+									var hNew = layout.GetFarEdge(pair.Field) + pair.Offset;
 									if (growDistanceH != null)
 										growDistanceH = Math.Max(growDistanceH.Value, hNew);
 									else
@@ -433,7 +433,7 @@ namespace TalleRen.Rendering
 
 							if (growDistanceH != null)
 							{
-								lrtb.SetPositionY(field, growDistanceH.Value);
+								layout.SetPosition(field, growDistanceH.Value);
 							}
 						}
 					}
@@ -445,7 +445,7 @@ namespace TalleRen.Rendering
 					{
 						if (ReferenceEquals(pair.Field.Parent, this))
 						{
-							var hNew = lrtb.GetBottomPadding(pair.Field) + pair.Offset;
+							var hNew = layout.GetFarEdge(pair.Field) + pair.Offset;
 							if (growDistance != null)
 								growDistance = Math.Max(growDistance.Value, hNew);
 							else
@@ -453,17 +453,17 @@ namespace TalleRen.Rendering
 						}
 					}
 
-					lrtb.SetPositionX(this, growDistance.Value);
+					layout.SetSize(this, growDistance.Value);
 
 					// Anchors run last, because they depend on the parent extent that was just
 					// set.
-					performPreRest(preRestFields, lrtb);
+					performPreRest(preRestFields, layout);
 				}
 
 				// The two pieces are joined at the cut, so the first piece's end and the
 				// remainder's start are marked as not visible.
-				lrtb.SetLastPieceVisible(brick, false);
-				lrtb.SetFirstPieceVisible(this, false);
+				layout.SetLastPieceVisible(brick, false);
+				layout.SetFirstPieceVisible(this, false);
 			}
 
 			return brick;
@@ -478,13 +478,13 @@ namespace TalleRen.Rendering
 		{
 			// Vertical splits use the flow strategy and horizontal splits use the section
 			// strategy. The same code serves both.
-			return PerformSplit(sp, BrickLayoutStrategy.Flow);
+			return PerformSplit(sp, BrickLayoutStrategy.Vertical);
 
 		}
 
 		protected override BrickBase HSplitInt(SplitPositionBase sp)
 		{
-			return PerformSplit(sp, BrickLayoutStrategy.Section);
+			return PerformSplit(sp, BrickLayoutStrategy.Horizontal);
 
 		}
 
@@ -577,12 +577,12 @@ namespace TalleRen.Rendering
 		/// <returns><see cref="TalleRen.Rendering.SplitPositionBase"/> object as a result of a calculation.</returns>
 		public override SplitPositionBase VFindSplitPosition(RequestedSplitPosition rsp, SplitContext splitContext)
 		{
-			return PrepareSplitPositionVH(rsp, splitContext, BrickLayoutStrategy.Flow);
+			return PrepareSplitPositionVH(rsp, splitContext, BrickLayoutStrategy.Vertical);
 		}
 
 		public override SplitPositionBase HFindSplitPosition(RequestedSplitPosition rsp, SplitContext splitContext)
 		{
-			return PrepareSplitPositionVH(rsp,  splitContext, BrickLayoutStrategy.Section);
+			return PrepareSplitPositionVH(rsp,  splitContext, BrickLayoutStrategy.Horizontal);
 		}
 
 		// private

@@ -70,7 +70,7 @@ namespace TalleRen.Rendering
             double splitPositionPixel;
             // Flow is vertical pagination: the width is fixed, the height is free, and the break
             // is measured along Y. Section is horizontal pagination, with the axes swapped.
-            if (layout == BrickLayoutStrategy.Flow)
+            if (layout == BrickLayoutStrategy.Vertical)
             {
                 width = C1TextMeasurementContextExt.ToPixelsX(textContext, this.ClientWidth, UnitTypeEnum.Twips);
                 height = null;
@@ -112,7 +112,7 @@ namespace TalleRen.Rendering
             {
                 newSP.ContentSplitPosition = splitPosition;
             }
-            else if (layout == BrickLayoutStrategy.Flow)
+            else if (layout == BrickLayoutStrategy.Vertical)
             {
                 // The first part's measured size is converted from pixels back to twips along the
                 // split axis.
@@ -180,22 +180,22 @@ namespace TalleRen.Rendering
 
         protected internal override FieldBrickBase VSplitContent(FieldBrickBase.FieldSplitPositionBase sp)
         {
-            return this.SplitContent(sp, this.VSplitAsImage, BrickLayoutStrategy.Flow);
+            return this.SplitContent(sp, this.VSplitAsImage, BrickLayoutStrategy.Vertical);
         }
 
         protected internal override FieldBrickBase.FieldSplitPositionBase VFindSplitPositionContent(double splitPosition, RequestedSplitPosition rsp, SplitContext splitContext)
         {
-            return this.FindSplitPositionContent(splitPosition, rsp, splitContext, this.VSplitAsImage, BrickLayoutStrategy.Flow);
+            return this.FindSplitPositionContent(splitPosition, rsp, splitContext, this.VSplitAsImage, BrickLayoutStrategy.Vertical);
         }
 
         protected internal override FieldBrickBase HSplitContent(FieldBrickBase.FieldSplitPositionBase sp)
         {
-            return this.SplitContent(sp, this.HSplitAsImage, BrickLayoutStrategy.Section);
+            return this.SplitContent(sp, this.HSplitAsImage, BrickLayoutStrategy.Horizontal);
         }
 
         protected internal override FieldBrickBase.FieldSplitPositionBase HFindSplitPositionContent(double splitPosition, RequestedSplitPosition rsp, SplitContext splitContext)
         {
-            return this.FindSplitPositionContent(splitPosition, rsp, splitContext, this.HSplitAsImage, BrickLayoutStrategy.Section);
+            return this.FindSplitPositionContent(splitPosition, rsp, splitContext, this.HSplitAsImage, BrickLayoutStrategy.Horizontal);
         }
 
         public override BrickBase CreateSame()
