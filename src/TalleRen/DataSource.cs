@@ -52,8 +52,8 @@ namespace TalleRen
 		SortDefinitionCollection _sortDefinitions;
 
 		/// <summary>
-		/// The object read through the data link, kept until f() so that opening the source again
-		/// (a subreport per master record, a chart) does not query again.
+		/// The object read through the data link, kept until ReleaseLinkData() so that opening the
+		/// source again (a subreport per master record, a chart) does not query again.
 		/// </summary>
 		object _linkData;
 		/// <summary>
@@ -107,7 +107,7 @@ namespace TalleRen
 				if (_connectionString == value)
 					return;
 				_connectionString = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -127,7 +127,7 @@ namespace TalleRen
 				if (_recordSource == value)
 					return;
 				_recordSource = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -146,7 +146,7 @@ namespace TalleRen
 				if (_recordSourceType == value)
 					return;
 				_recordSourceType = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -165,7 +165,7 @@ namespace TalleRen
 				if (_dataProvider == value)
 					return;
 				_dataProvider = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -184,7 +184,7 @@ namespace TalleRen
 				if (_factoryName == value)
 					return;
 				_factoryName = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -203,7 +203,7 @@ namespace TalleRen
 				if (_isolationLevel == value)
 					return;
 				_isolationLevel = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -222,7 +222,7 @@ namespace TalleRen
 				if (_commandTimeOut == value)
 					return;
 				_commandTimeOut = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -241,7 +241,7 @@ namespace TalleRen
 				if (_maxRecords == value)
 					return;
 				_maxRecords = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -260,7 +260,7 @@ namespace TalleRen
 				if (_parameterPassingMode == value)
 					return;
 				_parameterPassingMode = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -280,7 +280,7 @@ namespace TalleRen
 				if (_encloseParameterValues == value)
 					return;
 				_encloseParameterValues = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -335,7 +335,7 @@ namespace TalleRen
 				if (_recordset == value)
 					return;
 				_recordset = value;
-				f();
+				ReleaseLinkData();
 				OnPropertyChanged();
 			}
 		}
@@ -405,7 +405,7 @@ namespace TalleRen
 			while (_outerHandlers.Count > 0)
 				ReleaseHandler(_outerHandlers.Pop());
 			_dataHandler = null;
-			f();
+			ReleaseLinkData();
 		}
 
 		/// <summary>
@@ -422,7 +422,7 @@ namespace TalleRen
 		/// </summary>
 		internal void EndRender()
 		{
-			f();
+			ReleaseLinkData();
 			foreach (SortDefinition sd in _sortDefinitions)
 				sd.Deinit();
 		}
@@ -430,7 +430,7 @@ namespace TalleRen
 		/// <summary>
 		/// Drops the data read through the data link, so that the next Open reads it again.
 		/// </summary>
-		internal void f()
+		internal void ReleaseLinkData()
 		{
 			IDisposable d = _linkData as IDisposable;
 			_linkData = null;
@@ -441,7 +441,7 @@ namespace TalleRen
 		/// <summary>
 		/// Whether the latest Open gave no records.
 		/// </summary>
-		internal bool c_
+		internal bool IsEmpty
 		{
 			get { return _dataHandler == null || _dataHandler.Empty; }
 		}
@@ -449,7 +449,7 @@ namespace TalleRen
 		/// <summary>
 		/// The name, set without the check for a unique name (for the default "Main" source).
 		/// </summary>
-		internal string fy
+		internal string UncheckedName
 		{
 			get { return nameValue; }
 			set { nameValue = value; }
@@ -613,7 +613,7 @@ namespace TalleRen
 				_recordset = ds._recordset;
 				_calculatedFields.AssignFrom(ds._calculatedFields);
 				_sortDefinitions.AssignFrom(ds._sortDefinitions);
-				f();
+				ReleaseLinkData();
 			}
 		}
 
@@ -713,7 +713,7 @@ namespace TalleRen
 			_encloseParameterValues = Legacy.Utils.ReadBool(node, "EncloseParameterValues", c_DefEncloseParameterValues);
 			_filter = Legacy.Utils.ReadString(node, "Filter", null);
 			_filterSyntax = Legacy.Utils.ReadEnum<FilterExpressionSyntax>(node, "FilterSyntax", c_DefFilterSyntax);
-			f();
+			ReleaseLinkData();
 		}
 
 		#endregion load

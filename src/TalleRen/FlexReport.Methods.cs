@@ -6,18 +6,18 @@ namespace TalleRen
 	{
 		public void Clear()
 		{
-			CustomFieldPrefix = null;
-			CustomFieldSuffix = null;
+			FileNameValue = null;
+			BasePathValue = null;
 			ResetState();
 		}
 		void ResetState()
 		{
 			lock (syncLock)
 			{
-				RenderStateA.Reset();
-				RenderStateB.Reset();
+				PaginatedState.Reset();
+				NonPaginatedState.Reset();
 			}
-			RenderContext.ClearItems();
+			FieldsList.ClearItems();
 			SectionsList.ClearItems();
 			Parameters.ClearWithoutNotify();
 			GroupsList.ClearItems();
@@ -25,10 +25,10 @@ namespace TalleRen
 			_dataSources.Items.Add(new DataSource()
 			{
 				ParentReport = this,
-				fy = "Main",
+				UncheckedName = "Main",
 			}
 			);
-			CultureNameValue = "Main";
+			DataSourceNameValue = "Main";
 			FontsList.ReleaseFonts();
 			LayoutInfo.Reset();
 			BehaviorOptionsValue.Reset();
@@ -37,19 +37,19 @@ namespace TalleRen
 			RightToLeftValue = null;
 
 			ReportInfoValue.Clear();
-			IsRendering = false;
+			ExposeScriptObjectsValue = false;
 			ignoreScriptErrors = true;
 			ReportNameValue = null;
-			PageWidth = 0;
-			PageHeight = null;
-			LeftMarginValue = null;
-			RightMarginValue = null;
-			TopMarginValue = null;
-			BottomMarginValue = null;
-			TitleValue = null;
-			PageCountValue = 0;
+			MaxPagesValue = 0;
+			OnOpenValue = null;
+			OnCloseValue = null;
+			OnNoDataValue = null;
+			OnPageValue = null;
+			OnErrorValue = null;
+			GlobalScriptsValue = null;
+			LabelOffsetValue = 0;
 			GrowShrinkMode2 = GrowShrinkModeEnum.TalleRen;
-			CurrentPageIndex = 0;
+			RecordsPerPageValue = 0;
 
 			SectionsList.AddGroupSections(GroupsList.Count);
 
@@ -215,29 +215,29 @@ namespace TalleRen
 			WatermarkValue.AssignFrom(source.WatermarkValue);
 			OverlayValue.AssignFrom(source.OverlayValue);
 			ReportInfoValue.AssignFrom(source.ReportInfoValue);
-			PageWidth = source.PageWidth;
+			MaxPagesValue = source.MaxPagesValue;
 			ReportNameValue = source.ReportNameValue;
-			PageHeight = source.PageHeight;
-			LeftMarginValue = source.LeftMarginValue;
-			RightMarginValue = source.RightMarginValue;
-			TopMarginValue = source.TopMarginValue;
-			BottomMarginValue = source.BottomMarginValue;
-			TitleValue = source.TitleValue;
-			CultureNameValue = source.CultureNameValue;
-			LockObject = source.LockObject;
-			PageCountValue = source.PageCountValue;
+			OnOpenValue = source.OnOpenValue;
+			OnCloseValue = source.OnCloseValue;
+			OnNoDataValue = source.OnNoDataValue;
+			OnPageValue = source.OnPageValue;
+			OnErrorValue = source.OnErrorValue;
+			GlobalScriptsValue = source.GlobalScriptsValue;
+			DataSourceNameValue = source.DataSourceNameValue;
+			TagValue = source.TagValue;
+			LabelOffsetValue = source.LabelOffsetValue;
 			GrowShrinkMode2 = source.GrowShrinkMode2;
-			CurrentPageIndex = source.CurrentPageIndex;
+			RecordsPerPageValue = source.RecordsPerPageValue;
 			NetworkCredentialValue = source.NetworkCredentialValue;
 			CultureValue = source.CultureValue;
-			CustomFieldPrefix = source.CustomFieldPrefix;
-			CustomFieldSuffix = source.CustomFieldSuffix;
+			FileNameValue = source.FileNameValue;
+			BasePathValue = source.BasePathValue;
 			RightToLeftValue = source.RightToLeftValue;
 			Parameters.AssignFrom(source.Parameters);
 			_dataSources.AssignItems(source._dataSources);
 			GroupsList.AssignItems(source.GroupsList);
 			SectionsList.AssignItems(source.SectionsList);
-			RenderContext.AssignItems(source.RenderContext);
+			FieldsList.AssignItems(source.FieldsList);
 			CacheReportDefinition();
 			OnReportDefinitionChanged();
 		}
@@ -315,11 +315,11 @@ namespace TalleRen
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void ParseGlobalScript()
 		{
-			if (globalScriptPending && !string.IsNullOrEmpty(TitleValue))
+			if (globalScriptPending && !string.IsNullOrEmpty(GlobalScriptsValue))
 			{
 				try
 				{
-					ReportScriptContextValue.ParseStatement(new TalleRen.ScriptEngine.Script(TitleValue, c_ScriptNameGlobalScripts, true));
+					ReportScriptContextValue.ParseStatement(new TalleRen.ScriptEngine.Script(GlobalScriptsValue, c_ScriptNameGlobalScripts, true));
 					globalScriptPending = false;
 				}
 				catch
@@ -390,7 +390,7 @@ namespace TalleRen
 		{
 			get
 			{
-				return XmlWrapperBase;
+				return VersionNodeValue;
 			}
 		}
 
@@ -398,11 +398,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return IsInitialized;
+				return DefaultRightToLeftValue;
 			}
 			set
 			{
-				IsInitialized = value;
+				DefaultRightToLeftValue = value;
 			}
 		}
 
@@ -410,11 +410,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return DefaultCultureName;
+				return DefaultBasePathValue;
 			}
 			set
 			{
-				DefaultCultureName = value;
+				DefaultBasePathValue = value;
 			}
 		}
 
@@ -819,19 +819,19 @@ namespace TalleRen
 					FontsList.Add(xn2);
 				}
 			}
-			PageHeight = Legacy.Utils.ReadString(reportNode, "OnOpen", null);
-			LeftMarginValue = Legacy.Utils.ReadString(reportNode, "OnClose", null);
-			RightMarginValue = Legacy.Utils.ReadString(reportNode, "OnNoData", null);
-			TopMarginValue = Legacy.Utils.ReadString(reportNode, "OnPage", null);
-			BottomMarginValue = Legacy.Utils.ReadString(reportNode, "OnError", null);
-			TitleValue = Legacy.Utils.ReadString(reportNode, "GlobalScripts", null);
-			PageWidth = Legacy.Utils.ReadInt(reportNode, "MaxPages", 0);
+			OnOpenValue = Legacy.Utils.ReadString(reportNode, "OnOpen", null);
+			OnCloseValue = Legacy.Utils.ReadString(reportNode, "OnClose", null);
+			OnNoDataValue = Legacy.Utils.ReadString(reportNode, "OnNoData", null);
+			OnPageValue = Legacy.Utils.ReadString(reportNode, "OnPage", null);
+			OnErrorValue = Legacy.Utils.ReadString(reportNode, "OnError", null);
+			GlobalScriptsValue = Legacy.Utils.ReadString(reportNode, "GlobalScripts", null);
+			MaxPagesValue = Legacy.Utils.ReadInt(reportNode, "MaxPages", 0);
 			doEvents = Legacy.Utils.ReadBool(reportNode, "DoEvents", true);
-			LockObject = Legacy.Utils.ReadTag(reportNode, "Tag", null);
+			TagValue = Legacy.Utils.ReadTag(reportNode, "Tag", null);
 			GrowShrinkMode2 = Legacy.Utils.ReadEnum<GrowShrinkModeEnum>(reportNode, "GrowShrinkMode", GrowShrinkModeEnum.TalleRen);
 			ignoreScriptErrors = Legacy.Utils.ReadBool( reportNode, "IgnoreScriptErrors", true );
-			IsRendering = Legacy.Utils.ReadBool( reportNode, "ExposeScriptObjects", false );
-			CurrentPageIndex = Legacy.Utils.ReadInt( reportNode, "RecordsPerPage", 0 );
+			ExposeScriptObjectsValue = Legacy.Utils.ReadBool( reportNode, "ExposeScriptObjects", false );
+			RecordsPerPageValue = Legacy.Utils.ReadInt( reportNode, "RecordsPerPage", 0 );
 			RightToLeftValue = Legacy.Utils.ReadNullableBool( reportNode, "RightToLeft", null );
 			BehaviorOptions.EnableAggregatesOnReportFields = true;
 			xn = reportNode.SelectSingleNode("CompatibilityOptions");
@@ -928,7 +928,7 @@ namespace TalleRen
 								sb.SetColor(C1.Interop.C1Colors.Transparent);
 						}
 					}
-					RenderContext.b_.Add(field);
+					FieldsList.ItemList.Add(field);
 				}
 			}
 			SectionsList.AddGroupSections(GroupsList.Count);

@@ -28,10 +28,10 @@ namespace TalleRen
 
 			ExportFilter ep = exporter;
 
-			// While RenderStateA is still generating, the export is capped at the pages produced
-			// so far; a null MaxPageNumber means no cap.
-			if (RenderStateA != null && !RenderStateA.IsReady)
-				ep.MaxPageNumber = RenderStateA.Pages.Count;
+			// While the paginated pages are current, the export is capped at the pages they hold;
+			// a null MaxPageNumber means no cap.
+			if (PaginatedState != null && !PaginatedState.IsStale)
+				ep.MaxPageNumber = PaginatedState.Pages.Count;
 			else
 				ep.MaxPageNumber = null;
 		}
@@ -52,13 +52,13 @@ namespace TalleRen
 
 			bool isPaginated = ep.IsPaginated();
 
-            // Paginated filters read RenderStateA and all other filters read RenderStateB, so the
+            // Paginated filters read PaginatedState and all other filters read NonPaginatedState, so the
             // two kinds of export never share a page set.
-            DocumentHolder pagesState = isPaginated ? RenderStateA : RenderStateB;
+            DocumentHolder pagesState = isPaginated ? PaginatedState : NonPaginatedState;
 
-			// When the chosen state reports IsReady, the pages are generated again into a new
+			// When the chosen state is stale, the pages are generated again into a new
 			// DocumentHolder, and that holder is exported instead of the stored state.
-			if (pagesState.IsReady)
+			if (pagesState.IsStale)
             {
                 // The new holder is made current only for the time generation takes.
                 this.CurrentRenderState = new DocumentHolder(CreateDocument());
@@ -87,7 +87,7 @@ namespace TalleRen
 				}
 			}
 			ep.Pages = pagesState.Pages;
-			ep.Document = pagesState.Document2;
+			ep.Document = pagesState.Document;
 			ep.PageSettings = this.PageSettings;
 
 			try
@@ -156,18 +156,16 @@ namespace TalleRen
 			// Clear runs only after the report has been found, so a failed lookup leaves the
 			// current report untouched.
 			Clear();
-			// CustomFieldPrefix holds the file name, which FileName returns, and CustomFieldSuffix
-			// holds the base path, which BasePath returns.
-			CustomFieldPrefix = baseUri;
+			FileNameValue = baseUri;
 			if (!string.IsNullOrEmpty(baseUri))
-				CustomFieldSuffix = Path.GetDirectoryName(baseUri);
+				BasePathValue = Path.GetDirectoryName(baseUri);
 			// The presence of a FormatVersion node selects the current format; when it is absent,
 			// the definition is read as legacy.
-			XmlWrapperBase = docDef.Root.SelectSingleNode("Reports/FormatVersion");
+			VersionNodeValue = docDef.Root.SelectSingleNode("Reports/FormatVersion");
 
-			if (XmlWrapperBase != null)
+			if (VersionNodeValue != null)
 			{
-				C1FormatVersion ver = C1FormatVersion.Parse(XmlWrapperBase.GetInnerText(), false);
+				C1FormatVersion ver = C1FormatVersion.Parse(VersionNodeValue.GetInnerText(), false);
 				// A version string that does not parse throws instead of falling back to legacy
 				// reading.
 				if (ver == null)
@@ -230,7 +228,7 @@ namespace TalleRen
 				}
 
 				// An unknown name throws and leaves the loaded report unchanged.
-				throw new ArgumentException(string.Format(Strings.ReportNotFound, reportName, CustomFieldPrefix));
+				throw new ArgumentException(string.Format(Strings.ReportNotFound, reportName, FileNameValue));
 			}
 		}
 
@@ -484,7 +482,7 @@ namespace TalleRen
 		{
 			get
 			{
-				return DefaultRenderState;
+				return FeaturesValue;
 			}
 		}
 		#endregion
@@ -508,10 +506,10 @@ namespace TalleRen
 		{
 			get
 			{
-				// Read under syncLock; the result is null while RenderStateC is null.
+				// Read under syncLock; the result is null while GeneratedState is null.
 				lock (syncLock)
 				{
-					return RenderStateC == null ? null : RenderStateC.Document2;
+					return GeneratedState == null ? null : GeneratedState.Document;
 				}
 			}
 		}
@@ -565,7 +563,7 @@ namespace TalleRen
 		{
 			get
 			{
-				return RenderContext;
+				return FieldsList;
 			}
 		}
 
@@ -627,11 +625,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return CustomFieldPrefix;
+				return FileNameValue;
 			}
 			internal set
 			{
-				CustomFieldPrefix = value;
+				FileNameValue = value;
 			}
 		}
 
@@ -644,11 +642,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return CustomFieldSuffix;
+				return BasePathValue;
 			}
 			set
 			{
-				CustomFieldSuffix = value;
+				BasePathValue = value;
 			}
 		}
 
@@ -740,13 +738,13 @@ namespace TalleRen
 		{
 			get
 			{
-				return LockObject;
+				return TagValue;
 			}
 			set
 			{
-				if (LockObject == value)
+				if (TagValue == value)
 					return;
-				LockObject = value;
+				TagValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -813,24 +811,24 @@ namespace TalleRen
 			{
 				// The data source is stored only by name; the getter returns whatever FindByName
 				// yields for that name.
-				return _dataSources.FindByName(CultureNameValue);
+				return _dataSources.FindByName(DataSourceNameValue);
 			}
 			set
 			{
 				if (value == null)
 				{
-					if (string.IsNullOrEmpty(CultureNameValue))
+					if (string.IsNullOrEmpty(DataSourceNameValue))
 						return;
-					CultureNameValue = null;
+					DataSourceNameValue = null;
 				}
 				else
 				{
 					// Only a data source already in DataSources can be assigned.
 					if (_dataSources.IndexOf(value) < 0)
 						throw new ArgumentException();
-					if (CultureNameValue == value.Name)
+					if (DataSourceNameValue == value.Name)
 						return;
-					CultureNameValue = value.Name;
+					DataSourceNameValue = value.Name;
 				}
 
 				OnReportDefinitionChanged();
@@ -846,15 +844,15 @@ namespace TalleRen
 		{
 			get
 			{
-				return CultureNameValue;
+				return DataSourceNameValue;
 			}
 			// Unlike DataSource, this setter accepts any name without checking it against
 			// DataSources.
 			set
 			{
-				if (CultureNameValue == value)
+				if (DataSourceNameValue == value)
 					return;
-				CultureNameValue = value;
+				DataSourceNameValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -886,13 +884,13 @@ namespace TalleRen
 		{
 			get
 			{
-				return PageWidth;
+				return MaxPagesValue;
 			}
 			set
 			{
-				if (PageWidth == value)
+				if (MaxPagesValue == value)
 					return;
-				PageWidth = value;
+				MaxPagesValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -924,11 +922,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return IsDataBound;
+				return CancelValue;
 			}
 			set
 			{
-				IsDataBound = value;
+				CancelValue = value;
 			}
 		}
 
@@ -944,11 +942,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return PageHeight;
+				return OnOpenValue;
 			}
 			set
 			{
-				PageHeight = value;
+				OnOpenValue = value;
 			}
 		}
 
@@ -964,11 +962,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return LeftMarginValue;
+				return OnCloseValue;
 			}
 			set
 			{
-				LeftMarginValue = value;
+				OnCloseValue = value;
 			}
 		}
 
@@ -984,11 +982,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return RightMarginValue;
+				return OnNoDataValue;
 			}
 			set
 			{
-				RightMarginValue = value;
+				OnNoDataValue = value;
 			}
 		}
 
@@ -1004,11 +1002,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return TopMarginValue;
+				return OnPageValue;
 			}
 			set
 			{
-				TopMarginValue = value;
+				OnPageValue = value;
 			}
 		}
 
@@ -1024,11 +1022,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return BottomMarginValue;
+				return OnErrorValue;
 			}
 			set
 			{
-				BottomMarginValue = value;
+				OnErrorValue = value;
 			}
 		}
 
@@ -1045,11 +1043,11 @@ namespace TalleRen
 		{
 			get
 			{
-				return TitleValue;
+				return GlobalScriptsValue;
 			}
 			set
 			{
-				TitleValue = value;
+				GlobalScriptsValue = value;
 			}
 		}
 
@@ -1062,16 +1060,16 @@ namespace TalleRen
 		{
 			get
 			{
-				return PageCountValue;
+				return LabelOffsetValue;
 			}
 			set
 			{
 				// A negative value throws even when it equals the stored value.
 				if (value < 0)
 					throw new ArgumentException(Strings.LabelOffsetCannotBeNegative);
-				if (PageCountValue == value)
+				if (LabelOffsetValue == value)
 					return;
-				PageCountValue = value;
+				LabelOffsetValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -1134,13 +1132,13 @@ namespace TalleRen
 		{
 			get
 			{
-				return IsRendering;
+				return ExposeScriptObjectsValue;
 			}
 			set
 			{
-				if (IsRendering == value)
+				if (ExposeScriptObjectsValue == value)
 					return;
-				IsRendering = value;
+				ExposeScriptObjectsValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -1157,13 +1155,13 @@ namespace TalleRen
 		{
 			get
 			{
-				return CurrentPageIndex;
+				return RecordsPerPageValue;
 			}
 			set
 			{
-				if (CurrentPageIndex == value)
+				if (RecordsPerPageValue == value)
 					return;
-				CurrentPageIndex = value;
+				RecordsPerPageValue = value;
 				OnReportDefinitionChanged();
 			}
 		}
@@ -1269,10 +1267,10 @@ namespace TalleRen
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void SortFields()
 		{
-			RenderContext.b_.Sort(SectionFieldComparer.Instance);
+			FieldsList.ItemList.Sort(SectionFieldComparer.Instance);
 			// After sorting, each field's RenderCounter equals its position in the sorted list.
-			for (int i = 0; i < RenderContext.Count; i++)
-				RenderContext[i].RenderCounter = i;
+			for (int i = 0; i < FieldsList.Count; i++)
+				FieldsList[i].RenderCounter = i;
 		}
 
 		/// <summary>
@@ -1282,7 +1280,7 @@ namespace TalleRen
 		public void BeginUpdate()
 		{
 			// Must be paired with EndUpdate; the counter only counts nesting.
-			DataCounter++;
+			UpdateCounter++;
 		}
 
 		/// <summary>
@@ -1291,7 +1289,7 @@ namespace TalleRen
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void EndUpdate()
 		{
-			DataCounter--;
+			UpdateCounter--;
 			// Raises the change notification on every call, including calls from nested levels.
 			OnReportDefinitionChanged();
 		}
@@ -1348,9 +1346,9 @@ namespace TalleRen
 
 				// The base path is kept across Clear, so relative image paths still resolve after
 				// loading from a string.
-				string bp = CustomFieldSuffix;
+				string bp = BasePathValue;
 				Clear();
-				CustomFieldSuffix = bp;
+				BasePathValue = bp;
 
 				var doc = ReadXmlFromString(reportDefinition);
 				// The string is read with the report's current FormatVersion, and no subreport
@@ -1374,7 +1372,7 @@ namespace TalleRen
 			lock (syncLock)
 			{
 				// Read under syncLock. Indexes past the generated pages give null.
-				return (RenderStateC == null || pageIndex >= RenderStateC.Pages.Count) ? null : RenderStateC.Pages[pageIndex];
+				return (GeneratedState == null || pageIndex >= GeneratedState.Pages.Count) ? null : GeneratedState.Pages[pageIndex];
 			}
 		}
     }

@@ -22,39 +22,39 @@ namespace TalleRen
 				// Text settings are skipped when null or empty.
 				RegisterProp("Name", (C1WriterBase w, T0 rep) => w.WriteIfNotNullOrEmpty("Name", rep.ReportNameValue),
 							 (C1ReaderBase r, T0 rep) => rep.ReportNameValue = r.ReadString());
-				RegisterProp("DataSourceName", (w, rep) => w.WriteString("DataSourceName", rep.CultureNameValue),
-							 (r, rep) => rep.CultureNameValue = r.ReadString());
+				RegisterProp("DataSourceName", (w, rep) => w.WriteString("DataSourceName", rep.DataSourceNameValue),
+							 (r, rep) => rep.DataSourceNameValue = r.ReadString());
 				// The last argument is the default value: 0 here is not written, and a missing
 				// entry leaves the property unchanged on load.
-				RegisterProp("MaxPages", (w, rep) => w.WriteInt("MaxPages", rep.PageWidth, 0),
-							 (r, rep) => rep.PageWidth = r.ReadInt());
+				RegisterProp("MaxPages", (w, rep) => w.WriteInt("MaxPages", rep.MaxPagesValue, 0),
+							 (r, rep) => rep.MaxPagesValue = r.ReadInt());
 				// This flag defaults to true, so only false is written.
 				RegisterProp("IgnoreScriptErrors", (w, rep) => w.WriteBool("IgnoreScriptErrors", rep.ignoreScriptErrors, true),
 							 (r, rep) => rep.ignoreScriptErrors = r.ReadBool());
-				RegisterProp("ExposeScriptObjects", (w, rep) => w.WriteBool("ExposeScriptObjects", rep.IsRendering, false),
-							 (r, rep) => rep.IsRendering = r.ReadBool());
-				RegisterProp("OnClose", (w, rep) => w.WriteIfNotNullOrEmpty("OnClose", rep.LeftMarginValue),
-							 (r, rep) => rep.LeftMarginValue = r.ReadString());
-				RegisterProp("OnError", (w, rep) => w.WriteIfNotNullOrEmpty("OnError", rep.BottomMarginValue),
-							 (r, rep) => rep.BottomMarginValue = r.ReadString());
-				RegisterProp("OnNoData", (w, rep) => w.WriteIfNotNullOrEmpty("OnNoData", rep.RightMarginValue),
-							 (r, rep) => rep.RightMarginValue = r.ReadString());
-				RegisterProp("OnOpen", (w, rep) => w.WriteIfNotNullOrEmpty("OnOpen", rep.PageHeight),
-							 (r, rep) => rep.PageHeight = r.ReadString());
-				RegisterProp("OnPage", (w, rep) => w.WriteIfNotNullOrEmpty("OnPage", rep.TopMarginValue),
-							 (r, rep) => rep.TopMarginValue = r.ReadString());
-				RegisterProp("GlobalScripts", (w, rep) => w.WriteIfNotNullOrEmpty("GlobalScripts", rep.TitleValue),
-							 (r, rep) => rep.TitleValue = r.ReadString());
+				RegisterProp("ExposeScriptObjects", (w, rep) => w.WriteBool("ExposeScriptObjects", rep.ExposeScriptObjectsValue, false),
+							 (r, rep) => rep.ExposeScriptObjectsValue = r.ReadBool());
+				RegisterProp("OnClose", (w, rep) => w.WriteIfNotNullOrEmpty("OnClose", rep.OnCloseValue),
+							 (r, rep) => rep.OnCloseValue = r.ReadString());
+				RegisterProp("OnError", (w, rep) => w.WriteIfNotNullOrEmpty("OnError", rep.OnErrorValue),
+							 (r, rep) => rep.OnErrorValue = r.ReadString());
+				RegisterProp("OnNoData", (w, rep) => w.WriteIfNotNullOrEmpty("OnNoData", rep.OnNoDataValue),
+							 (r, rep) => rep.OnNoDataValue = r.ReadString());
+				RegisterProp("OnOpen", (w, rep) => w.WriteIfNotNullOrEmpty("OnOpen", rep.OnOpenValue),
+							 (r, rep) => rep.OnOpenValue = r.ReadString());
+				RegisterProp("OnPage", (w, rep) => w.WriteIfNotNullOrEmpty("OnPage", rep.OnPageValue),
+							 (r, rep) => rep.OnPageValue = r.ReadString());
+				RegisterProp("GlobalScripts", (w, rep) => w.WriteIfNotNullOrEmpty("GlobalScripts", rep.GlobalScriptsValue),
+							 (r, rep) => rep.GlobalScriptsValue = r.ReadString());
 				// The tag is written only when it is non-null, and read back without a known
 				// target type.
-				RegisterProp("Tag", (w, rep) => { if (rep.LockObject != null) w.WriteObject("Tag", rep.LockObject, false, true, false); },
-							 (r, rep) => rep.LockObject = r.ReadObject(null, null));
-				RegisterProp("LabelOffset", (w, rep) => w.WriteInt("LabelOffset", rep.PageCountValue, 0),
-						(r, rep) => rep.PageCountValue = r.ReadInt());
+				RegisterProp("Tag", (w, rep) => { if (rep.TagValue != null) w.WriteObject("Tag", rep.TagValue, false, true, false); },
+							 (r, rep) => rep.TagValue = r.ReadObject(null, null));
+				RegisterProp("LabelOffset", (w, rep) => w.WriteInt("LabelOffset", rep.LabelOffsetValue, 0),
+						(r, rep) => rep.LabelOffsetValue = r.ReadInt());
 				RegisterProp("GrowShrinkMode", (w, rep) => w.WriteEnum("GrowShrinkMode", rep.GrowShrinkMode2, GrowShrinkModeEnum.TalleRen),
 						(r, rep) => rep.GrowShrinkMode2 = r.ReadEnum<GrowShrinkModeEnum>());
-				RegisterProp("RecordsPerPage", (w, rep) => w.WriteInt("RecordsPerPage", rep.CurrentPageIndex, 0),
-						(r, rep) => rep.CurrentPageIndex = r.ReadInt());
+				RegisterProp("RecordsPerPage", (w, rep) => w.WriteInt("RecordsPerPage", rep.RecordsPerPageValue, 0),
+						(r, rep) => rep.RecordsPerPageValue = r.ReadInt());
 				// Nested objects are read into the instance the report already holds rather than
 				// replaced, so a setting missing from the input keeps its current value.
 				RegisterProp("ReportInfo", (w, rep) => { if (rep.ReportInfoValue.ShouldSerialize()) w.WriteObject("ReportInfo", rep.ReportInfoValue); },
@@ -84,8 +84,8 @@ namespace TalleRen
 				// Field entries carry their full type names, and a field whose type cannot be
 				// resolved on load is handed to ReadUnsupportedField instead of the collection
 				// reader failing on it.
-				RegisterProp("Fields", (w, rep) => { if(rep.RenderContext.Count > 0) w.WriteCollection("Fields", rep.RenderContext, false, default(C1TypeNameEncodingMode), false, C1TypeNameEncodingMode.Full, true); },
-							(r, rep) => r.ReadCollection(rep.RenderContext, null, rep.ReadUnsupportedField));
+				RegisterProp("Fields", (w, rep) => { if(rep.FieldsList.Count > 0) w.WriteCollection("Fields", rep.FieldsList, false, default(C1TypeNameEncodingMode), false, C1TypeNameEncodingMode.Full, true); },
+							(r, rep) => r.ReadCollection(rep.FieldsList, null, rep.ReadUnsupportedField));
 				// A null culture matches the default and is not written.
 				RegisterProp("Culture", (w, rep) => w.WriteCultureInfo("Culture", rep.CultureValue, null),
 							(r, rep) => rep.CultureValue = r.ReadCultureInfo());

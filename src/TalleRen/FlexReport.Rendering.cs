@@ -241,7 +241,7 @@ namespace TalleRen {
 			// Worked example: group 0 gives 6 and group 1 gives 8. Fields whose section value is
 			// at least that, or is 0, are prepared before this group's footer is built.
 			int sectionLevel = igrp * 2 + 6;
-			foreach (FieldBase field in RenderContext) {
+			foreach (FieldBase field in FieldsList) {
 				if ((int)field.Section >= sectionLevel || field.Section == 0) {
 					field.OnBeforeBuild();
 				}
@@ -308,7 +308,7 @@ namespace TalleRen {
 				}
 				param.Value = parameterValue.Value.Value;
 				foreach (DataSource ds in DataSources) {
-					if (ds.IsParameterReferenced(param)) ds.f();
+					if (ds.IsParameterReferenced(param)) ds.ReleaseLinkData();
 				}
 			}
 		}
@@ -319,11 +319,11 @@ namespace TalleRen {
 			if (RenderBreakState != null) {
 				return DataHandlerValue != null && !DataHandlerValue.Empty;
 			}
-			if (string.IsNullOrEmpty(CultureNameValue)) {
+			if (string.IsNullOrEmpty(DataSourceNameValue)) {
 				return false;
 			}
 
-			DataSource dataSource = _dataSources.FindByName(CultureNameValue);
+			DataSource dataSource = _dataSources.FindByName(DataSourceNameValue);
 			if (dataSource == null) {
 				return false;
 			}
@@ -333,7 +333,7 @@ namespace TalleRen {
 				SetDataModelParameters(parameterValues);
 				scriptEngine.Reset();
 				dataSource.Open(filterExpression);
-				return !dataSource.c_;
+				return !dataSource.IsEmpty;
 			} finally {
 				dataSource.Close();
 			}
@@ -344,7 +344,7 @@ namespace TalleRen {
 		/// </summary>
 		public virtual void InternalRenderSubreport(IExecutionContext context, string filterExpression, ReportParameterValues parameterValues) {
 			try {
-				IsDataBound = false;
+				CancelValue = false;
 				SetDataModelParameters(parameterValues);
 				// Subreports measure text with the master's context. It is cleared in the finally
 				// block below.
@@ -462,7 +462,7 @@ namespace TalleRen {
 		}
 
 		internal List<FieldBase> FieldList {
-			get { return RenderContext.b_; }
+			get { return FieldsList.ItemList; }
 		}
 
 		/// <summary>
@@ -485,12 +485,12 @@ namespace TalleRen {
 
 		protected override List<C1.Document.C1Page> Pages {
 			get {
-				return MasterReport.RenderStateC.Pages;
+				return MasterReport.GeneratedState.Pages;
 			}
 		}
 
 		public C1.Document.C1Document RenderDocument {
-			get { return MasterReport?.CurrentRenderState?.Document2; }
+			get { return MasterReport?.CurrentRenderState?.Document; }
 		}
 
 		/// <summary>
@@ -560,12 +560,12 @@ namespace TalleRen {
 
 		internal void DoStartReport() {
 			OnStartReport();
-			ReportScriptContextValue.Execute(new TalleRen.ScriptEngine.Script(TitleValue, c_ScriptNameGlobalScripts, true), true);
+			ReportScriptContextValue.Execute(new TalleRen.ScriptEngine.Script(GlobalScriptsValue, c_ScriptNameGlobalScripts, true), true);
 		}
 
 		internal void DoEndReport() {
 			OnEndReport();
-			ReportScriptContextValue.Execute(LeftMarginValue, c_ScriptNameOnClose, true);
+			ReportScriptContextValue.Execute(OnCloseValue, c_ScriptNameOnClose, true);
 		}
 
 		internal void DoPrintSection(Section sect) {
@@ -623,19 +623,19 @@ namespace TalleRen {
 			// An unhandled error is rethrown, so the OnError script runs only for handled errors.
 			if (!OnReportError(CurrentColumn == null ? 0 : CurrentColumn.LastColumnOffset, exception, fatal))
 				throw exception;
-			ReportScriptContextValue.Execute(BottomMarginValue, c_ScriptNameReportOnError, false);
+			ReportScriptContextValue.Execute(OnErrorValue, c_ScriptNameReportOnError, false);
 		}
 
 		internal void NoReportData() {
 			OnNoReportData();
-			ReportScriptContextValue.Execute(RightMarginValue, c_ScriptNameReportOnNoData, true);
+			ReportScriptContextValue.Execute(OnNoDataValue, c_ScriptNameReportOnNoData, true);
 		}
 
 		public override bool OnLongOperation(double complete, bool canCancel) {
 			if (!base.OnLongOperation(complete, canCancel)) return false;
-			// Returns false while IsDataBound is set. BeginGenerate clears the flag before each
+			// Returns false while CancelValue is set. BeginGenerate clears the flag before each
 			// generation.
-			return !IsDataBound;
+			return !CancelValue;
 		}
 
 		protected override C1.Document.ParameterCollection CreateParametersCollection() {
@@ -708,12 +708,12 @@ namespace TalleRen {
 		}
 
 		public virtual void OnReportDefinitionChanged() {
-			// Changes are ignored while DataCounter is non-zero.
-			if (DataCounter != 0) { return; }
+			// Changes are ignored while UpdateCounter is non-zero.
+			if (UpdateCounter != 0) { return; }
 			lock (syncLock) {
-				if (RenderStateC != null) {
-					RenderStateA.IsReady = true;
-					RenderStateB.IsReady = true;
+				if (GeneratedState != null) {
+					PaginatedState.IsStale = true;
+					NonPaginatedState.IsStale = true;
 				}
 			}
 			Dirty = true;
@@ -732,14 +732,14 @@ namespace TalleRen {
 			scriptEngine = CreateScriptEngine();
 			ReportScriptContextValue = new TalleRen.ScriptEngine.ReportScriptContext(this);
 			syncLock = new object();
-			RenderContext = new FieldList(this);
+			FieldsList = new FieldList(this);
 			SectionsList = new SectionCollection(this);
 			GroupsList = new GroupCollection(this);
 			_dataSources = new DataSourceCollection(this);
-			// Adds the default "Main" data source. CultureNameValue names it, and IsSubreportEmpty
+			// Adds the default "Main" data source. DataSourceNameValue names it, and IsSubreportEmpty
 			// looks it up by that name.
-			_dataSources.Items.Add(new DataSource() { ParentReport = this, fy = "Main" });
-			CultureNameValue = "Main";
+			_dataSources.Items.Add(new DataSource() { ParentReport = this, UncheckedName = "Main" });
+			DataSourceNameValue = "Main";
 			FontsList = new FontDataCollection(this);
 			FontsList.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(HandleGroupsChanged);
 			LayoutInfo = new Layout(this);
@@ -749,13 +749,13 @@ namespace TalleRen {
 			ReportInfoValue = new ReportInfo();
 			ReportInfoValue.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(HandleSectionsChanged);
 
-			// Paginated rendering uses RenderStateA and non-paginated rendering uses RenderStateB.
-			// See InternalGenerate.
-			RenderStateA = new DocumentHolder(CreateDocument());
-			RenderStateB = new DocumentHolder(CreateDocument());
+			// Paginated rendering uses PaginatedState and non-paginated rendering uses
+			// NonPaginatedState. See InternalGenerate.
+			PaginatedState = new DocumentHolder(CreateDocument());
+			NonPaginatedState = new DocumentHolder(CreateDocument());
 
 			doEvents = true;
-			IsRendering = false;
+			ExposeScriptObjectsValue = false;
 			ignoreScriptErrors = true;
 			SectionsList.AddGroupSections(GroupsList.Count);
 		}
@@ -828,7 +828,7 @@ namespace TalleRen {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override C1BookmarkPosition InternalGetLinkTargetPosition(C1LinkTargetBase linkTarget, IExecutionContext context) {
 			lock (syncLock) {
-				DocumentHolder paginatedPages = CurrentRenderState != null ? CurrentRenderState : RenderStateC;
+				DocumentHolder paginatedPages = CurrentRenderState != null ? CurrentRenderState : GeneratedState;
 
 				C1LinkTarget target = linkTarget as C1LinkTarget;
 				if (target != null) {
@@ -840,11 +840,11 @@ namespace TalleRen {
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override C1Page InternalGetPage(int pageIndex, IExecutionContext context) {
-			// Pages are read under the same lock that InternalGenerate uses to swap RenderStateC.
+			// Pages are read under the same lock that InternalGenerate uses to swap GeneratedState.
 			lock (syncLock) {
-				if (RenderStateC == null)
+				if (GeneratedState == null)
 					return null;
-				return RenderStateC.Pages[pageIndex];
+				return GeneratedState.Pages[pageIndex];
 			}
 		}
 
@@ -1008,16 +1008,16 @@ namespace TalleRen {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void BeginGenerate() {
 			base.BeginGenerate();
-			IsDataBound = false;
+			CancelValue = false;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		protected override void InternalGenerate(C1.Document.IExecutionContext context) {
-			// RenderStateC is swapped under the lock and keeps pointing at this holder afterwards.
+			// GeneratedState is swapped under the lock and keeps pointing at this holder afterwards.
 			// CurrentRenderState is set only while generating.
-			DocumentHolder pagesInfo = Paginated ? RenderStateA : RenderStateB;
+			DocumentHolder pagesInfo = Paginated ? PaginatedState : NonPaginatedState;
 			lock (syncLock) {
-				RenderStateC = pagesInfo;
+				GeneratedState = pagesInfo;
 				CurrentRenderState = pagesInfo;
 			}
 			try {
@@ -1026,7 +1026,7 @@ namespace TalleRen {
 					RenderBanded(context);
 				else
 					RenderReport(context);
-				pagesInfo.IsReady = false;
+				pagesInfo.IsStale = false;
 			} finally {
 				lock (syncLock) {
 					CurrentRenderState = null;

@@ -396,13 +396,13 @@ namespace TalleRen
 		}
 
 		/// <summary>
-		/// CultureNameValue is used as the data source name. An empty name, a name not found and a
+		/// DataSourceNameValue is used as the data source name. An empty name, a name not found and a
 		/// failed open all end with the empty handler and no groups, so rendering can go on. Lookup
 		/// and open failures are reported through DoOnError.
 		/// </summary>
 		private void OpenDataSource(string filter)
 		{
-			if (string.IsNullOrEmpty(CultureNameValue))
+			if (string.IsNullOrEmpty(DataSourceNameValue))
 			{
 				ActiveDataSource = null;
 				DataHandlerValue = EmptyDataHandler.Instance;
@@ -413,10 +413,10 @@ namespace TalleRen
 			}
 			else
 			{
-				ActiveDataSource = DataSources.FindByName(CultureNameValue);
+				ActiveDataSource = DataSources.FindByName(DataSourceNameValue);
 				if (ActiveDataSource == null)
 				{
-					DoOnError(new DataAccessException(string.Format(Strings.DataSourceNotFound, CultureNameValue)), true);
+					DoOnError(new DataAccessException(string.Format(Strings.DataSourceNotFound, DataSourceNameValue)), true);
 					DataHandlerValue = EmptyDataHandler.Instance;
 					GroupNodes = null;
 					dataScope = new ReportScope(this);
@@ -450,7 +450,7 @@ namespace TalleRen
 					}
 					catch (Exception ex)
 					{
-						DoOnError(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, CultureNameValue, ex.Message), ex), true);
+						DoOnError(new DataAccessException(string.Format(Strings.DataSourceCanNotOpen, DataSourceNameValue, ex.Message), ex), true);
 						DataHandlerValue = EmptyDataHandler.Instance;
 						GroupNodes = null;
 						dataScope = new ReportScope(this);
@@ -500,7 +500,7 @@ namespace TalleRen
 			{
 				dataSource.ResetState();
 			}
-			foreach (FieldBase fieldBase in RenderContext)
+			foreach (FieldBase fieldBase in FieldsList)
 			{
 				Field field = fieldBase as Field;
 				if (field != null && field.Subreport != null)
@@ -525,7 +525,7 @@ namespace TalleRen
 				CurrentRenderState.Reset();
 			}
 
-			IsDataBound = false;
+			CancelValue = false;
 			_measureContext = new C1.Document.Util.C1TextMeasurementContext();
 			ReportSectionIndex = 0;
 
@@ -785,7 +785,7 @@ namespace TalleRen
 			// levels; for level 0 the threshold is 6, for level 1 it is 8. Those fields and the
 			// detail fields are told to rebuild before the footer is rendered.
 			int levelMask = groupLevel * 2 + 6;
-			foreach (FieldBase field in RenderContext)
+			foreach (FieldBase field in FieldsList)
 			{
 				if ((int)field.Section >= levelMask || field.Section == SectionTypeEnum.Detail)
 				{
@@ -859,14 +859,14 @@ namespace TalleRen
 					page.PageCount = column.ColumnIndex;
 					page.Margins = new C1.Interop.Thickness(0, 0, 0, 0);
 					renderSection = new RenderSection();
-					CurrentRenderState.Document2.Body.Sections.Add(renderSection);
+					CurrentRenderState.Document.Body.Sections.Add(renderSection);
 					sectionFragment = new RenderSectionFragment(renderSection);
 					page.Fragments.Add(sectionFragment);
 				}
 				else
 				{
 					page = CurrentRenderState.Pages[0];
-					renderSection = CurrentRenderState.Document2.Body.Sections[0];
+					renderSection = CurrentRenderState.Document.Body.Sections[0];
 					sectionFragment = (RenderSectionFragment)page.Fragments[0];
 				}
 				page.FullWidth = Math.Max(ReportSizeValue.Width, CurrentColumn.ColumnWidth);
@@ -1231,7 +1231,7 @@ namespace TalleRen
 			// Same level threshold as in the unbuffered path: level n covers section values from
 			// 2n + 6 upward, plus detail fields.
 			int levelMask = groupLevel * 2 + 6;
-			foreach (FieldBase field in RenderContext)
+			foreach (FieldBase field in FieldsList)
 			{
 				if ((int)field.Section >= levelMask || field.Section == SectionTypeEnum.Detail)
 				{

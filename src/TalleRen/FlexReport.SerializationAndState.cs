@@ -53,15 +53,15 @@ namespace TalleRen
 				{
 					// Field objects are written with full type names so that derived field types
 					// can be recreated on load.
-					if (rep.RenderContext.Count > 0)
-						w.WriteCollection("Fields", rep.RenderContext, false, C1.Document.Serialization.C1TypeNameEncodingMode.Fast, false, C1.Document.Serialization.C1TypeNameEncodingMode.Full, true);
+					if (rep.FieldsList.Count > 0)
+						w.WriteCollection("Fields", rep.FieldsList, false, C1.Document.Serialization.C1TypeNameEncodingMode.Fast, false, C1.Document.Serialization.C1TypeNameEncodingMode.Full, true);
 				}
 
 				internal void ReadFields(C1.Document.Serialization.C1ReaderBase r, T0 rep)
 				{
 					// Entries whose type cannot be resolved are passed to ReadUnsupportedField
 					// instead of failing the whole read.
-					r.ReadCollection(rep.RenderContext, null, new C1.Document.Serialization.ReadUnknownObjectDelegate(rep.ReadUnsupportedField));
+					r.ReadCollection(rep.FieldsList, null, new C1.Document.Serialization.ReadUnknownObjectDelegate(rep.ReadUnsupportedField));
 				}
 
 				internal void WriteCulture(C1.Document.Serialization.C1WriterBase w, T0 rep)
@@ -321,17 +321,17 @@ namespace TalleRen
 
 		private class DocumentHolder
 		{
-			public C1.Document.C1Document Document2;
+			public C1.Document.C1Document Document;
 			public List<C1.Document.C1Page> Pages;
-			public bool IsReady;
+			public bool IsStale;
 
 			public DocumentHolder(C1.Document.C1Document doc)
 			{
-				Document2 = doc;
-				Document2.MeasurementUnits = UnitTypeEnum.Twips;
-				Document2.CompatibilityOptions.BordersMode = C1.Document.BordersModeEnum.Word;
+				Document = doc;
+				Document.MeasurementUnits = UnitTypeEnum.Twips;
+				Document.CompatibilityOptions.BordersMode = C1.Document.BordersModeEnum.Word;
 				Pages = new List<C1.Document.C1Page>();
-				IsReady = true;
+				IsStale = true;
 			}
 
 			/// <summary>
@@ -340,11 +340,11 @@ namespace TalleRen
 			/// </summary>
 			public void Reset()
 			{
-				Document2.Clear();
-				Document2.MeasurementUnits = UnitTypeEnum.Twips;
-				Document2.CompatibilityOptions.BordersMode = C1.Document.BordersModeEnum.Word;
+				Document.Clear();
+				Document.MeasurementUnits = UnitTypeEnum.Twips;
+				Document.CompatibilityOptions.BordersMode = C1.Document.BordersModeEnum.Word;
 				Pages.Clear();
-				IsReady = true;
+				IsStale = true;
 			}
 		}
 
@@ -386,7 +386,7 @@ namespace TalleRen
 		internal class PageLayoutState
 		{
 			public int ColumnCount;
-			public double PageHeight, MarginTop, MarginBottom;
+			public double OnOpenValue, MarginTop, MarginBottom;
 			public int Columns;
 			public double Width, BodyTop, FooterTop, BodyBottom;
 			public bool ShowHeader, ShowFooter;
@@ -394,7 +394,7 @@ namespace TalleRen
 
 			public void LoadPageLayout(Layout layout)
 			{
-				PageHeight = layout.PageSize.Height;
+				OnOpenValue = layout.PageSize.Height;
 				MarginTop = layout.MarginTop;
 				MarginBottom = layout.MarginBottom;
 				Columns = layout.Columns;
@@ -402,7 +402,7 @@ namespace TalleRen
 				BodyTop = MarginTop;
 				// The body ends at the bottom margin, and the footer starts there until a footer
 				// height moves it.
-				BodyBottom = PageHeight - MarginBottom;
+				BodyBottom = OnOpenValue - MarginBottom;
 				FooterTop = BodyBottom;
 			}
 
@@ -412,13 +412,13 @@ namespace TalleRen
 			/// </summary>
 			public void ResetPageLayout(Layout layout)
 			{
-				PageHeight = 0;
+				OnOpenValue = 0;
 				MarginTop = 0;
 				MarginBottom = 0;
 				Columns = layout.Columns;
 				Width = layout.Width;
 				BodyTop = MarginTop;
-				BodyBottom = PageHeight - MarginBottom;
+				BodyBottom = OnOpenValue - MarginBottom;
 				FooterTop = BodyBottom;
 			}
 		}
@@ -587,7 +587,7 @@ internal class FieldList : TalleRen.FieldCollection
 		_items.Clear();
 	}
 
-	internal List<TalleRen.FieldBase> b_
+	internal List<TalleRen.FieldBase> ItemList
 	{
 		get { return _items; }
 	}
@@ -743,7 +743,7 @@ namespace TalleRen
 					return;
 				_type = value;
 				if (this.DataSource != null)
-					this.DataSource.f();
+					this.DataSource.ReleaseLinkData();
 				NotifyDefinitionChanged();
 			}
 		}
@@ -762,7 +762,7 @@ namespace TalleRen
 					return;
 				_expression = value;
 				if (this.DataSource != null)
-					this.DataSource.f();
+					this.DataSource.ReleaseLinkData();
 				NotifyDefinitionChanged();
 			}
 		}
@@ -840,24 +840,24 @@ namespace TalleRen
 		}
 
 		/// <summary>
-		/// Every structural change to the collection refreshes the owning data source through f().
+		/// Every structural change to the collection refreshes the owning data source through ReleaseLinkData().
 		/// </summary>
 		protected override void InsertItem(int index, CalculatedField item)
 		{
 			base.InsertItem(index, item);
-			Owner.f();
+			Owner.ReleaseLinkData();
 		}
 
 		protected override void RemoveItem(int index)
 		{
 			base.RemoveItem(index);
-			Owner.f();
+			Owner.ReleaseLinkData();
 		}
 
 		protected override void SetItem(int index, CalculatedField item)
 		{
 			base.SetItem(index, item);
-			Owner.f();
+			Owner.ReleaseLinkData();
 		}
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace TalleRen
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public const string c_ScriptNameUserScript = "User script";
 
-		static DefaultRenderState2 DefaultRenderState = new DefaultRenderState2();
+		static DefaultRenderState2 FeaturesValue = new DefaultRenderState2();
 
 		const bool DefaultUseGdiLayout = false;
 		const string ReportFileMarker = "@FLXR@";
@@ -60,14 +60,14 @@ namespace TalleRen
 		string SuperLabelTypeName = "C1.Win.FlexReport.CustomFields.SuperLabel";
 		string MapTypeName = "C1.Win.FlexReport.CustomFields.Map";
 		static C1.Document.Serialization.C1FormatVersion FormatVersion2 = new C1.Document.Serialization.C1FormatVersion("1.0", "1.0.0.0");
-		static C1.Document.Serialization.XmlNodeWrapperBase XmlWrapperBase;
+		static C1.Document.Serialization.XmlNodeWrapperBase VersionNodeValue;
 		static FlexReportPropsTable<FlexReport> PropsTable = new FlexReportPropsTable<FlexReport>();
-		static bool IsInitialized = false;
-		static string DefaultCultureName;
+		static bool DefaultRightToLeftValue = false;
+		static string DefaultBasePathValue;
 		bool doEvents = true;
 		bool ignoreScriptErrors = true;
-		bool IsRendering = false;
-		FieldList RenderContext;
+		bool ExposeScriptObjectsValue = false;
+		FieldList FieldsList;
 		SectionCollection SectionsList;
 		GroupCollection GroupsList;
 		FontDataCollection FontsList;
@@ -76,34 +76,34 @@ namespace TalleRen
 		BehaviorOptions BehaviorOptionsValue;
 		ReportInfo ReportInfoValue;
 		string ReportNameValue;
-		internal int PageWidth;
-		internal string PageHeight;
-		internal string LeftMarginValue;
-		internal string RightMarginValue;
-		internal string TopMarginValue;
-		internal string BottomMarginValue;
-		internal string TitleValue;
-		object LockObject;
-		int PageCountValue;
+		internal int MaxPagesValue;
+		internal string OnOpenValue;
+		internal string OnCloseValue;
+		internal string OnNoDataValue;
+		internal string OnPageValue;
+		internal string OnErrorValue;
+		internal string GlobalScriptsValue;
+		object TagValue;
+		int LabelOffsetValue;
 		GrowShrinkModeEnum GrowShrinkMode2;
-		int CurrentPageIndex;
+		int RecordsPerPageValue;
 		System.Net.NetworkCredential NetworkCredentialValue;
-		string CultureNameValue;
+		string DataSourceNameValue;
 		System.Globalization.CultureInfo CultureValue;
 		Watermark WatermarkValue;
 		Watermark OverlayValue;
 		System.Nullable<bool> RightToLeftValue;
-		int DataCounter;
+		int UpdateCounter;
 		TalleRen.ScriptEngine.ScriptEngine scriptEngine;
 		TalleRen.ScriptEngine.ReportScriptContext ReportScriptContextValue;
-		string CustomFieldPrefix;
-		string CustomFieldSuffix;
+		string FileNameValue;
+		string BasePathValue;
 		protected C1.Document.Util.IC1TextMeasurementContext _measureContext;
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public const bool UseGdiCompatibleTextLayout = false;
 
-		bool IsDataBound;
+		bool CancelValue;
 		bool IsPagesLoaded;
 		private DataHandler DataHandlerValue;
 		private DataSource ActiveDataSource;
@@ -112,9 +112,9 @@ namespace TalleRen
 		private GroupRenderNode RenderScopeValue;
 		private IReportBrickHost RenderBreakState;
 		private object syncLock;
-		private DocumentHolder RenderStateA;
-		private DocumentHolder RenderStateB;
-		private DocumentHolder RenderStateC;
+		private DocumentHolder PaginatedState;
+		private DocumentHolder NonPaginatedState;
+		private DocumentHolder GeneratedState;
 		private DocumentHolder CurrentRenderState;
 		private PageLayoutState CurrentPageState;
 		private ColumnLayoutState CurrentColumn;
@@ -565,14 +565,14 @@ namespace TalleRen
 			lock (syncLock)
 			{
 				RenderSection renderSection;
-				if (CurrentRenderState.Document2.Body.Sections.Count > 0)
+				if (CurrentRenderState.Document.Body.Sections.Count > 0)
 				{
-					renderSection = CurrentRenderState.Document2.Body.Sections[0];
+					renderSection = CurrentRenderState.Document.Body.Sections[0];
 				}
 				else
 				{
 					renderSection = new RenderSection();
-					CurrentRenderState.Document2.Body.Sections.Add(renderSection);
+					CurrentRenderState.Document.Body.Sections.Add(renderSection);
 				}
 				// num is the index of the first page added by this call. It is reported to
 				// OnPagesLoaded along with the number of pages added.
@@ -587,7 +587,7 @@ namespace TalleRen
 					docPage.PageNo = current.LastColumnOffset;
 					docPage.PageCount = current.ColumnIndex;
 					docPage.FullWidth = current.ColumnWidth;
-					docPage.FullHeight = page.PageHeight;
+					docPage.FullHeight = page.OnOpenValue;
 					docPage.Margins = new C1.Interop.Thickness(current.MarginLeft, page.MarginTop, current.MarginRight, page.MarginBottom);
 					C1.Document.RenderSectionFragment renderSectionFragment = new C1.Document.RenderSectionFragment(renderSection);
 					renderSectionFragment.Bounds = new Rect(0.0, 0.0, docPage.FullWidth, docPage.FullHeight);
@@ -882,7 +882,7 @@ namespace TalleRen
 		/// </summary>
 		private void RenderPageFooters(double contentBottom)
 		{
-			double num = CurrentPageState.PageHeight - CurrentPageState.MarginBottom;
+			double num = CurrentPageState.OnOpenValue - CurrentPageState.MarginBottom;
 			if (CurrentPageState.ShowFooter)
 			{
 				// The footer is evaluated at the bookmark recorded for the page, so page-level
@@ -940,7 +940,7 @@ namespace TalleRen
 						SectionsList.PageFooter.LayoutSection(false, true);
 						if (SectionsList.PageFooter.Visible)
 						{
-							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.PageHeight - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
+							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.OnOpenValue - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
 							num -= SectionsList.PageFooter.RenderHeight;
 						}
 					}
