@@ -337,12 +337,12 @@ namespace TalleRen
 		{
 			get
 			{
-				// The order of precedence is: own value, then the RenderBreakState value, then
+				// The order of precedence is: own value, then the page builder's value, then
 				// DefaultRightToLeft.
 				if (RightToLeftValue.HasValue)
 					return RightToLeftValue.Value;
-				if (RenderBreakState != null)
-					return RenderBreakState.IsRightToLeft;
+				if (PageBuilderValue != null)
+					return PageBuilderValue.IsRightToLeft;
 				return DefaultRightToLeft;
 			}
 		}
@@ -1195,7 +1195,7 @@ namespace TalleRen
 		{
 			get
 			{
-				return RenderBreakState != null ? RenderBreakState.ParentReport : null;
+				return PageBuilderValue != null ? PageBuilderValue.ParentReport : null;
 			}
 		}
 

@@ -134,7 +134,7 @@ namespace TalleRen {
 				VerticalBreaks = null;
 				GroupStackValue = null;
 				ReportItems = null;
-				RenderScopeValue = null;
+				CurrentSectionStateValue = null;
 				DefaultStyle = null;
 				DefaultChildStyle = null;
 				DefaultAltStyle = null;
@@ -152,7 +152,7 @@ namespace TalleRen {
 				if (Layout.Columns > 1 && bandsRender.Owner == ColumnLayoutMode.Col) {
 					detail.Bricks.Add(bandsRender);
 					if (detail.Bricks.Count >= Layout.Columns) {
-						RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+						PageBuilderValue.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 						detail.Depth++;
 						detail.Bricks = new TalleRen.Rendering.BrickCollection<SectionBrick>();
 					}
@@ -160,11 +160,11 @@ namespace TalleRen {
 					// Any other section first flushes a partly filled row, so the queued bricks
 					// keep their place before this one.
 					if (detail.Bricks.Count > 0) {
-						RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+						PageBuilderValue.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 						detail.Depth++;
 						detail.Bricks = new TalleRen.Rendering.BrickCollection<SectionBrick>();
 					}
-					RenderBreakState.SubreportAddBrickChild(bandsRender);
+					PageBuilderValue.SubreportAddBrickChild(bandsRender);
 					detail.Depth++;
 				}
 				// Every node from the current one onward is moved to the new depth.
@@ -316,7 +316,7 @@ namespace TalleRen {
 		internal bool IsSubreportEmpty(string filterExpression, ReportParameterValues parameterValues) {
 			// When hosted in a parent render, the answer comes from the existing data handler
 			// without opening anything.
-			if (RenderBreakState != null) {
+			if (PageBuilderValue != null) {
 				return DataHandlerValue != null && !DataHandlerValue.Empty;
 			}
 			if (string.IsNullOrEmpty(DataSourceNameValue)) {
@@ -386,7 +386,7 @@ namespace TalleRen {
 
 				// Flushes a partly filled column row left over after the footer.
 				if (detail.Bricks.Count > 0)
-					RenderBreakState.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
+					PageBuilderValue.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
 			} finally {
 				DoEndReport();
 
@@ -394,7 +394,7 @@ namespace TalleRen {
 				ReportScriptContextValue.Reset();
 				CloseDataSource();
 
-				RenderScopeValue = null;
+				CurrentSectionStateValue = null;
 
 				foreach (Section section in SectionsList) {
 					section.AfterRender();
@@ -451,7 +451,7 @@ namespace TalleRen {
 		}
 
 		internal GroupRenderNode CurrentSectionState {
-			get { return RenderScopeValue; }
+			get { return CurrentSectionStateValue; }
 		}
 
 		/// <summary>
@@ -497,16 +497,16 @@ namespace TalleRen {
 		/// Gets a reference to the master report object.
 		/// </summary>
 		public FlexReport MasterReport {
-			// Walks up the parent chain to the report that has no RenderBreakState.
-			get { return RenderBreakState == null ? this : RenderBreakState.ParentReport.MasterReport; }
+			// Walks up the parent chain to the report that has no PageBuilderValue.
+			get { return PageBuilderValue == null ? this : PageBuilderValue.ParentReport.MasterReport; }
 		}
 
 		internal IReportBrickHost PageBuilder {
 			get {
-				return RenderBreakState;
+				return PageBuilderValue;
 			}
 			set {
-				RenderBreakState = value;
+				PageBuilderValue = value;
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace TalleRen {
 		internal void DeserializeImpl(C1.Document.Serialization.XmlNodeWrapperBase node, string basePath, C1.Document.Serialization.C1FormatVersion fmtVersion, IList<C1.Document.Serialization.XmlNodeWrapperBase> nodes, TalleRen.Serialization.TalleRenSerializer.SubreportResolver nameCorrector = null) {
 			_serializer.FormatVersion = fmtVersion;
 			_serializer.ReportNodes = nodes;
-			_serializer.m = nameCorrector;
+			_serializer.Resolver = nameCorrector;
 			_serializer.BasePath = basePath;
 			_serializer.Deserialize(node, this);
 		}

@@ -483,15 +483,15 @@ namespace TalleRen
 		{
 			// Frames form a singly linked stack through next. PopFrame clears the link so a popped
 			// node keeps no reference to the frames below it.
-			node.next = RenderScopeValue;
-			RenderScopeValue = node;
+			node.next = CurrentSectionStateValue;
+			CurrentSectionStateValue = node;
 		}
 
 		private void PopFrame()
 		{
-			GroupRenderNode previous = RenderScopeValue.next;
-			RenderScopeValue.next = null;
-			RenderScopeValue = previous;
+			GroupRenderNode previous = CurrentSectionStateValue.next;
+			CurrentSectionStateValue.next = null;
+			CurrentSectionStateValue = previous;
 		}
 
 		private void ResetDataSources()
@@ -613,7 +613,7 @@ namespace TalleRen
 
 		private void TrackRenderFragments(SectionBrick sectionBrick)
 		{
-			if (RenderScopeValue != null)
+			if (CurrentSectionStateValue != null)
 			{
 				if (sectionBrick.SectionType != SectionTypeEnum.PageHeader &&
 				   sectionBrick.SectionType != SectionTypeEnum.PageFooter)
@@ -621,12 +621,12 @@ namespace TalleRen
 					// The first fragment is set once per group frame. The last fragment is updated
 					// on this frame and on every enclosing frame, so outer groups span their
 					// nested content.
-					if (RenderScopeValue.firstFragment == null)
+					if (CurrentSectionStateValue.firstFragment == null)
 					{
-						RenderScopeValue.firstFragment = sectionBrick.RenderFragment;
+						CurrentSectionStateValue.firstFragment = sectionBrick.RenderFragment;
 					}
-					RenderScopeValue.lastFragment = sectionBrick.RenderFragment;
-					GroupRenderNode node = RenderScopeValue.next;
+					CurrentSectionStateValue.lastFragment = sectionBrick.RenderFragment;
+					GroupRenderNode node = CurrentSectionStateValue.next;
 					while (node != null)
 					{
 						node.lastFragment = sectionBrick.RenderFragment;
@@ -986,7 +986,7 @@ namespace TalleRen
 				FinalizeRendering();
 				CurrentPageState = null;
 				CurrentColumn = null;
-				RenderScopeValue = null;
+				CurrentSectionStateValue = null;
 				ReportItems = null;
 				DefaultStyle = null;
 				DefaultChildStyle = null;
@@ -1063,7 +1063,7 @@ namespace TalleRen
 			{
 				ReportScriptContextValue.SetDataScope(rd.Scope);
 				rd.Handler.SetBookmark(rd.Bookmark);
-				RenderScopeValue = rd.Context;
+				CurrentSectionStateValue = rd.Context;
 				// The depth is capped at the stack size, because groups recorded in the entry may
 				// already have been popped.
 				GroupStackValue.Depth = Math.Min(rd.PageIndex, GroupStackValue.Count);

@@ -264,7 +264,7 @@ namespace TalleRen
 					Scope = report.ReportScriptContextValue.DataScope;
 					Handler = handler;
 					Bookmark = Handler.GetBookmark();
-					Context = report.RenderScopeValue;
+					Context = report.CurrentSectionStateValue;
 					// The group stack depth is stored in PageIndex.
 					PageIndex = report.GroupStackValue.Depth;
 					FieldValues = fieldValues;

@@ -109,8 +109,8 @@ namespace TalleRen
 		private DataSource ActiveDataSource;
 		private GroupNodeList GroupNodes;
 		private DataScope dataScope;
-		private GroupRenderNode RenderScopeValue;
-		private IReportBrickHost RenderBreakState;
+		private GroupRenderNode CurrentSectionStateValue;
+		private IReportBrickHost PageBuilderValue;
 		private object syncLock;
 		private DocumentHolder PaginatedState;
 		private DocumentHolder NonPaginatedState;

@@ -568,7 +568,7 @@ internal class ValueBrick : TalleRen.Rendering.FieldBrickBase
 internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowChildBrick
 {
   
-  private TalleRen.Rendering.BrickCollection<SectionBrick> f;
+  private TalleRen.Rendering.BrickCollection<SectionBrick> Sections;
   
   private SectionGroupBrick()
   {
@@ -585,7 +585,7 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
     SectionGroupBrick s = source as SectionGroupBrick;
     if (s != null)
           {
-              this.f = (s.f == null ? null : s.f.Clone(this));
+              this.Sections = (s.Sections == null ? null : s.Sections.Clone(this));
     }
   }
   
@@ -609,8 +609,8 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
   {
     get
     {
-      // f can be null after AssignFrom from a group without bricks.
-      return ((this.f != null) && (this.f.Count > 0));
+      // Sections can be null after AssignFrom from a group without bricks.
+      return ((this.Sections != null) && (this.Sections.Count > 0));
     }
   }
   
@@ -618,7 +618,7 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
   {
     get
     {
-      return this.f;
+      return this.Sections;
     }
   }
   
@@ -630,7 +630,7 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
   public static SectionGroupBrick Create(TalleRen.Rendering.BrickCollection<SectionBrick> bricks, double columnWidth)
   {
     SectionGroupBrick fragment = new SectionGroupBrick();
-    fragment.f = bricks;
+    fragment.Sections = bricks;
     fragment.RenderObject = new C1.Document.RenderArea();
     fragment.RenderFragment = new C1.Document.RenderAreaFragment(fragment.RenderObject);
     double rowHeight = 0f;

@@ -42,7 +42,7 @@ namespace TalleRen.Serialization
 					return null;
 			}
 			var subreport = new FlexReport();
-			subreport.DeserializeImpl(node, s.BasePath, s.FormatVersion, s.ReportNodes, s.m);
+			subreport.DeserializeImpl(node, s.BasePath, s.FormatVersion, s.ReportNodes, s.Resolver);
 			return subreport;
 		}
 

@@ -46,7 +46,7 @@ namespace TalleRen.Serialization
 		/// <summary>
 		/// The resolver for subreports stored by name that are not among <see cref="ReportNodes"/>.
 		/// </summary>
-		internal SubreportResolver m;
+		internal SubreportResolver Resolver;
 
 		/// <summary>
 		/// Finds the report node of a subreport stored by name: first among <see cref="ReportNodes"/>
@@ -62,8 +62,8 @@ namespace TalleRen.Serialization
 						return nameNode.GetParent();
 				}
 			}
-			if (m != null)
-				return m(name);
+			if (Resolver != null)
+				return Resolver(name);
 			return null;
 		}
 
