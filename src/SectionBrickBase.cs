@@ -154,11 +154,11 @@ internal abstract class SectionBrickBase : TalleRen.Rendering.ContainerBrickBase
             // brick tree.
             TalleRen.Rendering.BrickBase child = children[0];
             children.RemoveAt(0);
-            ((System.Collections.ObjectModel.Collection<C1.Document.RenderFragment>)child.RenderFragment.ParentFragment.ChildFragments).Remove(child.RenderFragment);
+            child.RenderFragment.ParentFragment.ChildFragments.Remove(child.RenderFragment);
 
             resChildren.Add(child);
             child.Parent = result;
-            ((System.Collections.ObjectModel.Collection<C1.Document.RenderFragment>)((C1.Document.RenderFragment)result.RenderFragment).ChildFragments).Add(child.RenderFragment);
+            result.RenderFragment.ChildFragments.Add(child.RenderFragment);
             child.Y = y;
             y += child.Height;
         }
@@ -169,7 +169,7 @@ internal abstract class SectionBrickBase : TalleRen.Rendering.ContainerBrickBase
             TalleRen.Rendering.BrickBase child = children[0].VSplit(sp.Child);
             resChildren.Add(child);
             child.Parent = result;
-            ((System.Collections.ObjectModel.Collection<C1.Document.RenderFragment>)((C1.Document.RenderFragment)result.RenderFragment).ChildFragments).Add(child.RenderFragment);
+            result.RenderFragment.ChildFragments.Add(child.RenderFragment);
             child.Y = y;
             y += child.Height;
         }
@@ -179,7 +179,7 @@ internal abstract class SectionBrickBase : TalleRen.Rendering.ContainerBrickBase
         // The first part always reserves the top offset, and the bottom offset as well unless the
         // border mode is Single. For example, 500 of children with offsets of 20 gives 540, or 520
         // under Single.
-        if (((C1.Document.RenderObject)RenderObject).BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
+        if (RenderObject.BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
             y += this.BottomOffset;
         
         result.Bounds = new C1.Interop.Rect(this.X, 0, this.Width, y);
@@ -193,7 +193,7 @@ internal abstract class SectionBrickBase : TalleRen.Rendering.ContainerBrickBase
             y += child.Height;
         }
         // borders
-        if (((C1.Document.RenderObject)RenderObject).BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
+        if (RenderObject.BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
             y += this.TopOffset;
         y += this.BottomOffset;
 
@@ -274,7 +274,7 @@ internal abstract class SectionBrickBase : TalleRen.Rendering.ContainerBrickBase
         childRsp.AfterPosition = rsp.AfterPosition;
 
         // borders
-        if (((C1.Document.RenderObject)RenderObject).BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
+        if (RenderObject.BordersSplitVertMode != C1.Document.BordersSplitMode.Single)
             childRsp.AfterPosition -= this.BottomOffset;
 
         TalleRen.Rendering.SplitPositionBase spChild = child.VFindSplitPosition(childRsp, splitContext);

@@ -887,7 +887,7 @@ namespace TalleRen
 				imageStyle.CheckAlign3 = CheckAlign;
 				m_CheckMarkStyleCache.BuildStyle(imageStyle);
 			}
-			((DocumentObject)check.RenderObject).Style.Parents = m_CheckMarkStyleCache.Style;
+			check.RenderObject.Style.Parents = m_CheckMarkStyleCache.Style;
 
 			// Determine image render data
 			ResImage image = GetCheckMarkImage(CheckState, ParentReport.RenderDocument.Dictionary);
@@ -1147,7 +1147,7 @@ namespace TalleRen
 			if (m_StyleCache.Style == null)
 			{
 				CalculateBoxStyle();
-				((DocumentObject)brick.RenderObject).Style.Parents = m_StyleCache.Style;
+				brick.RenderObject.Style.Parents = m_StyleCache.Style;
 			}
 		}
 

@@ -187,15 +187,15 @@ namespace TalleRen
       switch (parameter.DataType)
       {
         case ParameterType.Boolean:
-          return (bool)false;
+          return false;
         case ParameterType.DateTime:
         case ParameterType.Date:
         case ParameterType.Time:
           return DateTime.Now;
         case ParameterType.Float:
-          return (double)0.0;
+          return 0.0;
         case ParameterType.Int:
-          return (int)0;
+          return 0;
         case ParameterType.String:
           return String.Empty;
       }

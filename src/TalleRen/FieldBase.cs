@@ -1432,7 +1432,7 @@ namespace TalleRen
 			// at 2 gives 4 for front and 0 for back.
 			zMax = zMin = zOrderValue;
 			foreach (FieldBase field in report.Fields)
-				if ((object)field != (object)this)
+				if (field != this)
 				{
 					zMin = Math.Min(field.zOrderValue, zMin);
 					zMax = Math.Max(field.zOrderValue, zMax);

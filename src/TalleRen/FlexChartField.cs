@@ -622,7 +622,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeCategoryGroups())
-							w.WriteCollection("CategoryGroups", (ICollection)o._categoryGroups, false, false, false, true);
+							w.WriteCollection("CategoryGroups", o._categoryGroups, false, false, false, true);
 					}
 					, (r, o) =>
 					{
@@ -633,7 +633,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeSeriesGroups())
-							w.WriteCollection("SeriesGroups", (ICollection)o._seriesGroup, false, false, false, true);
+							w.WriteCollection("SeriesGroups", o._seriesGroup, false, false, false, true);
 					}
 					, (r, o) =>
 					{
@@ -644,7 +644,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeSeries())
-							w.WriteCollection("Series", (ICollection)o._series, false, false, false, true);
+							w.WriteCollection("Series", o._series, false, false, false, true);
 					}
 					, (r, o) =>
 					{
@@ -665,7 +665,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeAxisX())
-							w.WriteObject("AxisX", (IC1Serializable)o._axisX, false, false);
+							w.WriteObject("AxisX", o._axisX, false, false);
 					}
 					, (r, o) =>
 					{
@@ -676,7 +676,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeAxisY())
-							w.WriteObject("AxisY", (IC1Serializable)o._axisY, false, false);
+							w.WriteObject("AxisY", o._axisY, false, false);
 					}
 					, (r, o) =>
 					{
@@ -687,7 +687,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeDataLabel())
-							w.WriteObject("DataLabel", (IC1Serializable)o._dataLabel, false, false);
+							w.WriteObject("DataLabel", o._dataLabel, false, false);
 					}
 					, (r, o) =>
 					{
@@ -698,7 +698,7 @@ namespace TalleRen
 					, (w, o) =>
 					{
 						if (o.ShouldSerializeOptions())
-							w.WriteObject("Options", (IC1Serializable)o._options, false, false);
+							w.WriteObject("Options", o._options, false, false);
 					}
 					, (r, o) =>
 					{

@@ -165,7 +165,7 @@ namespace TalleRen
 				writer.WriteStartDocument();
 				writer.WriteStartElement("Reports");
 				writer.WriteStartElement("FormatVersion");
-				writer.WriteString(((object)(FormatVersion)).ToString());
+				writer.WriteString(FormatVersion.ToString());
 				writer.WriteEndElement();
 				writer.Flush();
 				if (saveAll)
@@ -867,10 +867,10 @@ namespace TalleRen
 					if (xn4 != null)
 					{
 						if (!int.TryParse(xn4.GetInnerText(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out type))
-							type = (int)i;
+							type = i;
 					}
 					else
-						type = (int)i;
+						type = i;
 
 					Section section;
 					if (type < 0 || type >= SectionsList.Count)

@@ -606,7 +606,7 @@ namespace TalleRen
 
 			if (this._measureContext != null)
 			{
-				(this._measureContext as IDisposable).Dispose();
+				this._measureContext.Dispose();
 				this._measureContext = null;
 			}
 		}

@@ -451,7 +451,7 @@ namespace TalleRen
 			{
 				// Uses the same members as Equals, apart from the brush fields taken from the
 				// base, so equal keys hash equally.
-				return base.GetHashCode() ^ ForeColor5.ToArgb() ^ ((object)FontObject).GetHashCode();
+				return base.GetHashCode() ^ ForeColor5.ToArgb() ^ FontObject.GetHashCode();
 			}
 		}
 

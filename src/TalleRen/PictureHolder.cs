@@ -111,7 +111,7 @@ namespace TalleRen
                 if (_image != null && string.IsNullOrEmpty(_name) && dictionary != null)
                 {
                     _name = dictionary.Count.ToString();
-                    dictionary.Add(new C1.Document.DictionaryImage(_name, (IImage)this._image));
+                    dictionary.Add(new C1.Document.DictionaryImage(_name, this._image));
                 }
             }
             else // type == picture holder type expression

@@ -138,7 +138,7 @@ namespace TalleRen
             // An empty name is not written, and a value that equals the default is left out.
             writer.WriteIfNotNullOrEmpty(propName, this.Name);
             if (_value.ShouldSerialize(null))
-                writer.WriteObject(propValue, (IC1Serializable)_value, false, false);
+                writer.WriteObject(propValue, _value, false, false);
         }
 
         void IC1Serializable.Deserialize(C1ReaderBase reader)

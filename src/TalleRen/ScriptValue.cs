@@ -476,7 +476,7 @@ namespace TalleRen
         }
         internal override object ReadValue(C1ReaderBase reader)
         {
-            return reader.ReadObject((object)null, (Type)null);
+            return reader.ReadObject(null, null);
         }
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace TalleRen
         }
         internal override T ReadValue(C1ReaderBase reader)
         {
-            return (T)reader.ReadObject((object)null, (Type)null);
+            return (T)reader.ReadObject(null, null);
         }
 
         /// <summary>

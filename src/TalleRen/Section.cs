@@ -241,10 +241,10 @@ namespace TalleRen
                 rsec.Owner = ColumnLayoutMode.None;
 
             rsec.RenderObject = new RenderArea();
-            (rsec.RenderObject as RenderArea).Tag = (int)Type;
+            rsec.RenderObject.Tag = (int)Type;
             rsec.RenderFragment = new RenderAreaFragment(rsec.RenderObject);
-            (rsec.RenderObject as RenderArea).BordersSplitVertMode = BordersSplitVertMode;
-            (rsec.RenderObject as RenderArea).BordersSplitHorzMode = BordersSplitHorzMode;
+            rsec.RenderObject.BordersSplitVertMode = BordersSplitVertMode;
+            rsec.RenderObject.BordersSplitHorzMode = BordersSplitHorzMode;
             rsec.SetBorder(Border);
             // A repeated section drops a Before page break, but any other ForcePageBreak value
             // passes through unchanged. A non-repeated section always keeps its own value.

@@ -25,7 +25,7 @@ namespace TalleRen
 				int index = list.IndexByName(name);
 				// Finding the item itself is allowed. This lets an item re-set its own name or
 				// change only its case.
-				if (index >= 0 && list[index] != (object)this)
+				if (index >= 0 && list[index] != this)
 					throw new Exception(string.Format(C1.Document.Strings.NameAlreadyExists, GetType().Name, name));
 			}
 		}

@@ -655,7 +655,7 @@ namespace TalleRen {
 		[TypeConverter(typeof(PageUnitConverter))]
 		public double Height {
 			get {
-				return (double)this.height;
+				return this.height;
 			}
 			set {
 				if (this.height == value) {

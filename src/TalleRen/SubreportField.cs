@@ -327,8 +327,8 @@ namespace TalleRen
 		/// </summary>
 		protected override void InternalRefreshBrick(TalleRen.Rendering.FieldBrickBase brick)
 		{
-			//SA-3785,call Report.RefreshReport will null reference -- Because 'RefreshXXX' firstly reset style.Parents to null, then set value of properties,
-			//now styel is null,but there is no handling of null.
+			// A refresh first resets the style and only then sets the properties, so the style can
+			// be null here; it is built again before the brick is re-parented to it.
 			if (brick is FieldContainerBrick && m_StyleCache.Style == null) 
 			{
 				// This also covers the case where the style was cleared before the brick is

@@ -267,8 +267,8 @@ namespace TalleRen
 
             // The layout works in pixels while the bounds are in twips, so convert both ways. A
             // null bound leaves that direction unconstrained.
-            textLayout.MaxWidth = maxWidth == null ? default(double?) : tmc.ToPixelsX(maxWidth.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
-            textLayout.MaxHeight = maxHeight == null ? default(double?) : tmc.ToPixelsY(maxHeight.Value, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
+            textLayout.MaxWidth = maxWidth == null ? default(double?) : tmc.ToPixelsX(maxWidth.Value, UnitTypeEnum.Twips);
+            textLayout.MaxHeight = maxHeight == null ? default(double?) : tmc.ToPixelsY(maxHeight.Value, UnitTypeEnum.Twips);
             textLayout.GdiCompatible = false; // GdiCompatible=true doesn't measure properly
             textLayout.WordWrap = WordWrap;
             textLayout.RightToLeft = ActualRightToLeft;
@@ -289,8 +289,8 @@ namespace TalleRen
 
             // In a direction that was given a bound, that bound is returned as is; only the free
             // direction comes from measurement.
-            width = maxWidth ?? tmc.FromPixelsX(textLayout.Width, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
-            height = maxHeight ?? tmc.FromPixelsY(textLayout.Height, (C1.Document.UnitTypeEnum)UnitTypeEnum.Twips);
+            width = maxWidth ?? tmc.FromPixelsX(textLayout.Width, UnitTypeEnum.Twips);
+            height = maxHeight ?? tmc.FromPixelsY(textLayout.Height, UnitTypeEnum.Twips);
         }
 
         /// <summary>

@@ -417,7 +417,7 @@ namespace TalleRen
           (int)TextAlignVert ^
           (int)TextAngle2 ^
           (int)LineSpacing2 ^
-          (int)(WordWrap2 ? 1 : 0) ^
+          (WordWrap2 ? 1 : 0) ^
           (int)WritingMode2 ^
           (int)TextFitMode2;
       }

@@ -49,7 +49,7 @@ namespace TalleRen.FlexChart
         {
             ChartNamedObject newObj = (ChartNamedObject)CreateSame();
             newObj.AssignFrom(this);
-            return (ChartNamedObject)newObj;
+            return newObj;
         }
 
         /// <summary>
@@ -80,11 +80,11 @@ namespace TalleRen.FlexChart
                 RegisterProp(PropertyName,
                     new C1PropsTable<T0>.WriteDelegate((C1WriterBase w, T0 o) =>
                     {
-                        w.WriteIfNotNullOrEmpty(PropertyName, ((ChartNamedObject)o)._name);
+                        w.WriteIfNotNullOrEmpty(PropertyName, o._name);
                     }),
                     new C1PropsTable<T0>.ReadDelegate((C1ReaderBase r, T0 o) =>
                     {
-                        ((ChartNamedObject)o)._name = r.ReadString();
+                        o._name = r.ReadString();
                     }));
             }
         }

@@ -91,12 +91,12 @@ namespace TalleRen.Rendering
         {
             // The List enumerator is a struct. Boxing it and casting works because
             // IEnumerator<TItem> is covariant to IEnumerator<BrickBase>.
-            return (IEnumerator<BrickBase>)GetEnumerator();
+            return GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)GetEnumerator();
+            return GetEnumerator();
         }
     }
 }
