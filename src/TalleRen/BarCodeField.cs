@@ -298,10 +298,10 @@ namespace TalleRen
 
     internal class BarCodeStyleKey : FieldBase.StyleKey
     {
-      public PictureAlignEnum Align3;
+      public PictureAlignEnum Align;
       public byte[] FontData;
       public C1.Util.Font FontSpec;
-      public Color ForeColor3;
+      public Color ForeColor;
 
       public override void BuildStyle(C1.Document.Style style)
       {
@@ -309,11 +309,11 @@ namespace TalleRen
 
         ImageAlignHorzEnum alignHorz;
         ImageAlignVertEnum alignVert;
-        Utils.PictureAlignToDocAlign(Align3, out alignHorz, out alignVert);
+        Utils.PictureAlignToDocAlign(Align, out alignHorz, out alignVert);
         // Splitting and stretching are all turned off, so the barcode image is only positioned by
         // the alignment and never scaled to fill the field.
         style.ImageAlign = new ImageAlign(alignHorz, alignVert, splitLeft: false, splitRight: false, splitTop: false, splitBottom: false, stretch: false);
-        style.ForeColor = ForeColor3;
+        style.ForeColor = ForeColor;
         StyleKeyBase.ApplyFont(FontSpec, style, FontData);
       }
 
@@ -323,17 +323,17 @@ namespace TalleRen
         if (styleKey == null)
           return false;
 
-        // This must stay consistent with GetHashCode. Both compare the base key, FontSpec, Align3
+        // This must stay consistent with GetHashCode. Both compare the base key, FontSpec, Align
         // and ForeColor, and colors are compared with AreColorsEqual.
-        return base.Equals(obj) && Align3 == styleKey.Align3
+        return base.Equals(obj) && Align == styleKey.Align
           && FontSpec.Equals(styleKey.FontSpec)
-          && (C1Colors.AreColorsEqual(ForeColor3, styleKey.ForeColor3));
+          && (C1Colors.AreColorsEqual(ForeColor, styleKey.ForeColor));
       }
 
       public override int GetHashCode()
       {
         // The XOR combination allows collisions. Equals still decides whether two keys are equal.
-        return base.GetHashCode() ^ FontSpec.GetHashCode() ^ (int)Align3 ^ ForeColor3.ToArgb();
+        return base.GetHashCode() ^ FontSpec.GetHashCode() ^ (int)Align ^ ForeColor.ToArgb();
       }
     }
 
@@ -353,15 +353,15 @@ namespace TalleRen
       // style for fields with equal keys.
       var key = new BarCodeStyleKey();
       BuildStyleKey(key);
-      key.Align3 = this.Align;
+      key.Align = this.Align;
       // The language for the font is registered from the current text before the font data is
       // captured, so the key can include font data that covers that text.
       ParentReport?.AssignFontData(Font, _Text?.ToString());
-      // FontData may be null. Equals and GetHashCode ignore it and compare only FontSpec, Align3
-      // and ForeColor3 beyond the base key.
+      // FontData may be null. Equals and GetHashCode ignore it and compare only FontSpec, Align
+      // and ForeColor beyond the base key.
       key.FontData = Font._fontData?.Data;
       key.FontSpec = Font.Font;
-      key.ForeColor3 = this.ForeColor;
+      key.ForeColor = this.ForeColor;
       m_StyleCache.BuildStyle(key);
     }
 

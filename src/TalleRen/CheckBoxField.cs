@@ -604,7 +604,7 @@ namespace TalleRen
 
 		private class CheckMarkStyleKey : StyleKeyBase
 		{
-			public PictureAlignEnum CheckAlign2;
+			public PictureAlignEnum CheckAlign;
 			public System.Drawing.Color ForeColor;
 			public byte[] FontData;
 			public C1.Util.Font FontSpec;
@@ -613,7 +613,7 @@ namespace TalleRen
 			{
 				AlignHorzEnum alignHorz = AlignHorzEnum.Left;
 				AlignVertEnum alignVert = AlignVertEnum.Top;
-				switch (CheckAlign2)
+				switch (CheckAlign)
 				{
 					case PictureAlignEnum.CenterBottom:
 						alignHorz = AlignHorzEnum.Center;
@@ -666,25 +666,25 @@ namespace TalleRen
 					return false;
 				}
 				return base.Equals(obj)
-					&& CheckAlign2 == other.CheckAlign2
+					&& CheckAlign == other.CheckAlign
 					&& C1Colors.AreColorsEqual(ForeColor, other.ForeColor)
 					&& FontSpec.Equals(other.FontSpec);
 			}
 
 			public override int GetHashCode()
 			{
-				return (int)CheckAlign2 ^ ForeColor.ToArgb() ^ FontSpec.GetHashCode();
+				return (int)CheckAlign ^ ForeColor.ToArgb() ^ FontSpec.GetHashCode();
 			}
 		}
 
 		private class ImageStyleKey : StyleKeyBase
 		{
-			public PictureAlignEnum CheckAlign3;
+			public PictureAlignEnum CheckAlign;
 
 			public override void BuildStyle(C1.Document.Style style)
 			{
 				// Images are clipped, not scaled, and placed by the check alignment.
-				ImageAlign imageAlign = Utils.PicturePropsToImageAlign(PictureScaleEnum.Clip, CheckAlign3);
+				ImageAlign imageAlign = Utils.PicturePropsToImageAlign(PictureScaleEnum.Clip, CheckAlign);
 				style.ImageAlign = imageAlign;
 			}
 
@@ -695,12 +695,12 @@ namespace TalleRen
 				{
 					return false;
 				}
-				return base.Equals(obj) && CheckAlign3 == other.CheckAlign3;
+				return base.Equals(obj) && CheckAlign == other.CheckAlign;
 			}
 
 			public override int GetHashCode()
 			{
-				return (int)CheckAlign3;
+				return (int)CheckAlign;
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace TalleRen
 			if (m_CheckMarkStyleCache.Style == null)
 			{
 				ImageStyleKey imageStyle = new ImageStyleKey();
-				imageStyle.CheckAlign3 = CheckAlign;
+				imageStyle.CheckAlign = CheckAlign;
 				m_CheckMarkStyleCache.BuildStyle(imageStyle);
 			}
 			check.RenderObject.Style.Parents = m_CheckMarkStyleCache.Style;
@@ -962,7 +962,7 @@ namespace TalleRen
 			if (m_CheckMarkStyleCache.Style == null)
 			{
 				var textStyle = new CheckMarkStyleKey();
-				textStyle.CheckAlign2 = CheckAlign;
+				textStyle.CheckAlign = CheckAlign;
 				textStyle.ForeColor = ForeColor;
 				textStyle.FontSpec = CheckMark.Font.Font;
 				// The font is prepared with the caption text, not the symbol.

@@ -48,7 +48,7 @@ namespace TalleRen
 			OnErrorValue = null;
 			GlobalScriptsValue = null;
 			LabelOffsetValue = 0;
-			GrowShrinkMode2 = GrowShrinkModeEnum.TalleRen;
+			GrowShrinkModeValue = GrowShrinkModeEnum.TalleRen;
 			RecordsPerPageValue = 0;
 
 			SectionsList.AddGroupSections(GroupsList.Count);
@@ -226,7 +226,7 @@ namespace TalleRen
 			DataSourceNameValue = source.DataSourceNameValue;
 			TagValue = source.TagValue;
 			LabelOffsetValue = source.LabelOffsetValue;
-			GrowShrinkMode2 = source.GrowShrinkMode2;
+			GrowShrinkModeValue = source.GrowShrinkModeValue;
 			RecordsPerPageValue = source.RecordsPerPageValue;
 			NetworkCredentialValue = source.NetworkCredentialValue;
 			CultureValue = source.CultureValue;
@@ -828,7 +828,7 @@ namespace TalleRen
 			MaxPagesValue = Legacy.Utils.ReadInt(reportNode, "MaxPages", 0);
 			doEvents = Legacy.Utils.ReadBool(reportNode, "DoEvents", true);
 			TagValue = Legacy.Utils.ReadTag(reportNode, "Tag", null);
-			GrowShrinkMode2 = Legacy.Utils.ReadEnum<GrowShrinkModeEnum>(reportNode, "GrowShrinkMode", GrowShrinkModeEnum.TalleRen);
+			GrowShrinkModeValue = Legacy.Utils.ReadEnum<GrowShrinkModeEnum>(reportNode, "GrowShrinkMode", GrowShrinkModeEnum.TalleRen);
 			ignoreScriptErrors = Legacy.Utils.ReadBool( reportNode, "IgnoreScriptErrors", true );
 			ExposeScriptObjectsValue = Legacy.Utils.ReadBool( reportNode, "ExposeScriptObjects", false );
 			RecordsPerPageValue = Legacy.Utils.ReadInt( reportNode, "RecordsPerPage", 0 );

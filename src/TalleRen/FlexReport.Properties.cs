@@ -1086,13 +1086,13 @@ namespace TalleRen
 		{
 			get
 			{
-				return GrowShrinkMode2;
+				return GrowShrinkModeValue;
 			}
 			set
 			{
-				if (GrowShrinkMode2 == value)
+				if (GrowShrinkModeValue == value)
 					return;
-				GrowShrinkMode2 = value;
+				GrowShrinkModeValue = value;
 				OnReportDefinitionChanged();
 			}
 		}

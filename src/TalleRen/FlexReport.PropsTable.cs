@@ -51,8 +51,8 @@ namespace TalleRen
 							 (r, rep) => rep.TagValue = r.ReadObject(null, null));
 				RegisterProp("LabelOffset", (w, rep) => w.WriteInt("LabelOffset", rep.LabelOffsetValue, 0),
 						(r, rep) => rep.LabelOffsetValue = r.ReadInt());
-				RegisterProp("GrowShrinkMode", (w, rep) => w.WriteEnum("GrowShrinkMode", rep.GrowShrinkMode2, GrowShrinkModeEnum.TalleRen),
-						(r, rep) => rep.GrowShrinkMode2 = r.ReadEnum<GrowShrinkModeEnum>());
+				RegisterProp("GrowShrinkMode", (w, rep) => w.WriteEnum("GrowShrinkMode", rep.GrowShrinkModeValue, GrowShrinkModeEnum.TalleRen),
+						(r, rep) => rep.GrowShrinkModeValue = r.ReadEnum<GrowShrinkModeEnum>());
 				RegisterProp("RecordsPerPage", (w, rep) => w.WriteInt("RecordsPerPage", rep.RecordsPerPageValue, 0),
 						(r, rep) => rep.RecordsPerPageValue = r.ReadInt());
 				// Nested objects are read into the instance the report already holds rather than

@@ -348,7 +348,7 @@ namespace TalleRen
 			}
 		}
 
-		private class DefaultRenderState2 : C1DocumentSourceFeatures
+		private class ReportFeatures : C1DocumentSourceFeatures
 		{
 			public override bool SupportsPaginated
 			{

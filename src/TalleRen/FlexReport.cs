@@ -44,7 +44,7 @@ namespace TalleRen
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public const string c_ScriptNameUserScript = "User script";
 
-		static DefaultRenderState2 FeaturesValue = new DefaultRenderState2();
+		static ReportFeatures FeaturesValue = new ReportFeatures();
 
 		const bool DefaultUseGdiLayout = false;
 		const string ReportFileMarker = "@FLXR@";
@@ -85,7 +85,7 @@ namespace TalleRen
 		internal string GlobalScriptsValue;
 		object TagValue;
 		int LabelOffsetValue;
-		GrowShrinkModeEnum GrowShrinkMode2;
+		GrowShrinkModeEnum GrowShrinkModeValue;
 		int RecordsPerPageValue;
 		System.Net.NetworkCredential NetworkCredentialValue;
 		string DataSourceNameValue;

@@ -243,9 +243,9 @@ namespace TalleRen
 		{
 			// Styles are shared through the cache by key, so every value that changes the look has
 			// to be in the key.
-			StyleKey2 key = new StyleKey2();
+			TextStyleKey key = new TextStyleKey();
 			BuildStyleKey(key);
-			key.ForeColor5 = ForeColor;
+			key.ForeColor = ForeColor;
 			ParentReport?.AssignFontData(Font, GetText());
 			// Both the raw font bytes and the font object go into the key; Equals compares the
 			// object but not the bytes.
@@ -424,34 +424,34 @@ namespace TalleRen
 		/// <summary>
 		/// Style key for one run: the base brush settings plus colour and font.
 		/// </summary>
-		private class StyleKey2 : ParagraphItem.BrushStyleKey
+		private class TextStyleKey : ParagraphItem.BrushStyleKey
 		{
-			public Drw.Color ForeColor5;
+			public Drw.Color ForeColor;
 			public byte[] FontData;
 			public C1.Util.Font FontObject;
 
 			public override void BuildStyle(C1.Document.Style style)
 			{
 				base.BuildStyle(style);
-				style.ForeColor = ForeColor5;
+				style.ForeColor = ForeColor;
 				StyleKeyBase.ApplyFont(FontObject, style, FontData);
 			}
 
 			public override bool Equals(object obj)
 			{
-				StyleKey2 other = obj as StyleKey2;
+				TextStyleKey other = obj as TextStyleKey;
 				if (other == null)
 					return false;
 				// Colours are compared with C1Colors.AreColorsEqual to match how the key is built;
 				// fonts are compared by object equality.
-				return base.Equals(obj) && C1Colors.AreColorsEqual(ForeColor5, other.ForeColor5) && ((object)FontObject).Equals(other.FontObject);
+				return base.Equals(obj) && C1Colors.AreColorsEqual(ForeColor, other.ForeColor) && ((object)FontObject).Equals(other.FontObject);
 			}
 
 			public override int GetHashCode()
 			{
 				// Uses the same members as Equals, apart from the brush fields taken from the
 				// base, so equal keys hash equally.
-				return base.GetHashCode() ^ ForeColor5.ToArgb() ^ FontObject.GetHashCode();
+				return base.GetHashCode() ^ ForeColor.ToArgb() ^ FontObject.GetHashCode();
 			}
 		}
 

@@ -346,13 +346,13 @@ namespace TalleRen
       // The cast assumes the key was created as a TextStyleKey by this field type; a plain
       // StyleKey would throw InvalidCastException here.
       TextStyleKey sk2 = (TextStyleKey)sk;
-      sk2.TextAngle2 = TextAngle;
-      sk2.LineSpacing2 = LineSpacing;
-      sk2.WordWrap2 = WordWrap;
-      sk2.WritingMode2 = WritingMode;
+      sk2.TextAngle = TextAngle;
+      sk2.LineSpacing = LineSpacing;
+      sk2.WordWrap = WordWrap;
+      sk2.WritingMode = WritingMode;
       // TextAlignHorz and TextAlignVert are not set here, so they must be filled in elsewhere
       // before the key is used.
-      sk2.TextFitMode2 = _textfitmode;
+      sk2.TextFitMode = _textfitmode;
     }
 
     #endregion
@@ -368,11 +368,11 @@ namespace TalleRen
     {
       public AlignHorzEnum TextAlignHorz;
       public AlignVertEnum TextAlignVert;
-      public float TextAngle2;
-      public double LineSpacing2;
-      public bool WordWrap2;
-      public WritingMode WritingMode2;
-      public TextFitMode TextFitMode2;
+      public float TextAngle;
+      public double LineSpacing;
+      public bool WordWrap;
+      public WritingMode WritingMode;
+      public TextFitMode TextFitMode;
 
       public override void BuildStyle(Style style)
       {
@@ -380,13 +380,13 @@ namespace TalleRen
 
         style.TextAlignHorz = TextAlignHorz;
         style.TextAlignVert = TextAlignVert;
-        style.WritingMode = WritingMode2;
-        style.WordWrap = WordWrap2;
+        style.WritingMode = WritingMode;
+        style.WordWrap = WordWrap;
         // The Style stores spacing as a float, so a value such as 100.0 becomes 100f and some
         // precision is lost.
-        style.LineSpacing = (float)LineSpacing2;
-        style.TextAngle = TextAngle2;
-        style.TextFitMode = TextFitMode2;
+        style.LineSpacing = (float)LineSpacing;
+        style.TextAngle = TextAngle;
+        style.TextFitMode = TextFitMode;
       }
 
       public override bool Equals(object obj)
@@ -400,11 +400,11 @@ namespace TalleRen
         return base.Equals(obj) &&
           TextAlignHorz == sk2.TextAlignHorz &&
           TextAlignVert == sk2.TextAlignVert &&
-          TextAngle2 == sk2.TextAngle2 &&
-          LineSpacing2 == sk2.LineSpacing2 &&
-          WordWrap2 == sk2.WordWrap2 &&
-          WritingMode2 == sk2.WritingMode2 &&
-          TextFitMode2 == sk2.TextFitMode2;
+          TextAngle == sk2.TextAngle &&
+          LineSpacing == sk2.LineSpacing &&
+          WordWrap == sk2.WordWrap &&
+          WritingMode == sk2.WritingMode &&
+          TextFitMode == sk2.TextFitMode;
       }
 
       public override int GetHashCode()
@@ -415,11 +415,11 @@ namespace TalleRen
         return base.GetHashCode() ^
           (int)TextAlignHorz ^
           (int)TextAlignVert ^
-          (int)TextAngle2 ^
-          (int)LineSpacing2 ^
-          (WordWrap2 ? 1 : 0) ^
-          (int)WritingMode2 ^
-          (int)TextFitMode2;
+          (int)TextAngle ^
+          (int)LineSpacing ^
+          (WordWrap ? 1 : 0) ^
+          (int)WritingMode ^
+          (int)TextFitMode;
       }
     }
 
