@@ -5,7 +5,6 @@ using Utils = TalleRen.Legacy.Utils;
 using C1.Document;
 using C1.Document.Serialization;
 using C1.Interop;
-using sm = System.Math;
 using System.ComponentModel;
 
 namespace TalleRen
@@ -266,7 +265,7 @@ namespace TalleRen
                     // 1.5.
                     rss.Bounds = new Rect(0, y, bounds.Width, bounds.Height);
                     y += bounds.Height;
-                    w = sm.Max(w, bounds.Width);
+                    w = Math.Max(w, bounds.Width);
                 }
             }
             foreach (var rss in rsec.SubSections)

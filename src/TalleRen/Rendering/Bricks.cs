@@ -168,17 +168,17 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
           }
     // The remaining width is taken before any bounds change. Example: Width 300 and Position 120
     // leave 180 for this brick.
-    double history = (this.Width - p.Position);
+    double remainingWidth = (this.Width - p.Position);
     C1.Interop.Rect bounds = this.Bounds;
     // The fragment starts from this brick's bounds, cut to the split position.
     bounds.Width = p.Position;
     if ((this.RenderObject.BordersSplitHorzMode != C1.Document.BordersSplitMode.None))
           {
-              history = (history + this.LeftOffset);
+              remainingWidth = (remainingWidth + this.LeftOffset);
               bounds.Width = (bounds.Width + this.RightOffset);
     }
     fragment.Bounds = bounds;
-    this.Width = history;
+    this.Width = remainingWidth;
     // Edge flags mark the new inner edges: the left part no longer ends the section, and the right
     // part no longer starts it.
     fragment.IsRightEdge = false;
@@ -779,19 +779,19 @@ internal class FieldContainerBrick : TalleRen.Rendering.FieldBrickBase
     fragment.RenderFragment = this.RenderFragment.CreateSame();
     fragment.IsTopEdge = this.IsTopEdge;
     fragment.IsBottomEdge = this.IsBottomEdge;
-    double history;
-    // history is the client space below the content, or below the split position when there is no
+    double spaceBelow;
+    // spaceBelow is the client space below the content, or below the split position when there is no
     // content. It is kept under the remainder. Example: ClientHeight 200 and Content.Bottom 150
     // give 50.
     if ((this.Content != null))
           {
-              history = (this.ClientHeight - this.Content.Bottom);
+              spaceBelow = (this.ClientHeight - this.Content.Bottom);
     }
     else
               {
-                  history = (this.ClientHeight - p.Position);
+                  spaceBelow = (this.ClientHeight - p.Position);
     }
-    double num;
+    double contentHeight;
     // With no child position the whole content fits above the split. It moves to the fragment, and
     // the remainder keeps no content and a content height of 0.
     if ((childSplit.ChildPosition == null))
@@ -806,7 +806,7 @@ internal class FieldContainerBrick : TalleRen.Rendering.FieldBrickBase
                   fragment.Content.Parent = fragment;
                   this.Content = null;
       }
-      num = 0;
+      contentHeight = 0;
           }
       else
           {
@@ -816,20 +816,20 @@ internal class FieldContainerBrick : TalleRen.Rendering.FieldBrickBase
               fragment.Content.Parent = fragment;
               fragment.RenderFragment.ChildFragments.Add(fragment.Content.RenderFragment);
               this.Content.Y = 0;
-              num = this.Content.Bottom;
+              contentHeight = this.Content.Bottom;
     }
     // When borders repeat on a vertical split, both halves reserve room for them: the fragment
     // adds a bottom border and the remainder adds both top and bottom. Example: content bottom 60,
-    // history 50, offsets 4 and 4 give a remainder of 118.
+    // spaceBelow 50, offsets 4 and 4 give a remainder of 118.
     if ((this.RenderObject.BordersSplitVertMode != C1.Document.BordersSplitMode.None))
       {
           fragment.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, (p.Position + this.BottomOffset));
-          this.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, (num + (history + (this.TopOffset + this.BottomOffset))));
+          this.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, (contentHeight + (spaceBelow + (this.TopOffset + this.BottomOffset))));
     }
       else
       {
           fragment.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, p.Position);
-          this.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, (num + (history + this.BottomOffset)));
+          this.Bounds = new C1.Interop.Rect(this.X, this.Y, this.Width, (contentHeight + (spaceBelow + this.BottomOffset)));
     }
     // The split makes a new inner edge: the fragment no longer ends the field, and the remainder
     // no longer starts it.
