@@ -281,6 +281,8 @@ namespace TalleRen.Tests
             // a series without a label is named after its Y expression
             Assert.Equal(new[] { "Ages", "Age" }, c.Series.Select(s => s.Text));
             Assert.All(c.Series, s => Assert.Equal(new[] { 31d, 25, 40, 19, 52 }, s.Columns[0].Values));
+            // the trend line reads the fit the drawn series made
+            Assert.NotNull(trend.Coefficients);
             // title, axes and legend as set
             Assert.Equal(("People", "Name", 60d, C1.Chart.Position.Bottom), (c.Header.Content, c.AxisX.Title, c.AxisY.Max, c.Legend.Position));
         }

@@ -206,6 +206,23 @@ namespace TalleRen.Tests
             Assert.Contains("end Cid", pages[1]);
         }
 
+        // A text field taller than a page is itself split: every page holds a part of it within the page body.
+        [Fact]
+        public void TallTextField_IsSplitOverPages()
+        {
+            var r = TestReports.New();
+            r.Sections.Detail.CanGrow = true;
+            r.Sections.Detail.SplitBehavior = SplitBehavior.SplitIfNeeded;
+            var f = TestReports.AddText(r, SectionTypeEnum.Detail, "\"" + string.Join(" ", Enumerable.Range(1, 400).Select(i => "w" + i)) + "\"");
+            f.Width = 1000;
+            f.AutoHeight = AutoSizeBehavior.CanGrow;
+            f.SplitVertBehavior = SplitBehavior.SplitIfNeeded;
+            r.Render();
+            Assert.True(r.PageCount > 1);
+            for (int i = 0; i < r.PageCount; i++)
+                Assert.All(Fragments(r.GetLoadedPage(i)).Values, t => Assert.True(t.GetPageBounds().Bottom <= PageHeight - Margin));
+        }
+
         // A second sub-section of the detail shows its own fields below the first.
         [Fact]
         public void SubSections_StackTheirFieldsInTheSection()
@@ -273,6 +290,23 @@ namespace TalleRen.Tests
                 Assert.NotEmpty(second);
                 Assert.Equal(Margin, second.Min(b => b.Y));
             }
+        }
+
+        // In columns a group footer printed at the page bottom sits on the bottom margin; the next group starts
+        // the next column.
+        [Fact]
+        public void TwoColumns_GroupFooterAtPageBottom_EndsEachColumn()
+        {
+            var r = Grouped();
+            r.Layout.Width = 4000;
+            r.Layout.Columns = 2;
+            r.Groups[0].SectionFooter.PrintAtPageBottom = true;
+            r.Render();
+            var footers = Enumerable.Range(0, r.PageCount).SelectMany(i => Fragments(r.GetLoadedPage(i)))
+                .Where(kv => kv.Key.StartsWith("GF")).Select(kv => kv.Value.GetPageBounds()).ToList();
+            Assert.Equal(3, footers.Count);
+            Assert.All(footers, b => Assert.Equal(PageHeight - Margin - 300, b.Y));
+            Assert.Equal(Margin + 4000, footers[1].X);
         }
 
         // Labels fill across like AcrossDown; LabelOffset skips the labels already used on the sheet (4 of 3 columns:
