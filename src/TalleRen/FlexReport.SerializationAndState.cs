@@ -840,7 +840,8 @@ namespace TalleRen
 		}
 
 		/// <summary>
-		/// Every structural change to the collection refreshes the owning data source through ReleaseLinkData().
+		/// Every structural change to the collection refreshes the owning data source through
+		/// ReleaseLinkData().
 		/// </summary>
 		protected override void InsertItem(int index, CalculatedField item)
 		{
