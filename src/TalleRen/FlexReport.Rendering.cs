@@ -12,7 +12,7 @@ namespace TalleRen {
 
 		private void RenderBanded(IExecutionContext context) {
 			try {
-				ReportItems = new List<DeferredAction>();
+				DeferredActions = new List<DeferredAction>();
 
 				InitializeRendering(context);
 
@@ -110,13 +110,13 @@ namespace TalleRen {
 
 				// Deferred actions run only after every page has been added, so they see the
 				// complete page set.
-				foreach (DeferredAction intr in ReportItems) {
+				foreach (DeferredAction intr in DeferredActions) {
 					intr.Execute(this);
 				}
 
 				RenderDocument.DocumentInfo = ReportInfoValue.ToDocumentInfo();
 			} catch (FlexReportSourceException) {
-				foreach (DeferredAction intr in ReportItems) {
+				foreach (DeferredAction intr in DeferredActions) {
 					intr.Execute(this);
 				}
 			} finally {
@@ -133,7 +133,7 @@ namespace TalleRen {
 				HorizontalBreaks = null;
 				VerticalBreaks = null;
 				GroupStackValue = null;
-				ReportItems = null;
+				DeferredActions = null;
 				CurrentSectionStateValue = null;
 				DefaultStyle = null;
 				DefaultChildStyle = null;
@@ -411,7 +411,7 @@ namespace TalleRen {
 		}
 
 		internal void AddInterruptor(DeferredAction intrpt) {
-			ReportItems.Add(intrpt);
+			DeferredActions.Add(intrpt);
 		}
 
 		public TextBrick BuildErrorMessageBrick(FieldBase field, string caption, Exception ex) {
@@ -546,8 +546,8 @@ namespace TalleRen {
 			const string val_prefix = "@FLXR@";
 			// The counter is incremented before use. Worked example: a counter of 0 yields
 			// "@FLXR@1".
-			ReportSectionIndex++;
-			return val_prefix + ReportSectionIndex.ToString();
+			AnchorCounter++;
+			return val_prefix + AnchorCounter.ToString();
 		}
 
 		internal void DeserializeImpl(C1.Document.Serialization.XmlNodeWrapperBase node, string basePath, C1.Document.Serialization.C1FormatVersion fmtVersion, IList<C1.Document.Serialization.XmlNodeWrapperBase> nodes, TalleRen.Serialization.TalleRenSerializer.SubreportResolver nameCorrector = null) {

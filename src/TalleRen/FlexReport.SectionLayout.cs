@@ -293,7 +293,7 @@ namespace TalleRen
 
 		private bool RenderSection(SectionBrick sectionBrick)
 		{
-			ReportItemsState.ProcessBrick(sectionBrick);
+			OutlineBuilder.ProcessBrick(sectionBrick);
 			// Switching to a section with another column owner restarts at column 1 below
 			// everything placed so far.
 			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.Owner)
@@ -527,15 +527,15 @@ namespace TalleRen
 
 			CancelValue = false;
 			_measureContext = new C1.Document.Util.C1TextMeasurementContext();
-			ReportSectionIndex = 0;
+			AnchorCounter = 0;
 
 			this.ResetDataSources();
 
 			scriptEngine.Reset();
 			ReportScriptContextValue.Reset();
 
-			ReportItemsState = new global::RenderState();
-			ReportItemsState.Report = this;
+			OutlineBuilder = new global::RenderState();
+			OutlineBuilder.Report = this;
 
 			this.DoStartReport();
 
@@ -582,8 +582,8 @@ namespace TalleRen
 			scriptEngine.Reset();
 			this.CloseDataSource();
 
-			ReportItemsState = new global::RenderState();
-			ReportItemsState.Report = this;
+			OutlineBuilder = new global::RenderState();
+			OutlineBuilder.Report = this;
 			WatermarkValue.ClearStyle();
 			OverlayValue.ClearStyle();
 
@@ -638,7 +638,7 @@ namespace TalleRen
 
 		private void PlaceFixedSection(SectionBrick sectionBrick, double left, double top, double width)
 		{
-			ReportItemsState.ProcessBrick(sectionBrick);
+			OutlineBuilder.ProcessBrick(sectionBrick);
 
 			sectionBrick.Bounds = new C1.Interop.Rect(left, top, width, sectionBrick.Height);
 			double y = 0;
@@ -762,7 +762,7 @@ namespace TalleRen
 			OutlineInfo oi = OutlineInfo.Build(group.OutlineLabel, group.Name, group.OutlineParent);
 			if (oi != null)
 			{
-				ReportItemsState.BeginOutline(oi, null);
+				OutlineBuilder.BeginOutline(oi, null);
 			}
 
 			this.RenderSectionOnce(group.SectionHeader);
@@ -798,7 +798,7 @@ namespace TalleRen
 
 			if (oi != null)
 			{
-				ReportItemsState.EndOutline();
+				OutlineBuilder.EndOutline();
 			}
 			this.PopFrame();
 			ReportScriptContextValue.PopDataScope();
@@ -912,7 +912,7 @@ namespace TalleRen
 		{
 			try
 			{
-				ReportItems = new List<DeferredAction>();
+				DeferredActions = new List<DeferredAction>();
 				InitializeRendering(context);
 				ReportSizeValue = C1.Document.Utils.ZeroSize;
 				CurrentPageState = new PageLayoutState();
@@ -974,7 +974,7 @@ namespace TalleRen
 				OnEndPage(1);
 				// Deferred actions run after the page is built, when all bricks have their final
 				// positions.
-				foreach (DeferredAction action in ReportItems)
+				foreach (DeferredAction action in DeferredActions)
 				{
 					action.Execute(this);
 				}
@@ -987,7 +987,7 @@ namespace TalleRen
 				CurrentPageState = null;
 				CurrentColumn = null;
 				CurrentSectionStateValue = null;
-				ReportItems = null;
+				DeferredActions = null;
 				DefaultStyle = null;
 				DefaultChildStyle = null;
 				DefaultAltStyle = null;
@@ -1200,7 +1200,7 @@ namespace TalleRen
 			OutlineInfo oi = OutlineInfo.Build(group.OutlineLabel, group.Name, group.OutlineParent);
 			if (oi != null)
 			{
-				ReportItemsState.BeginOutline(oi, null);
+				OutlineBuilder.BeginOutline(oi, null);
 			}
 
 			GroupEntry entry = this.CreateGroupFooterState(group, groupScope);
@@ -1257,7 +1257,7 @@ namespace TalleRen
 			GroupStackValue.Depth--;
 			if (oi != null)
 			{
-				ReportItemsState.EndOutline();
+				OutlineBuilder.EndOutline();
 			}
 			this.PopFrame();
 			ReportScriptContextValue.PopDataScope();

@@ -140,13 +140,13 @@ namespace TalleRen
 		private TalleRen.Rendering.Breaks VerticalBreaks;
 		private DataScope DataScopeValue;
 		private int BookmarkIndex;
-		private List<DeferredAction> ReportItems;
-		private global::RenderState ReportItemsState;
+		private List<DeferredAction> DeferredActions;
+		private global::RenderState OutlineBuilder;
 		private Size ReportSizeValue;
 		const int DefaultStartPage = 0;
 		const int DefaultEndPage = 0;
 		const string DefaultEntryScriptName = "Main";
-		private int ReportSectionIndex;
+		private int AnchorCounter;
 
 		Style DefaultStyle;
 		Style DefaultChildStyle;
