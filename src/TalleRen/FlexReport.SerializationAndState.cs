@@ -386,7 +386,7 @@ namespace TalleRen
 		internal class PageLayoutState
 		{
 			public int ColumnCount;
-			public double OnOpenValue, MarginTop, MarginBottom;
+			public double PageHeight, MarginTop, MarginBottom;
 			public int Columns;
 			public double Width, BodyTop, FooterTop, BodyBottom;
 			public bool ShowHeader, ShowFooter;
@@ -394,7 +394,7 @@ namespace TalleRen
 
 			public void LoadPageLayout(Layout layout)
 			{
-				OnOpenValue = layout.PageSize.Height;
+				PageHeight = layout.PageSize.Height;
 				MarginTop = layout.MarginTop;
 				MarginBottom = layout.MarginBottom;
 				Columns = layout.Columns;
@@ -402,7 +402,7 @@ namespace TalleRen
 				BodyTop = MarginTop;
 				// The body ends at the bottom margin, and the footer starts there until a footer
 				// height moves it.
-				BodyBottom = OnOpenValue - MarginBottom;
+				BodyBottom = PageHeight - MarginBottom;
 				FooterTop = BodyBottom;
 			}
 
@@ -412,13 +412,13 @@ namespace TalleRen
 			/// </summary>
 			public void ResetPageLayout(Layout layout)
 			{
-				OnOpenValue = 0;
+				PageHeight = 0;
 				MarginTop = 0;
 				MarginBottom = 0;
 				Columns = layout.Columns;
 				Width = layout.Width;
 				BodyTop = MarginTop;
-				BodyBottom = OnOpenValue - MarginBottom;
+				BodyBottom = PageHeight - MarginBottom;
 				FooterTop = BodyBottom;
 			}
 		}

@@ -587,7 +587,7 @@ namespace TalleRen
 					docPage.PageNo = current.LastColumnOffset;
 					docPage.PageCount = current.ColumnIndex;
 					docPage.FullWidth = current.ColumnWidth;
-					docPage.FullHeight = page.OnOpenValue;
+					docPage.FullHeight = page.PageHeight;
 					docPage.Margins = new C1.Interop.Thickness(current.MarginLeft, page.MarginTop, current.MarginRight, page.MarginBottom);
 					C1.Document.RenderSectionFragment renderSectionFragment = new C1.Document.RenderSectionFragment(renderSection);
 					renderSectionFragment.Bounds = new Rect(0.0, 0.0, docPage.FullWidth, docPage.FullHeight);
@@ -882,7 +882,7 @@ namespace TalleRen
 		/// </summary>
 		private void RenderPageFooters(double contentBottom)
 		{
-			double num = CurrentPageState.OnOpenValue - CurrentPageState.MarginBottom;
+			double num = CurrentPageState.PageHeight - CurrentPageState.MarginBottom;
 			if (CurrentPageState.ShowFooter)
 			{
 				// The footer is evaluated at the bookmark recorded for the page, so page-level
@@ -940,7 +940,7 @@ namespace TalleRen
 						SectionsList.PageFooter.LayoutSection(false, true);
 						if (SectionsList.PageFooter.Visible)
 						{
-							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.OnOpenValue - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
+							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.PageHeight - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
 							num -= SectionsList.PageFooter.RenderHeight;
 						}
 					}
