@@ -1176,13 +1176,13 @@ namespace TalleRen
 			get
 			{
 				// Returns 0 when there is no CurrentColumn; the setter throws in that case.
-				return CurrentColumn != null ? CurrentColumn.LastColumnOffset : 0;
+				return CurrentColumn != null ? CurrentColumn.PageNo : 0;
 			}
 			set
 			{
 				if (CurrentColumn == null)
 					throw new InvalidOperationException();
-				CurrentColumn.LastColumnOffset = value;
+				CurrentColumn.PageNo = value;
 			}
 		}
 

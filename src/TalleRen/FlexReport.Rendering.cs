@@ -106,7 +106,7 @@ namespace TalleRen {
 
 				AddPagesToDocument(CurrentPageState);
 
-				OnEndPage(CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].LastColumnOffset);
+				OnEndPage(CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].PageNo);
 
 				// Deferred actions run only after every page has been added, so they see the
 				// complete page set.
@@ -621,7 +621,7 @@ namespace TalleRen {
 			}
 			AddToLog(fatal ? C1.Document.LogEntrySeverity.Error : C1.Document.LogEntrySeverity.Warning, exception.Message);
 			// An unhandled error is rethrown, so the OnError script runs only for handled errors.
-			if (!OnReportError(CurrentColumn == null ? 0 : CurrentColumn.LastColumnOffset, exception, fatal))
+			if (!OnReportError(CurrentColumn == null ? 0 : CurrentColumn.PageNo, exception, fatal))
 				throw exception;
 			ReportScriptContextValue.Execute(OnErrorValue, c_ScriptNameReportOnError, false);
 		}

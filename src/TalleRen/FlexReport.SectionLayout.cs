@@ -855,8 +855,8 @@ namespace TalleRen
 					page.PageIndex = 0;
 					page.X = 0;
 					page.Y = 0;
-					page.PageNo = column.LastColumnOffset;
-					page.PageCount = column.ColumnIndex;
+					page.PageNo = column.PageNo;
+					page.PageCount = column.PageCount;
 					page.Margins = new C1.Interop.Thickness(0, 0, 0, 0);
 					renderSection = new RenderSection();
 					CurrentRenderState.Document.Body.Sections.Add(renderSection);
@@ -916,12 +916,12 @@ namespace TalleRen
 				InitializeRendering(context);
 				ReportSizeValue = C1.Document.Utils.ZeroSize;
 				CurrentPageState = new PageLayoutState();
-				CurrentPageState.ColumnCount = 0;
+				CurrentPageState.PageY = 0;
 				CurrentPageState.ResetPageLayout(LayoutInfo);
 				CurrentColumn = new ColumnLayoutState();
-				CurrentColumn.FirstColumnOffset = 0;
-				CurrentColumn.LastColumnOffset = 1;
-				CurrentColumn.ColumnIndex = SectionCounter;
+				CurrentColumn.PageX = 0;
+				CurrentColumn.PageNo = 1;
+				CurrentColumn.PageCount = PageCounter;
 				CurrentColumn.ResetColumnLayout(LayoutInfo);
 				CurrentPageState.ColumnLayouts.Add(CurrentColumn);
 				CurrentBottom = CurrentPageState.BodyTop;

@@ -385,7 +385,7 @@ namespace TalleRen
 
 		internal class PageLayoutState
 		{
-			public int ColumnCount;
+			public int PageY;
 			public double PageHeight, MarginTop, MarginBottom;
 			public int Columns;
 			public double Width, BodyTop, FooterTop, BodyBottom;
@@ -425,8 +425,8 @@ namespace TalleRen
 
 		internal class ColumnLayoutState
 		{
-			public int FirstColumnOffset, LastColumnOffset;
-			public int ColumnIndex;
+			public int PageX, PageNo;
+			public int PageCount;
 			public double ColumnWidth, MarginLeft, MarginRight;
 			public List<SectionBrick> Bricks = new List<SectionBrick>();
 

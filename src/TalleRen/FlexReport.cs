@@ -125,7 +125,7 @@ namespace TalleRen
 		const bool DefaultAllowOverlap = false;
 		const bool DefaultPrintEnabled = true;
 		private int ColumnIndex;
-		private int SectionCounter;
+		private int PageCounter;
 		private ColumnLayoutMode CurrentColumnMode;
 		private double LastColumnBottom;
 		private double CurrentBottom;
@@ -582,10 +582,10 @@ namespace TalleRen
 					C1Page docPage = new C1Page(RenderDocument);
 					docPage.Owner = this;
 					docPage.PageIndex = CurrentRenderState.Pages.Count;
-					docPage.X = current.FirstColumnOffset;
-					docPage.Y = page.ColumnCount;
-					docPage.PageNo = current.LastColumnOffset;
-					docPage.PageCount = current.ColumnIndex;
+					docPage.X = current.PageX;
+					docPage.Y = page.PageY;
+					docPage.PageNo = current.PageNo;
+					docPage.PageCount = current.PageCount;
 					docPage.FullWidth = current.ColumnWidth;
 					docPage.FullHeight = page.PageHeight;
 					docPage.Margins = new C1.Interop.Thickness(current.MarginLeft, page.MarginTop, current.MarginRight, page.MarginBottom);
@@ -1013,7 +1013,7 @@ namespace TalleRen
 			{
 				pageRow = 0;
 				pageNo = 1;
-				SectionCounter = 1;
+				PageCounter = 1;
 			}
 			else
 			{
@@ -1051,24 +1051,24 @@ namespace TalleRen
 				}
 				this.RenderPageFooters(contentBottom);
 				AddPagesToDocument(CurrentPageState);
-				OnEndPage(CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].LastColumnOffset);
+				OnEndPage(CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].PageNo);
 				// Hitting MaxPages ends rendering through an exception. A value of 0 means no
 				// limit.
 				if (MaxPages > 0 && CurrentRenderState.Pages.Count >= MaxPages)
 				{
 					throw new FlexReportSourceException();
 				}
-				pageRow = CurrentPageState.ColumnCount + 1;
-				pageNo = CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].LastColumnOffset + 1;
-				SectionCounter++;
+				pageRow = CurrentPageState.PageY + 1;
+				pageNo = CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].PageNo + 1;
+				PageCounter++;
 			}
 			CurrentPageState = new PageLayoutState();
-			CurrentPageState.ColumnCount = pageRow;
+			CurrentPageState.PageY = pageRow;
 			CurrentPageState.LoadPageLayout(LayoutInfo);
 			CurrentColumn = new ColumnLayoutState();
-			CurrentColumn.FirstColumnOffset = 0;
-			CurrentColumn.LastColumnOffset = pageNo;
-			CurrentColumn.ColumnIndex = SectionCounter;
+			CurrentColumn.PageX = 0;
+			CurrentColumn.PageNo = pageNo;
+			CurrentColumn.PageCount = PageCounter;
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
 			CurrentPageState.ColumnLayouts.Add(CurrentColumn);
 			CurrentBottom = CurrentPageState.BodyTop;
@@ -1152,19 +1152,19 @@ namespace TalleRen
 		/// </summary>
 		private void AdvanceToNextColumn()
 		{
-			if (CurrentColumn.FirstColumnOffset < CurrentPageState.ColumnLayouts.Count - 1)
+			if (CurrentColumn.PageX < CurrentPageState.ColumnLayouts.Count - 1)
 			{
-				CurrentColumn = CurrentPageState.ColumnLayouts[CurrentColumn.FirstColumnOffset + 1];
+				CurrentColumn = CurrentPageState.ColumnLayouts[CurrentColumn.PageX + 1];
 				return;
 			}
-			SectionCounter++;
-			int num = CurrentColumn.FirstColumnOffset + 1;
+			PageCounter++;
+			int num = CurrentColumn.PageX + 1;
 			CurrentColumn = new ColumnLayoutState();
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
-			CurrentColumn.FirstColumnOffset = num;
+			CurrentColumn.PageX = num;
 			// A new horizontal column gets a page number one past the last column on this page.
-			CurrentColumn.LastColumnOffset = CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].LastColumnOffset + 1;
-			CurrentColumn.ColumnIndex = SectionCounter;
+			CurrentColumn.PageNo = CurrentPageState.ColumnLayouts[CurrentPageState.ColumnLayouts.Count - 1].PageNo + 1;
+			CurrentColumn.PageCount = PageCounter;
 			CurrentPageState.ColumnLayouts.Add(CurrentColumn);
 			DoStartPage();
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
