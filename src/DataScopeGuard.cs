@@ -5,14 +5,14 @@ internal struct DataScopeGuard : IDisposable
 {
 	public DataScopeGuard(TalleRen.ScriptEngine.ReportScriptContext sctx, TalleRen.DataScope dataScope)
 	{
-		_dataScopeNext = dataScope;
-		_bm_0 = _dataScopeNext.DataHandler.GetBookmark();
+		_scope = dataScope;
+		_scopeBookmark = _scope.DataHandler.GetBookmark();
 
 		_sctx = sctx;
 		// The previous scope returned by SetDataScope is kept so Dispose can restore both it and
 		// its bookmark.
-		_dataScope = _sctx.SetDataScope(dataScope);
-		_bm_1 = _dataScope.DataHandler.GetBookmark();
+		_previousScope = _sctx.SetDataScope(dataScope);
+		_previousBookmark = _previousScope.DataHandler.GetBookmark();
 	}
 
 	public void Dispose()
@@ -21,21 +21,21 @@ internal struct DataScopeGuard : IDisposable
 		{
 			// The previous scope's bookmark is restored before that scope is made current again,
 			// and the new scope's bookmark is restored last.
-			_dataScope.DataHandler.SetBookmark(_bm_1);
-			_sctx.SetDataScope(_dataScope);
+			_previousScope.DataHandler.SetBookmark(_previousBookmark);
+			_sctx.SetDataScope(_previousScope);
 			_sctx = null;
-			_dataScope = null;
+			_previousScope = null;
 			// The bookmark is set only when it has moved, which avoids an unneeded SetBookmark
 			// call.
-			if (_dataScopeNext.DataHandler.GetBookmark() != _bm_0)
-				_dataScopeNext.DataHandler.SetBookmark(_bm_0);
-			_dataScopeNext = null;
+			if (_scope.DataHandler.GetBookmark() != _scopeBookmark)
+				_scope.DataHandler.SetBookmark(_scopeBookmark);
+			_scope = null;
 		}
 	}
 
 	private TalleRen.ScriptEngine.ReportScriptContext _sctx;
-	private TalleRen.DataScope _dataScope;
-	private TalleRen.DataScope _dataScopeNext;
-	private int _bm_0;
-	private int _bm_1;
+	private TalleRen.DataScope _previousScope;
+	private TalleRen.DataScope _scope;
+	private int _scopeBookmark;
+	private int _previousBookmark;
 }

@@ -12,10 +12,9 @@ internal class GroupRenderNode
   public Group group;
 
   /// <summary>
-  /// The node that corresponds to the next (child) Group
-  /// or null if this is the node for the last group.
+  /// The node of the enclosing group, or null if this is the node for the outermost group.
   /// </summary>
-  public GroupRenderNode next;
+  public GroupRenderNode outer;
 
   /// <summary>
   /// The fragment corresponding to the current group header.
@@ -28,24 +27,24 @@ internal class GroupRenderNode
   public RenderAreaFragment lastFragment;
 
   /// <summary>
-  /// Walks down from this node toward the inner groups, comparing by reference. It returns null if
-  /// no node holds grp.
+  /// Walks out from this node toward the enclosing groups, comparing by reference. It returns null
+  /// if no node holds grp.
   /// </summary>
   public GroupRenderNode FindByGroup(Group grp)
   {
-    GroupRenderNode child = this;
-    while (child != null && child.group != grp)
-      child = child.next;
-    return child;
+    GroupRenderNode node = this;
+    while (node != null && node.group != grp)
+      node = node.outer;
+    return node;
   }
 
   public GroupRenderNode FindByName(string grpName)
   {
-    GroupRenderNode child = this;
+    GroupRenderNode node = this;
     // The name comparison ignores case. A node with a null group would throw here.
-    while (child != null && string.Compare(child.group.Name, grpName, true) != 0)
-      child = child.next;
-    return child;
+    while (node != null && string.Compare(node.group.Name, grpName, true) != 0)
+      node = node.outer;
+    return node;
   }
 
   public int GetPageOffset(RenderFragment section)

@@ -127,15 +127,15 @@ internal abstract class OutlineBuilderBase
 		outlineInfoParent.Parent = parent;
 		parent.Children.Add(outlineInfoParent);
 		this.ApplyLinkTarget(outlineInfoParent, lt);
-		// Sibling holds the previous current entry, not the parent, so EndOutline returns there
+		// PreviousCurrent holds the previous current entry, not the parent, so EndOutline returns there
 		// even when the parent was found by name. Each Begin needs one End.
-		outlineInfoParent.Sibling = this.CurrentEntry;
+		outlineInfoParent.PreviousCurrent = this.CurrentEntry;
 		this.CurrentEntry = outlineInfoParent;
 	}
 
 	public void EndOutline()
 	{
-		this.CurrentEntry = this.CurrentEntry.Sibling;
+		this.CurrentEntry = this.CurrentEntry.PreviousCurrent;
 	}
 
 

@@ -84,7 +84,7 @@ namespace TalleRen
 		internal protected C1.Interop.Rect m_RenderBounds;
 		internal bool WidthAutoSized;
 		internal bool HeightAutoSized;
-		internal int RenderCounter;
+		internal int SortIndex;
 		#endregion
 
 		#region Constructors
@@ -345,7 +345,7 @@ namespace TalleRen
 		}
 		#endregion
 
-		internal virtual object CreateSame2()
+		internal virtual object GetRenderData()
 		{
 			return null;
 		}

@@ -66,9 +66,9 @@ namespace TalleRen
 			{
 				throw new System.Exception(TalleRen.Strings.Busy);
 			}
-			if (System.Linq.Enumerable.Any(StaticTextProperties))
+			if (System.Linq.Enumerable.Any(CachedReportDefinitions))
 			{
-				StaticTextProperties.Clear();
+				CachedReportDefinitions.Clear();
 			}
 			var doc = ReadXmlFromStream(stream);
 			LoadReportDefinition(doc, reportName, out converted, true);
@@ -86,9 +86,9 @@ namespace TalleRen
 			{
 				throw new System.Exception(TalleRen.Strings.Busy);
 			}
-			if (System.Linq.Enumerable.Any(StaticTextProperties))
+			if (System.Linq.Enumerable.Any(CachedReportDefinitions))
 			{
-				StaticTextProperties.Clear();
+				CachedReportDefinitions.Clear();
 			}
 			var doc = ReadXmlFromFile(fileName);
 			LoadReportDefinition(doc, reportName, out converted, true);
@@ -125,9 +125,9 @@ namespace TalleRen
 
 		public void Load(System.Xml.XmlDocument doc, string reportName, out bool converted, bool loadAllReports)
 		{
-			if (System.Linq.Enumerable.Any(StaticTextProperties))
+			if (System.Linq.Enumerable.Any(CachedReportDefinitions))
 			{
-				StaticTextProperties.Clear();
+				CachedReportDefinitions.Clear();
 			}
 			var node = C1.Document.Serialization.XmlDocumentWrapper.FromXmlDocument(doc);
 			LoadReportDefinition(node, reportName, out converted, loadAllReports);
@@ -141,9 +141,9 @@ namespace TalleRen
 
 		public void Load(System.Xml.Linq.XDocument doc, string reportName, out bool converted)
 		{
-			if (System.Linq.Enumerable.Any(StaticTextProperties))
+			if (System.Linq.Enumerable.Any(CachedReportDefinitions))
 			{
-				StaticTextProperties.Clear();
+				CachedReportDefinitions.Clear();
 			}
 			var node = C1.Document.Serialization.XDocumentWrapper.FromXDocument(doc);
 			LoadReportDefinition(node, reportName, out converted, true);
@@ -171,7 +171,7 @@ namespace TalleRen
 				if (saveAll)
 				{
 					CacheReportDefinition();
-					foreach (var kvp in StaticTextProperties)
+					foreach (var kvp in CachedReportDefinitions)
 					{
 						var r = System.Text.Encoding.UTF8.GetBytes(kvp.Value);
 						writer.BaseStream.Write(new byte[] { 13, 10 }, 0, 2);
@@ -382,7 +382,7 @@ namespace TalleRen
 		{
 			get
 			{
-				return FormatVersion2;
+				return FormatVersionValue;
 			}
 		}
 
@@ -546,7 +546,7 @@ namespace TalleRen
 			field.Import(fieldNode);
 			//backward compatible
 			var ver = ReportVersion.Parse(version);
-			if (ver == null || ReportVersion.Compare2(ver, currentVersion) < 0)
+			if (ver == null || ReportVersion.Compare(ver, currentVersion) < 0)
 			{
 				field.LineSpacing = 100.0;
 			}

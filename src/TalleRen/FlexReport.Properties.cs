@@ -120,7 +120,7 @@ namespace TalleRen
 			// used instead.
 			XmlNodeWrapperBase nodeReports = docDef.Root.SelectSingleNode("Reports");
 			string stringReports;
-			if (nodeReports == null && StaticTextProperties.TryGetValue(reportName, out stringReports))
+			if (nodeReports == null && CachedReportDefinitions.TryGetValue(reportName, out stringReports))
 				nodeReports = ReadXmlFromString(stringReports).Root;
 
 			if (nodeReports == null)
@@ -177,7 +177,7 @@ namespace TalleRen
 				{
 					// The cache is emptied first, so afterwards it holds only the reports of this
 					// file. The legacy branch below adds entries without emptying the cache.
-					StaticTextProperties.Clear();
+					CachedReportDefinitions.Clear();
 					LoadReportXml(docDef);
 				}
 			}
@@ -202,7 +202,7 @@ namespace TalleRen
 			if (ReportNameValue != reportName)
 			{
 				string def;
-				if (StaticTextProperties.TryGetValue(reportName, out def))
+				if (CachedReportDefinitions.TryGetValue(reportName, out def))
 				{
 					if (VersionNode != null)
 					{
@@ -213,7 +213,7 @@ namespace TalleRen
 						// Subreports are resolved by name from the same cache.
 						DeserializeImpl(ReadXmlFromString(def).Root.GetFirstChild(), GetActualBasePath(this), FormatVersion, null, delegate(string subreportName)
 						{
-							return ReadXmlFromString(StaticTextProperties[subreportName]).Root.GetFirstChild();
+							return ReadXmlFromString(CachedReportDefinitions[subreportName]).Root.GetFirstChild();
 						});
 					}
 					else
@@ -250,7 +250,7 @@ namespace TalleRen
 			}
 
 			// This overwrites any earlier cached text for this name.
-			StaticTextProperties[ReportNameValue] = sb.ToString();
+			CachedReportDefinitions[ReportNameValue] = sb.ToString();
 		}
 
 		/// <summary>
@@ -547,7 +547,7 @@ namespace TalleRen
 					// The cache entry under the old name is removed and the current definition is
 					// cached under the new name. A null new name leaves nothing cached.
 					if (ReportNameValue != null)
-						StaticTextProperties.Remove(ReportNameValue);
+						CachedReportDefinitions.Remove(ReportNameValue);
 					ReportNameValue = value;
 					CacheReportDefinition();
 				}
@@ -1268,9 +1268,9 @@ namespace TalleRen
 		public void SortFields()
 		{
 			FieldsList.ItemList.Sort(SectionFieldComparer.Instance);
-			// After sorting, each field's RenderCounter equals its position in the sorted list.
+			// After sorting, each field's SortIndex equals its position in the sorted list.
 			for (int i = 0; i < FieldsList.Count; i++)
-				FieldsList[i].RenderCounter = i;
+				FieldsList[i].SortIndex = i;
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace TalleRen {
 				HorizontalBreaks = new Breaks();
 				VerticalBreaks = new Breaks();
 				GroupStackValue = new GroupEntryList();
-				HasTitlePageFlag = true;
+				IsRenderingReportHeader = true;
 
 				// The report footer is laid out while positioned on the last record. The cursor is
 				// then rewound before the first page starts.
@@ -37,7 +37,7 @@ namespace TalleRen {
 					StartNewPage(pendingBreakType == BreakType.Column, null);
 					pendingBreakType = BreakType.None;
 				}
-				HasTitlePageFlag = false;
+				IsRenderingReportHeader = false;
 
 				bool pageHeaderFits = true;
 				// The page header is placed on the first page if the report header did not fully
@@ -82,7 +82,7 @@ namespace TalleRen {
 				if (DataHandlerValue == EmptyDataHandler.Instance) {
 					RenderSectionBand(SectionsList.Detail);
 				} else {
-					PageSectionState di = new PageSectionState { EndBookmark = DataHandlerValue.Count, Handler = DataHandlerValue };
+					PageSectionState di = new PageSectionState { RecordCount = DataHandlerValue.Count, Handler = DataHandlerValue };
 					if (GroupNodes != null) {
 						// Only the last top-level group node is passed true for lastGroup.
 						for (int i = 0; i < GroupNodes.Count - 1; i++) {
@@ -97,9 +97,9 @@ namespace TalleRen {
 				MoveToLastRecord();
 				// Render Footer
 				if (!SectionsList.Footer.Repeat) {
-					HasPageHeaderFlag = true;
+					IsRenderingReportFooter = true;
 					RenderSectionBand(SectionsList.Footer);
-					HasPageHeaderFlag = false;
+					IsRenderingReportFooter = false;
 				}
 
 				RenderPageFooters(CurrentBottom);
@@ -149,7 +149,7 @@ namespace TalleRen {
 				// With several columns, bricks owned by ColumnLayoutMode.Col are queued until a full row
 				// exists. With 3 columns, the third brick flushes the row as one group brick, and
 				// Depth grows by 1 for that row.
-				if (Layout.Columns > 1 && bandsRender.Owner == ColumnLayoutMode.Col) {
+				if (Layout.Columns > 1 && bandsRender.ColumnMode == ColumnLayoutMode.Col) {
 					detail.Bricks.Add(bandsRender);
 					if (detail.Bricks.Count >= Layout.Columns) {
 						PageBuilderValue.SubreportAddBrickChild(SectionGroupBrick.Create(detail.Bricks, Layout.Width));
@@ -410,7 +410,7 @@ namespace TalleRen {
 			}
 		}
 
-		internal void AddInterruptor(DeferredAction intrpt) {
+		internal void AddDeferredAction(DeferredAction intrpt) {
 			DeferredActions.Add(intrpt);
 		}
 
@@ -532,10 +532,10 @@ namespace TalleRen {
 		}
 
 		static internal bool IsDesignMode() {
-			if (StaticRightToLeft == null) {
-				StaticRightToLeft = true;
+			if (DesignModeValue == null) {
+				DesignModeValue = true;
 			}
-			return StaticRightToLeft.Value;
+			return DesignModeValue.Value;
 		}
 
 		/// <summary>

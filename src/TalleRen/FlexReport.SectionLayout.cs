@@ -296,11 +296,11 @@ namespace TalleRen
 			OutlineBuilder.ProcessBrick(sectionBrick);
 			// Switching to a section with another column owner restarts at column 1 below
 			// everything placed so far.
-			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.Owner)
+			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.ColumnMode)
 			{
 				CurrentBottom = MaxBottom;
 				CurrentLeft = CurrentPageState.ColumnLayouts[0].MarginLeft;
-				CurrentColumnMode = sectionBrick.Owner;
+				CurrentColumnMode = sectionBrick.ColumnMode;
 				ColumnIndex = 1;
 			}
 
@@ -481,16 +481,16 @@ namespace TalleRen
 
 		private void PushFrame(GroupRenderNode node)
 		{
-			// Frames form a singly linked stack through next. PopFrame clears the link so a popped
+			// Frames form a singly linked stack through outer. PopFrame clears the link so a popped
 			// node keeps no reference to the frames below it.
-			node.next = CurrentSectionStateValue;
+			node.outer = CurrentSectionStateValue;
 			CurrentSectionStateValue = node;
 		}
 
 		private void PopFrame()
 		{
-			GroupRenderNode previous = CurrentSectionStateValue.next;
-			CurrentSectionStateValue.next = null;
+			GroupRenderNode previous = CurrentSectionStateValue.outer;
+			CurrentSectionStateValue.outer = null;
 			CurrentSectionStateValue = previous;
 		}
 
@@ -626,11 +626,11 @@ namespace TalleRen
 						CurrentSectionStateValue.firstFragment = sectionBrick.RenderFragment;
 					}
 					CurrentSectionStateValue.lastFragment = sectionBrick.RenderFragment;
-					GroupRenderNode node = CurrentSectionStateValue.next;
+					GroupRenderNode node = CurrentSectionStateValue.outer;
 					while (node != null)
 					{
 						node.lastFragment = sectionBrick.RenderFragment;
-						node = node.next;
+						node = node.outer;
 					}
 				}
 			}
@@ -654,11 +654,11 @@ namespace TalleRen
 
 		private bool PlaceFlowSection(SectionBrick sectionBrick)
 		{
-			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.Owner)
+			if (CurrentPageState.Columns > 1 && CurrentColumnMode != sectionBrick.ColumnMode)
 			{
 				CurrentBottom = MaxBottom;
 				CurrentLeft = CurrentPageState.ColumnLayouts[0].MarginLeft;
-				CurrentColumnMode = sectionBrick.Owner;
+				CurrentColumnMode = sectionBrick.ColumnMode;
 				ColumnIndex = 1;
 			}
 
@@ -747,7 +747,7 @@ namespace TalleRen
 			return this.PlaceFlowSection(sectionBrick);
 		}
 
-		private void RenderGroup(IExecutionContext cancellationContext, GroupCollection groups, int groupLevel, GroupNode currentRecord, bool lastInParent, SavedBookmarkState context)
+		private void RenderGroup(IExecutionContext cancellationContext, GroupCollection groups, int groupLevel, GroupNode currentRecord, bool lastInParent, RecordProgress context)
 		{
 			Group group = groups[groupLevel];
 			group.ResetLabelValue();
@@ -810,7 +810,7 @@ namespace TalleRen
 		/// <param name="cancellationContext">Operation cancellation support.</param>
 		/// <param name="dataHandler">The Data handler that corresponds the group node.</param>
 		/// <param name="context">The record progress state.</param>
-		private void RenderDetailRecords(IExecutionContext cancellationContext, DataHandler dataHandler, SavedBookmarkState context)
+		private void RenderDetailRecords(IExecutionContext cancellationContext, DataHandler dataHandler, RecordProgress context)
 		{
 			int recordCnt = 0;
 			int recordPerPage = RecordsPerPage;
@@ -824,14 +824,14 @@ namespace TalleRen
 				this.RenderSectionOnce(detailSection);
 				recordCnt++;
 
-				context.StartBookmark++;
-				// Progress is reported only while StartBookmark is within EndBookmark. Padding
+				context.RecordsDone++;
+				// Progress is reported only while RecordsDone is within RecordCount. Padding
 				// records past the count send no value, which would be above 0.9.
-				if (context.StartBookmark <= context.EndBookmark)
+				if (context.RecordsDone <= context.RecordCount)
 				{
 					// Progress maps records into the 0.1 to 0.9 band: 50 of 100 records reports
 					// 0.1 + 0.8 * 0.5 = 0.5.
-					cancellationContext.LongOperationThrowIfCancelled(0.1 + 0.8 * context.StartBookmark / context.EndBookmark);
+					cancellationContext.LongOperationThrowIfCancelled(0.1 + 0.8 * context.RecordsDone / context.RecordCount);
 				}
 
 				dataHandler.MoveNext();
@@ -952,7 +952,7 @@ namespace TalleRen
 				}
 				else
 				{
-					SavedBookmarkState state = new SavedBookmarkState() { EndBookmark = DataHandlerValue.Count, Handler = DataHandlerValue };
+					RecordProgress state = new RecordProgress() { RecordCount = DataHandlerValue.Count, Handler = DataHandlerValue };
 					if (GroupNodes != null)
 					{
 						// Only the last top-level group is passed lastInParent = true.
@@ -1044,12 +1044,12 @@ namespace TalleRen
 			XmlNodeList nodeReports = xmlDoc.Document.SelectNodes("Reports/Report");
 			foreach (XmlNode nodeReport in nodeReports)
 			{
-				// Reports without a Name element are left out of StaticTextProperties. A later
+				// Reports without a Name element are left out of CachedReportDefinitions. A later
 				// report with the same name overwrites the earlier one.
 				XmlNode nodeReportName = nodeReport.SelectSingleNode("Name");
 				string reportName = nodeReportName?.InnerText;
 				if (reportName != null)
-					StaticTextProperties[reportName] = nodeReport.OuterXml;
+					CachedReportDefinitions[reportName] = nodeReport.OuterXml;
 			}
 			return nodeReports;
 		}
@@ -1066,7 +1066,7 @@ namespace TalleRen
 				CurrentSectionStateValue = rd.Context;
 				// The depth is capped at the stack size, because groups recorded in the entry may
 				// already have been popped.
-				GroupStackValue.Depth = Math.Min(rd.PageIndex, GroupStackValue.Count);
+				GroupStackValue.Depth = Math.Min(rd.GroupDepth, GroupStackValue.Count);
 				if (rd.FieldValues != null)
 				{
 					foreach (Tuple<FieldBase, object> recordedValue in rd.FieldValues)
@@ -1094,7 +1094,7 @@ namespace TalleRen
 			List<Tuple<FieldBase, object>> fieldValues = null;
 			foreach (FieldBase field in section.Fields)
 			{
-				object value = field.CreateSame2();
+				object value = field.GetRenderData();
 				if (value != null)
 				{
 					if (fieldValues == null)
@@ -1121,7 +1121,7 @@ namespace TalleRen
 				int depth = GroupStackValue.Depth;
 				// The page break is taken at the group depth of the first buffered entry, so
 				// repeated group headers match where the run began.
-				GroupStackValue.Depth = state.Entries[0].PageIndex;
+				GroupStackValue.Depth = state.Entries[0].GroupDepth;
 				this.StartNewPage(true, null);
 				GroupStackValue.Depth = depth;
 				this.FlushKeepTogetherBuffer(state);
@@ -1291,8 +1291,8 @@ namespace TalleRen
 				}
 				this.BufferSection(detailSection, state, dataHandler);
 				recordCnt++;
-				state.StartBookmark++;
-				cancellationContext.LongOperationThrowIfCancelled(0.1 + 0.8 * state.StartBookmark / state.EndBookmark);
+				state.RecordsDone++;
+				cancellationContext.LongOperationThrowIfCancelled(0.1 + 0.8 * state.RecordsDone / state.RecordCount);
 				dataHandler.MoveNext();
 				// Group scopes built on a different handler are moved forward too, so their
 				// current record keeps step with the detail records.

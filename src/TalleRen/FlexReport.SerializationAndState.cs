@@ -184,9 +184,9 @@ namespace TalleRen
 			public FlexReportSourceException() : base((string)null) { }
 		}
 
-		private class SavedBookmarkState
+		private class RecordProgress
 		{
-			public int StartBookmark, EndBookmark;
+			public int RecordsDone, RecordCount;
 			public DataHandler Handler;
 		}
 
@@ -233,7 +233,7 @@ namespace TalleRen
 
 		private class PageSectionState
 		{
-			public int StartBookmark, EndBookmark;
+			public int RecordsDone, RecordCount;
 			public DataHandler Handler;
 			public SectionTypeEnum Kind = SectionTypeEnum.Undefined;
 
@@ -255,7 +255,7 @@ namespace TalleRen
 				public DataHandler Handler;
 				public int Bookmark;
 				public GroupRenderNode Context;
-				public int PageIndex;
+				public int GroupDepth;
 				public List<Tuple<FieldBase, object>> FieldValues;
 
 				public SectionRenderInfo(FlexReport report, DataHandler handler,
@@ -265,8 +265,7 @@ namespace TalleRen
 					Handler = handler;
 					Bookmark = Handler.GetBookmark();
 					Context = report.CurrentSectionStateValue;
-					// The group stack depth is stored in PageIndex.
-					PageIndex = report.GroupStackValue.Depth;
+					GroupDepth = report.GroupStackValue.Depth;
 					FieldValues = fieldValues;
 
 					Section = section;
@@ -506,7 +505,7 @@ namespace TalleRen
 			/// Compares version parts in order from major to revision, returning the first nonzero
 			/// difference. Both arguments must be non-null.
 			/// </summary>
-			public static int Compare2(ReportVersion a, ReportVersion b)
+			public static int Compare(ReportVersion a, ReportVersion b)
 			{
 				int dif = a.major - b.major;
 				if (dif != 0)

@@ -59,7 +59,7 @@ namespace TalleRen
 		string CustomFieldsNamespace = "C1.FlexReport.CustomFields";
 		string SuperLabelTypeName = "C1.Win.FlexReport.CustomFields.SuperLabel";
 		string MapTypeName = "C1.Win.FlexReport.CustomFields.Map";
-		static C1.Document.Serialization.C1FormatVersion FormatVersion2 = new C1.Document.Serialization.C1FormatVersion("1.0", "1.0.0.0");
+		static C1.Document.Serialization.C1FormatVersion FormatVersionValue = new C1.Document.Serialization.C1FormatVersion("1.0", "1.0.0.0");
 		static C1.Document.Serialization.XmlNodeWrapperBase VersionNodeValue;
 		static FlexReportPropsTable<FlexReport> PropsTable = new FlexReportPropsTable<FlexReport>();
 		static bool DefaultRightToLeftValue = false;
@@ -133,8 +133,8 @@ namespace TalleRen
 		private double CurrentLeft;
 		private bool NewPageFlag;
 		private TalleRen.Rendering.BreakType pendingBreakType;
-		private bool HasTitlePageFlag;
-		private bool HasPageHeaderFlag;
+		private bool IsRenderingReportHeader;
+		private bool IsRenderingReportFooter;
 		private GroupEntryList GroupStackValue;
 		private TalleRen.Rendering.Breaks HorizontalBreaks;
 		private TalleRen.Rendering.Breaks VerticalBreaks;
@@ -152,9 +152,9 @@ namespace TalleRen
 		Style DefaultChildStyle;
 		Style DefaultAltStyle;
 
-		static System.Nullable<bool> StaticRightToLeft = null;
+		static System.Nullable<bool> DesignModeValue = null;
 
-		static Dictionary<string, string> StaticTextProperties = new Dictionary<string, string>();
+		static Dictionary<string, string> CachedReportDefinitions = new Dictionary<string, string>();
 
 		static readonly List<string> CustomFieldsClassNames = new List<string>()
 		{
@@ -1084,9 +1084,9 @@ namespace TalleRen
 			CurrentBottom = CurrentPageState.BodyTop;
 			MaxBottom = CurrentPageState.BodyTop;
 			CurrentLeft = CurrentColumn.MarginLeft;
-			if (!HasTitlePageFlag)
+			if (!IsRenderingReportHeader)
 			{
-				if (!HasPageHeaderFlag || LayoutInfo.PageHeader == HdrFtrEnum.AllPages || LayoutInfo.PageHeader == HdrFtrEnum.NotWithReportHdr)
+				if (!IsRenderingReportFooter || LayoutInfo.PageHeader == HdrFtrEnum.AllPages || LayoutInfo.PageHeader == HdrFtrEnum.NotWithReportHdr)
 				{
 					SectionsList.PageHeader.LayoutSection(false, true);
 					if (SectionsList.PageHeader.Visible)
@@ -1114,7 +1114,7 @@ namespace TalleRen
 			ReportScriptContextValue.SetDataScope(previousScope);
 			// The page footer takes space only when the header and footer rules allow it on this
 			// page. Its height is then reserved by raising both BodyBottom and FooterTop.
-			if (pageFooter.Visible && (!HasTitlePageFlag || LayoutInfo.PageFooter == HdrFtrEnum.AllPages || LayoutInfo.PageFooter == HdrFtrEnum.NotWithReportFtr) && (!HasPageHeaderFlag || LayoutInfo.PageFooter == HdrFtrEnum.AllPages || LayoutInfo.PageFooter == HdrFtrEnum.NotWithReportHdr))
+			if (pageFooter.Visible && (!IsRenderingReportHeader || LayoutInfo.PageFooter == HdrFtrEnum.AllPages || LayoutInfo.PageFooter == HdrFtrEnum.NotWithReportFtr) && (!IsRenderingReportFooter || LayoutInfo.PageFooter == HdrFtrEnum.AllPages || LayoutInfo.PageFooter == HdrFtrEnum.NotWithReportHdr))
 			{
 				CurrentPageState.ShowFooter = true;
 				CurrentPageState.BodyBottom -= pageFooter.RenderHeight;
@@ -1168,7 +1168,7 @@ namespace TalleRen
 			CurrentPageState.ColumnLayouts.Add(CurrentColumn);
 			DoStartPage();
 			CurrentColumn.LoadColumnLayout(LayoutInfo);
-			if (!HasTitlePageFlag && (!HasPageHeaderFlag || LayoutInfo.PageHeader == HdrFtrEnum.AllPages || LayoutInfo.PageHeader == HdrFtrEnum.NotWithReportHdr))
+			if (!IsRenderingReportHeader && (!IsRenderingReportFooter || LayoutInfo.PageHeader == HdrFtrEnum.AllPages || LayoutInfo.PageHeader == HdrFtrEnum.NotWithReportHdr))
 			{
 				SectionsList.PageHeader.LayoutSection(false, true);
 				if (SectionsList.PageHeader.Visible)

@@ -27,7 +27,7 @@ namespace TalleRen
         /// One property table is shared by every Layout, so the serialized keys are registered
         /// once.
         /// </summary>
-        static readonly LayoutPropsTable _ = new LayoutPropsTable();
+        static readonly LayoutPropsTable _propsTable = new LayoutPropsTable();
         /// <summary>
         /// Sizes are in twips, 1440 per inch. The default width is 6.5 inches and each margin is 1
         /// inch, so together they span exactly an 8.5 inch page.
@@ -748,12 +748,12 @@ namespace TalleRen
 
         void C1.Document.Serialization.IC1Serializable.Serialize(C1WriterBase writer)
         {
-            _.Serialize(writer, this);
+            _propsTable.Serialize(writer, this);
         }
 
         void C1.Document.Serialization.IC1Serializable.Deserialize(C1ReaderBase reader)
         {
-            _.Deserialize(reader, this);
+            _propsTable.Deserialize(reader, this);
         }
 
         void C1.Document.Serialization.IC1Serializable.ReadProp(C1ReaderBase reader) { }

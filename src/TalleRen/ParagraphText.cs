@@ -272,7 +272,7 @@ namespace TalleRen
 			// Text that needs page totals is only known after layout, so the run keeps its
 			// first-pass text and is queued for another evaluation against the same fragment.
 			if (Text.HasTwoPassDependency && ParentReport.ScriptContext.PrepareForSecondPass(Text.CompiledExpression, new SecondPassContext(prf, ParentReport.CurrentSectionState), ParentReport.MasterReport.CurrentSectionState, out var formatString))
-				ParentReport.MasterReport.AddInterruptor(new SecondPassRenderer { ScriptExpression = Text.CompiledExpression, Fragment = prf, Value = rph, PageNumberFormat = formatString });
+				ParentReport.MasterReport.AddDeferredAction(new SecondPassRenderer { ScriptExpression = Text.CompiledExpression, Fragment = prf, Value = rph, PageNumberFormat = formatString });
 			return rph;
 		}
 

@@ -229,15 +229,15 @@ namespace TalleRen
             // whatever UseColumnLayout says.
             if (_type == SectionTypeEnum.Footer || _type == SectionTypeEnum.Header || _type == SectionTypeEnum.PageFooter || _type == SectionTypeEnum.PageHeader)
             {
-                rsec.Owner = ColumnLayoutMode.None;
+                rsec.ColumnMode = ColumnLayoutMode.None;
             }
             else if (UseColumnLayout)
             {
                 // Down maps to Row; AcrossDown and Labels map to Col.
-                rsec.Owner = (ParentReport.Layout.ColumnLayout != ColumnLayoutEnum.Down ? ColumnLayoutMode.Col : ColumnLayoutMode.Row);
+                rsec.ColumnMode = (ParentReport.Layout.ColumnLayout != ColumnLayoutEnum.Down ? ColumnLayoutMode.Col : ColumnLayoutMode.Row);
             }
             else
-                rsec.Owner = ColumnLayoutMode.None;
+                rsec.ColumnMode = ColumnLayoutMode.None;
 
             rsec.RenderObject = new RenderArea();
             rsec.RenderObject.Tag = (int)Type;

@@ -221,7 +221,7 @@ namespace TalleRen {
 
 
 		/// <summary>
-		/// Orders fields by ZOrder, then by Top. RenderCounter breaks the remaining ties because
+		/// Orders fields by ZOrder, then by Top. SortIndex breaks the remaining ties because
 		/// List.Sort is not stable, so equal fields would otherwise come out in an arbitrary order.
 		/// </summary>
 		private class ZOrderComparer : IComparer<FieldBase> {
@@ -230,7 +230,7 @@ namespace TalleRen {
 			int IComparer<FieldBase>.Compare(FieldBase x, FieldBase y) {
 				int z = x.ZOrder - y.ZOrder;
 				return z != 0 ? z :
-					(FloatComparison.AlmostEquals(x.Top, y.Top) ? x.RenderCounter - y.RenderCounter : Math.Sign(x.Top - y.Top));
+					(FloatComparison.AlmostEquals(x.Top, y.Top) ? x.SortIndex - y.SortIndex : Math.Sign(x.Top - y.Top));
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace TalleRen {
 			public static readonly TopComparer Instance = new TopComparer();
 
 			int IComparer<FieldBase>.Compare(FieldBase x, FieldBase y) {
-				return FloatComparison.AlmostEquals(x.Top, y.Top) ? x.RenderCounter - y.RenderCounter : Math.Sign(x.Top - y.Top);
+				return FloatComparison.AlmostEquals(x.Top, y.Top) ? x.SortIndex - y.SortIndex : Math.Sign(x.Top - y.Top);
 			}
 		}
 
@@ -246,7 +246,7 @@ namespace TalleRen {
 			public static readonly BottomComparer Instance = new BottomComparer();
 
 			int IComparer<FieldBase>.Compare(FieldBase x, FieldBase y) {
-				return FloatComparison.AlmostEquals(x.Bottom, y.Bottom) ? x.RenderCounter - y.RenderCounter : Math.Sign(x.Bottom - y.Bottom);
+				return FloatComparison.AlmostEquals(x.Bottom, y.Bottom) ? x.SortIndex - y.SortIndex : Math.Sign(x.Bottom - y.Bottom);
 			}
 		}
 
@@ -254,7 +254,7 @@ namespace TalleRen {
 			public static readonly LeftComparer Instance = new LeftComparer();
 
 			int IComparer<FieldBase>.Compare(FieldBase x, FieldBase y) {
-				return FloatComparison.AlmostEquals(x.Left, y.Left) ? x.RenderCounter - y.RenderCounter : Math.Sign(x.Left - y.Left);
+				return FloatComparison.AlmostEquals(x.Left, y.Left) ? x.SortIndex - y.SortIndex : Math.Sign(x.Left - y.Left);
 			}
 		}
 
@@ -274,9 +274,9 @@ namespace TalleRen {
 		internal void ArrangeFieldsForRender() {
 			FlexReport rep = ParentReport;
 
-			// uh is set when any field auto-sizes vertically, and uv when any field auto-sizes
-			// horizontally. Each pass below runs only when its flag is set.
-			bool uh = false, uv = false;
+			// anyAutoHeight is set when any field auto-sizes vertically, and anyAutoWidth when any
+			// field auto-sizes horizontally. Each pass below runs only when its flag is set.
+			bool anyAutoHeight = false, anyAutoWidth = false;
 
 			foreach (FieldBase f in this._sortedFields) {
 
@@ -295,13 +295,13 @@ namespace TalleRen {
 					f.m_RenderBounds.Width = f.m_RenderBounds.Height = 0;
 				}
 				if ((f.AutoHeight & AutoSizeBehavior.GrowAndShrink) != 0) {
-					uh = true;
+					anyAutoHeight = true;
 				}
 				if ((f.AutoWidth & AutoSizeBehavior.GrowAndShrink) != 0) {
-					uv = true;
+					anyAutoWidth = true;
 				}
 			}
-			if (uv) {
+			if (anyAutoWidth) {
 				// упорядочиваем поля по X
 				this._sortedFields.Sort(LeftComparer.Instance);
 				for (int k = 0; k < this._sortedFields.Count; k++) {
@@ -341,7 +341,7 @@ namespace TalleRen {
 				}
 			}
 			double fullHeight = this.height;
-			if (uh) {
+			if (anyAutoHeight) {
 				// пока бежим по полям, запоминаем минимальный вертикальный отступ
 				// любого поля до низа подсекции
 

@@ -219,7 +219,7 @@ namespace TalleRen
                                      ParentReport.MasterReport.CurrentSectionState,
                                      out string customPageFormat))
             {
-                ParentReport.MasterReport.AddInterruptor(new DeferredPageNumber()
+                ParentReport.MasterReport.AddDeferredAction(new DeferredPageNumber()
                 {
                     ScriptExpression = _text.CompiledExpression,
                     TargetFragment = (RenderValueFragment)brick.RenderFragment,

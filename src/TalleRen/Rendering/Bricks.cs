@@ -96,7 +96,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   
   public readonly TalleRen.Rendering.BrickCollection<TalleRen.Rendering.SubSectionBrick> SubSections;
   
-  public ColumnLayoutMode Owner;
+  public ColumnLayoutMode ColumnMode;
   
   public int TopIndex;
   /// <summary>
@@ -127,7 +127,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
           {
               this.SectionType = s.SectionType;
               this.SubSections.AssignFrom(s.SubSections, this);
-              this.Owner = s.Owner;
+              this.ColumnMode = s.ColumnMode;
               this.TopIndex = s.TopIndex;
               this.Slot = s.Slot;
     }
@@ -149,7 +149,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     fragment.Repeat = this.Repeat;
     fragment.PrintAtPageBottom = this.PrintAtPageBottom;
     fragment.ForcePageBreak = this.ForcePageBreak;
-    fragment.Owner = this.Owner;
+    fragment.ColumnMode = this.ColumnMode;
     fragment.TopIndex = this.TopIndex;
     fragment.Slot = this.Slot;
     fragment.IsLeftEdge = this.IsLeftEdge;
@@ -197,7 +197,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     fragment.Repeat = this.Repeat;
     fragment.PrintAtPageBottom = this.PrintAtPageBottom;
     fragment.ForcePageBreak = this.ForcePageBreak;
-    fragment.Owner = this.Owner;
+    fragment.ColumnMode = this.ColumnMode;
     return fragment;
   }
   

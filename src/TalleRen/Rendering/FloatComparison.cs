@@ -85,13 +85,13 @@ namespace TalleRen.Rendering
 }
 
 	/// <summary>
-	/// Outline tree node. Parent and Sibling give upward and sideways links, and Children starts
-	/// empty, never null.
+	/// Outline tree node. Parent is the upward link and PreviousCurrent the entry that was current
+	/// before this one began; Children starts empty, never null.
 	/// </summary>
 	internal class OutlineEntry
 	{
 		public OutlineEntry Parent;
-		public OutlineEntry Sibling;
+		public OutlineEntry PreviousCurrent;
 		public OutlineNode Node;
 		public OutlineInfo Info;
 		public C1LinkTargetBase Target;
