@@ -12,7 +12,7 @@ internal class AreaFieldBrick : FieldBrickBase
 	/// No split position is offered, so this container stays whole across a page break.
 	/// VSplitContent throws if it is reached anyway.
 	/// </summary>
-	protected internal override FieldSplitPositionBase VFindSplitPositionContent(double position, RequestedSplitPosition positionType, SplitContext splitType)
+	protected internal override FieldSplitPositionBase VFindSplitPositionContent(double position, RequestedSplitPosition rsp, SplitContext splitContext)
 	{
 		return null;
 	}

@@ -10,7 +10,7 @@ internal class BarCodeRenderContext : FieldBrickBase
 	/// Any requested position is accepted unchanged, so the barcode can break exactly where the
 	/// page asks.
 	/// </summary>
-	protected internal override FieldSplitPositionBase VFindSplitPositionContent(double position, RequestedSplitPosition positionType, SplitContext splitType)
+	protected internal override FieldSplitPositionBase VFindSplitPositionContent(double position, RequestedSplitPosition rsp, SplitContext splitContext)
 	{
 		return new FieldSplitPositionBase() { ContentSplitPosition = position };
 	}
@@ -26,7 +26,7 @@ internal class BarCodeRenderContext : FieldBrickBase
 		return res;
 	}
 
-	protected internal override FieldSplitPositionBase HFindSplitPositionContent(double position, RequestedSplitPosition positionType, SplitContext splitType)
+	protected internal override FieldSplitPositionBase HFindSplitPositionContent(double position, RequestedSplitPosition rsp, SplitContext splitContext)
 	{
 		return new FieldSplitPositionBase() { ContentSplitPosition = position };
 	}

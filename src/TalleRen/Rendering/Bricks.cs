@@ -222,15 +222,15 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   /// position as yOffset + TopOffset + Y, and the available range is narrowed by this brick's top
   /// and bottom offsets.
   /// </summary>
-  public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double xOffset, double yOffset, double availTop, double availBottom)
+  public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double topParentHeight, double yOffset, double availTop, double availBottom)
   {
     if ((this.ForcePageBreak != C1.Document.ForcePageBreakEnum.None))
           {
-              breaks.AddForcePageBreak(this.ForcePageBreak, xOffset, yOffset, availTop, availBottom, this.Height);
+              breaks.AddForcePageBreak(this.ForcePageBreak, topParentHeight, yOffset, availTop, availBottom, this.Height);
     }
     foreach (TalleRen.Rendering.SubSectionBrick subSectionBrick in this.SubSections)
           {
-              subSectionBrick.VBuildBreaks(report, breaks, xOffset, (yOffset + (this.TopOffset + subSectionBrick.Y)), (availTop + this.TopOffset), (availBottom - this.BottomOffset));
+              subSectionBrick.VBuildBreaks(report, breaks, topParentHeight, (yOffset + (this.TopOffset + subSectionBrick.Y)), (availTop + this.TopOffset), (availBottom - this.BottomOffset));
               // A column break after a bottom-printed subsection is added only when the subsection
               // ends strictly above availBottom. A subsection that already reaches the bottom
               // needs no extra break.
@@ -360,9 +360,9 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
           }
   }
   
-  void FlowChildBrick.VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double xOffset, double yOffset, double availTop, double availBottom)
+  void FlowChildBrick.VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double topParentHeight, double yOffset, double availTop, double availBottom)
   {
-    this.VBuildBreaks(report, breaks, xOffset, yOffset, availTop, availBottom);
+    this.VBuildBreaks(report, breaks, topParentHeight, yOffset, availTop, availBottom);
   }
   
   /// <summary>
@@ -680,7 +680,7 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
   /// <summary>
   /// A group adds no breaks of its own.
   /// </summary>
-  void FlowChildBrick.VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double xOffset, double yOffset, double availTop, double availBottom)
+  void FlowChildBrick.VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double topParentHeight, double yOffset, double availTop, double availBottom)
   {
   }
 }
@@ -933,14 +933,14 @@ internal class FieldContainerBrick : TalleRen.Rendering.FieldBrickBase
     this.Content.ApplyWidth(fragmentAvail);
   }
   
-  public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double xOffset, double yOffset, double availTop, double availBottom)
+  public override void VBuildBreaks(TalleRen.FlexReport report, TalleRen.Rendering.Breaks breaks, double topParentHeight, double yOffset, double availTop, double availBottom)
   {
-    base.VBuildBreaks(report, breaks, xOffset, yOffset, availTop, availBottom);
+    base.VBuildBreaks(report, breaks, topParentHeight, yOffset, availTop, availBottom);
     if ((this.Content != null))
       {
           // Content breaks are placed at yOffset + TopOffset + Content.Y, inside the range
           // narrowed by the border offsets.
-          this.Content.VBuildBreaks(report, breaks, xOffset, (yOffset + (this.TopOffset + this.Content.Y)), (availTop + this.TopOffset), (availBottom - this.BottomOffset));
+          this.Content.VBuildBreaks(report, breaks, topParentHeight, (yOffset + (this.TopOffset + this.Content.Y)), (availTop + this.TopOffset), (availBottom - this.BottomOffset));
     }
   }
   
