@@ -59,9 +59,9 @@ namespace TalleRen {
 							// With horizontal splitting the header fills one column. Otherwise it
 							// spans all columns of the page.
 							if (this.BehaviorOptions.AllowHorizontalSplitting) {
-								RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentBottom, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, CurrentBottom + height);
+								RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentBottom, CurrentColumn.PageWidth - CurrentColumn.MarginRight, CurrentBottom + height);
 							} else {
-								RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentBottom, CurrentColumn.MarginLeft + CurrentPageState.Width * CurrentPageState.Columns, CurrentBottom + height);
+								RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentBottom, CurrentColumn.MarginLeft + CurrentPageState.ColumnWidth * CurrentPageState.Columns, CurrentBottom + height);
 							}
 							// The body starts below the tallest page header among the columns.
 							maxHeight = Math.Max(maxHeight, height);

@@ -114,7 +114,7 @@ namespace TalleRen
 			sectionBrick.Source.ApplyStyle(sectionBrick);
 			DataScopeValue = CurrentDataScope;
 			BookmarkIndex = DataHandlerValue.GetBookmark();
-			this.PlaceSection(sectionBrick, CurrentPageState.ColumnLayouts[0], CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.Width, CurrentPageState.FooterTop);
+			this.PlaceSection(sectionBrick, CurrentPageState.ColumnLayouts[0], CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.ColumnWidth, CurrentPageState.FooterTop);
 			MaxBottom = Math.Max(MaxBottom, sectionBrick.Bottom);
 			// After the last column of a row, the next section wraps to the first column, below
 			// the tallest section of that row.
@@ -127,7 +127,7 @@ namespace TalleRen
 				return;
 			}
 			ColumnIndex++;
-			CurrentLeft += CurrentPageState.Width;
+			CurrentLeft += CurrentPageState.ColumnWidth;
 		}
 
 		private void CommitSection(SectionBrick sectionBrick, double top, double bottom)
@@ -138,7 +138,7 @@ namespace TalleRen
 			}
 			else
 			{
-				this.PlaceSection(sectionBrick, CurrentPageState.ColumnLayouts[0], CurrentLeft, top, CurrentLeft + CurrentPageState.Width, bottom);
+				this.PlaceSection(sectionBrick, CurrentPageState.ColumnLayouts[0], CurrentLeft, top, CurrentLeft + CurrentPageState.ColumnWidth, bottom);
 			}
 			// NewPageFlag stays set until something actually moves the bottom down, so zero-height
 			// sections do not make a page count as used.
@@ -666,11 +666,11 @@ namespace TalleRen
 			{
 				// Without columns a fixed section spans all columns, or its own width if that is
 				// wider.
-				this.PlaceFixedSection(sectionBrick, CurrentLeft, CurrentBottom, Math.Max(CurrentPageState.Width * CurrentPageState.Columns, sectionBrick.Width));
+				this.PlaceFixedSection(sectionBrick, CurrentLeft, CurrentBottom, Math.Max(CurrentPageState.ColumnWidth * CurrentPageState.Columns, sectionBrick.Width));
 			}
 			else
 			{
-				this.PlaceFixedSection(sectionBrick, CurrentLeft, CurrentBottom, CurrentPageState.Width);
+				this.PlaceFixedSection(sectionBrick, CurrentLeft, CurrentBottom, CurrentPageState.ColumnWidth);
 			}
 
 			if (CurrentColumnMode == ColumnLayoutMode.Col && LayoutInfo.Columns > 1)
@@ -686,7 +686,7 @@ namespace TalleRen
 				else
 				{
 					ColumnIndex++;
-					CurrentLeft += CurrentPageState.Width;
+					CurrentLeft += CurrentPageState.ColumnWidth;
 				}
 			}
 			else
@@ -869,7 +869,7 @@ namespace TalleRen
 					renderSection = CurrentRenderState.Document.Body.Sections[0];
 					sectionFragment = (RenderSectionFragment)page.Fragments[0];
 				}
-				page.FullWidth = Math.Max(ReportSizeValue.Width, CurrentColumn.ColumnWidth);
+				page.FullWidth = Math.Max(ReportSizeValue.Width, CurrentColumn.PageWidth);
 				page.FullHeight = ReportSizeValue.Height;
 				sectionFragment.Bounds = new C1.Interop.Rect(0, 0, page.FullWidth, page.FullHeight);
 				foreach (SectionBrick sectionBrick in column.Bricks)

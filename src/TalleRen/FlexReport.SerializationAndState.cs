@@ -387,7 +387,7 @@ namespace TalleRen
 			public int PageY;
 			public double PageHeight, MarginTop, MarginBottom;
 			public int Columns;
-			public double Width, BodyTop, FooterTop, BodyBottom;
+			public double ColumnWidth, BodyTop, FooterTop, BodyBottom;
 			public bool ShowHeader, ShowFooter;
 			public List<ColumnLayoutState> ColumnLayouts = new List<ColumnLayoutState>();
 
@@ -397,7 +397,7 @@ namespace TalleRen
 				MarginTop = layout.MarginTop;
 				MarginBottom = layout.MarginBottom;
 				Columns = layout.Columns;
-				Width = layout.Width;
+				ColumnWidth = layout.Width;
 				BodyTop = MarginTop;
 				// The body ends at the bottom margin, and the footer starts there until a footer
 				// height moves it.
@@ -415,7 +415,7 @@ namespace TalleRen
 				MarginTop = 0;
 				MarginBottom = 0;
 				Columns = layout.Columns;
-				Width = layout.Width;
+				ColumnWidth = layout.Width;
 				BodyTop = MarginTop;
 				BodyBottom = PageHeight - MarginBottom;
 				FooterTop = BodyBottom;
@@ -426,21 +426,21 @@ namespace TalleRen
 		{
 			public int PageX, PageNo;
 			public int PageCount;
-			public double ColumnWidth, MarginLeft, MarginRight;
+			public double PageWidth, MarginLeft, MarginRight;
 			public List<SectionBrick> Bricks = new List<SectionBrick>();
 
 			public void LoadColumnLayout(Layout layout)
 			{
-				ColumnWidth = layout.PageSize.Width;
+				PageWidth = layout.PageSize.Width;
 				MarginLeft = layout.MarginLeft;
 				MarginRight = layout.MarginRight;
 			}
 
 			public void ResetColumnLayout(Layout layout)
 			{
-				// ColumnWidth covers the page width minus the left margin, with both margins
+				// PageWidth covers the page width minus the left margin, with both margins
 				// zeroed.
-				ColumnWidth = layout.PageSize.Width - layout.MarginLeft;
+				PageWidth = layout.PageSize.Width - layout.MarginLeft;
 				MarginLeft = 0;
 				MarginRight = 0;
 			}

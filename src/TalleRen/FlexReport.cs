@@ -586,7 +586,7 @@ namespace TalleRen
 					docPage.Y = page.PageY;
 					docPage.PageNo = current.PageNo;
 					docPage.PageCount = current.PageCount;
-					docPage.FullWidth = current.ColumnWidth;
+					docPage.FullWidth = current.PageWidth;
 					docPage.FullHeight = page.PageHeight;
 					docPage.Margins = new C1.Interop.Thickness(current.MarginLeft, page.MarginTop, current.MarginRight, page.MarginBottom);
 					C1.Document.RenderSectionFragment renderSectionFragment = new C1.Document.RenderSectionFragment(renderSection);
@@ -673,7 +673,7 @@ namespace TalleRen
 						SectionBrick renderTable = sectionFooter.CreateBrick();
 						sectionFooter.ApplyStyle(renderTable);
 						double renderHeight = sectionFooter.RenderHeight;
-						this.PlaceSection(renderTable, CurrentColumn, CurrentLeft, num - renderHeight, CurrentLeft + CurrentPageState.Width, num);
+						this.PlaceSection(renderTable, CurrentColumn, CurrentLeft, num - renderHeight, CurrentLeft + CurrentPageState.ColumnWidth, num);
 						num -= renderHeight;
 						this.ArrangeBrick(renderTable);
 					}
@@ -702,7 +702,7 @@ namespace TalleRen
 						this.DoPrintSection(sectionFooter2);
 						SectionBrick renderTable2 = sectionFooter2.CreateBrick();
 						sectionFooter2.ApplyStyle(renderTable2);
-						this.PlaceSection(renderTable2, CurrentColumn, CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.Width, CurrentBottom + sectionFooter2.RenderHeight);
+						this.PlaceSection(renderTable2, CurrentColumn, CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.ColumnWidth, CurrentBottom + sectionFooter2.RenderHeight);
 						CurrentBottom = renderTable2.Bottom;
 						this.ArrangeBrick(renderTable2);
 					}
@@ -729,7 +729,7 @@ namespace TalleRen
 			TalleRen.Rendering.SplitPositionBase splitPosition;
 			if (!BehaviorOptions.AllowHorizontalSplitting)
 			{
-				this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentPageState.Width * CurrentPageState.Columns + CurrentColumn.MarginLeft, end);
+				this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentPageState.ColumnWidth * CurrentPageState.Columns + CurrentColumn.MarginLeft, end);
 				return;
 			}
 			element.HBuildBreaks(this, VerticalBreaks, element.Width, 0.0, 0.0, element.Width);
@@ -738,7 +738,7 @@ namespace TalleRen
 			while (true)
 			{
 				// num is the usable width of the current column, its width less both margins.
-				double num = CurrentColumn.ColumnWidth - CurrentColumn.MarginLeft - CurrentColumn.MarginRight;
+				double num = CurrentColumn.PageWidth - CurrentColumn.MarginLeft - CurrentColumn.MarginRight;
 				if (VerticalBreaks.Count > 0 && FloatComparison.LessOrEqual(VerticalBreaks[0].Position, num))
 				{
 					int i;
@@ -760,7 +760,7 @@ namespace TalleRen
 					if (splitPosition != null)
 					{
 						SectionBrick element2 = (SectionBrick)element.HSplit(splitPosition);
-						this.PlaceSection(element2, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, end);
+						this.PlaceSection(element2, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.PageWidth - CurrentColumn.MarginRight, end);
 						this.AdvanceToNextColumn();
 						// After a split, the breaks are rebuilt for the remaining part. The outer
 						// min and max entries are dropped because they are the brick edges, not
@@ -774,14 +774,14 @@ namespace TalleRen
 					// then placed over the whole body height, from BodyTop to FooterTop.
 					if (FloatComparison.AlmostEquals(VerticalBreaks[i - 1].Position, num))
 					{
-						this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, CurrentPageState.BodyTop, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, CurrentPageState.FooterTop);
+						this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, CurrentPageState.BodyTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, CurrentPageState.FooterTop);
 						placed = true;
 						break;
 					}
 				}
 				if (element.FitsWidth(num))
 				{
-					this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, end);
+					this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.PageWidth - CurrentColumn.MarginRight, end);
 					placed = true;
 					break;
 				}
@@ -789,7 +789,7 @@ namespace TalleRen
 				if (splitPosition != null)
 				{
 					SectionBrick element3 = (SectionBrick)element.HSplit(splitPosition);
-					this.PlaceSection(element3, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, end);
+					this.PlaceSection(element3, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.PageWidth - CurrentColumn.MarginRight, end);
 					this.AdvanceToNextColumn();
 					VerticalBreaks.Clear();
 					element.HBuildBreaks(this, VerticalBreaks, element.Width, 0.0, 0.0, element.Width);
@@ -806,7 +806,7 @@ namespace TalleRen
 			}
 			if (!placed)
 			{
-				this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, end);
+				this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.PageWidth - CurrentColumn.MarginRight, end);
 			}
 			// Layout always returns to the first horizontal column for the next section.
 			CurrentColumn = CurrentPageState.ColumnLayouts[0];
@@ -898,11 +898,11 @@ namespace TalleRen
 					{
 						if (BehaviorOptions.AllowHorizontalSplitting)
 						{
-							this.RenderSectionAt(pageFooter, CurrentColumn.MarginLeft, num - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
+							this.RenderSectionAt(pageFooter, CurrentColumn.MarginLeft, num - SectionsList.PageFooter.RenderHeight, CurrentColumn.PageWidth - CurrentColumn.MarginRight, num);
 						}
 						else
 						{
-							this.RenderSectionAt(pageFooter, CurrentColumn.MarginLeft, num - SectionsList.PageFooter.RenderHeight, CurrentColumn.MarginLeft + CurrentPageState.Width * CurrentPageState.Columns, num);
+							this.RenderSectionAt(pageFooter, CurrentColumn.MarginLeft, num - SectionsList.PageFooter.RenderHeight, CurrentColumn.MarginLeft + CurrentPageState.ColumnWidth * CurrentPageState.Columns, num);
 						}
 						num -= pageFooter.RenderHeight;
 					}
@@ -940,7 +940,7 @@ namespace TalleRen
 						SectionsList.PageFooter.LayoutSection(false, true);
 						if (SectionsList.PageFooter.Visible)
 						{
-							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.PageHeight - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, num);
+							this.RenderSectionAt(SectionsList.PageFooter, CurrentColumn.MarginLeft, CurrentPageState.PageHeight - CurrentPageState.MarginBottom - SectionsList.PageFooter.RenderHeight, CurrentColumn.PageWidth - CurrentColumn.MarginRight, num);
 							num -= SectionsList.PageFooter.RenderHeight;
 						}
 					}
@@ -982,7 +982,7 @@ namespace TalleRen
 						sectionHeader.ApplyStyle(ti);
 						if (CurrentPageState.Columns > 1 && sectionHeader.UseColumnLayout)
 						{
-							this.PlaceSection(ti, CurrentColumn, CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.Width, CurrentBottom + renderHeight);
+							this.PlaceSection(ti, CurrentColumn, CurrentLeft, CurrentBottom, CurrentLeft + CurrentPageState.ColumnWidth, CurrentBottom + renderHeight);
 							CurrentBottom += renderHeight;
 						}
 						else
@@ -1027,7 +1027,7 @@ namespace TalleRen
 					if (bol && ColumnIndex < CurrentPageState.Columns)
 					{
 						ColumnIndex++;
-						CurrentLeft += CurrentPageState.Width;
+						CurrentLeft += CurrentPageState.ColumnWidth;
 						CurrentBottom = LastColumnBottom;
 						this.RenderRepeatingHeaders(false, ti);
 						for (int i = 0; i < GroupStackValue.Count; i++)
@@ -1094,11 +1094,11 @@ namespace TalleRen
 						double renderHeight = SectionsList.PageHeader.RenderHeight;
 						if (BehaviorOptions.AllowHorizontalSplitting)
 						{
-							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, renderHeight);
+							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, renderHeight);
 						}
 						else
 						{
-							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.MarginLeft + CurrentPageState.Width * CurrentPageState.Columns, renderHeight);
+							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.MarginLeft + CurrentPageState.ColumnWidth * CurrentPageState.Columns, renderHeight);
 						}
 						CurrentBottom += renderHeight;
 						LastColumnBottom = CurrentBottom;
@@ -1174,7 +1174,7 @@ namespace TalleRen
 				if (SectionsList.PageHeader.Visible)
 				{
 					double renderHeight = SectionsList.PageHeader.RenderHeight;
-					this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.ColumnWidth - CurrentColumn.MarginRight, renderHeight);
+					this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, renderHeight);
 				}
 			}
 		}
