@@ -1151,12 +1151,12 @@ namespace TalleRen
 			{
 				scope.DataHandler.MoveLast();
 				footer.LayoutSection(false, true);
-				entry.Offset = footer.RenderHeight;
+				entry.FooterHeight = footer.RenderHeight;
 			}
 			if (CurrentPageState.Columns > 1 && footer.UseColumnLayout)
 			{
 				entry.Kind = GroupKind.Footer;
-				CurrentPageState.FooterTop -= entry.Offset;
+				CurrentPageState.FooterTop -= entry.FooterHeight;
 			}
 			else
 			{
@@ -1164,8 +1164,8 @@ namespace TalleRen
 				// Detail-kind footers shrink both the body and the footer line. Footer-kind
 				// footers in a multi-column layout shrink only FooterTop. The restore in
 				// RenderGroupBuffered has to mirror this.
-				CurrentPageState.BodyBottom -= entry.Offset;
-				CurrentPageState.FooterTop -= entry.Offset;
+				CurrentPageState.BodyBottom -= entry.FooterHeight;
+				CurrentPageState.FooterTop -= entry.FooterHeight;
 			}
 			return entry;
 		}
@@ -1244,12 +1244,12 @@ namespace TalleRen
 			// held for it.
 			if (entry.Kind == GroupKind.Detail)
 			{
-				CurrentPageState.FooterTop += entry.Offset;
-				CurrentPageState.BodyBottom += entry.Offset;
+				CurrentPageState.FooterTop += entry.FooterHeight;
+				CurrentPageState.BodyBottom += entry.FooterHeight;
 			}
 			else if (entry.Kind == GroupKind.Footer)
 			{
-				CurrentPageState.FooterTop += entry.Offset;
+				CurrentPageState.FooterTop += entry.FooterHeight;
 			}
 			groupScope.DataHandler.MoveLast();
 			this.BufferSection(group.SectionFooter, state, state.Handler);

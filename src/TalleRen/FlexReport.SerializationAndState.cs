@@ -451,7 +451,7 @@ namespace TalleRen
 			public Group Group;
 			public DataScope ItemScope;
 			public GroupKind Kind;
-			public double Offset;
+			public double FooterHeight;
 			public bool IsActive;
 
 			Section GroupOrSection.FooterSection

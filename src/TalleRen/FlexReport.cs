@@ -1035,7 +1035,7 @@ namespace TalleRen
 							GroupEntry entry = GroupStackValue[i];
 							if (entry.Kind == GroupKind.Footer)
 							{
-								CurrentPageState.FooterTop = CurrentPageState.BodyBottom - entry.Offset;
+								CurrentPageState.FooterTop = CurrentPageState.BodyBottom - entry.FooterHeight;
 							}
 						}
 						NewPageFlag = true;
@@ -1135,11 +1135,11 @@ namespace TalleRen
 				switch (kind)
 				{
 				case GroupKind.Detail:
-					CurrentPageState.FooterTop -= current.Offset;
-					CurrentPageState.BodyBottom -= current.Offset;
+					CurrentPageState.FooterTop -= current.FooterHeight;
+					CurrentPageState.BodyBottom -= current.FooterHeight;
 					break;
 				case GroupKind.Footer:
-					CurrentPageState.FooterTop -= current.Offset;
+					CurrentPageState.FooterTop -= current.FooterHeight;
 					break;
 				}
 			}
