@@ -10,7 +10,7 @@ internal interface FlowChildBrick
 	/// <summary>
 	/// Number of children, counted from this one, that are kept together with it.
 	/// </summary>
-	int Ordinal2 { get; }
+	int KeepTogetherCount { get; }
 
 	/// <summary>
 	/// Signed distance, in children, to the brick this one is printed with (a repeated group

@@ -211,7 +211,7 @@ internal abstract partial class FlowContainerBrick : ContainerBrickBase
                         {
                             //it means IgnoreKeepTogetherAllContent is valid. So, the contents under container-object are ignored.
                         }
-                        else if ((k + child.Ordinal2 - 1) >= childIndex)
+                        else if ((k + child.KeepTogetherCount - 1) >= childIndex)
                         {
                             keepTogethers.Add(children[k]);
                             break;

@@ -173,14 +173,14 @@ namespace TalleRen {
 				}
 			}
 			// Walks backwards so RemoveAt(i) never shifts an entry not yet visited. An entry whose
-			// Kind matches this section is closed, and its TopIndex becomes the depth distance
-			// from the brick that opened it. Any other open entry without a brick takes this brick
+			// Kind matches this section is closed, and its brick's KeepTogetherCount becomes the
+			// depth distance from that brick. Any other open entry without a brick takes this brick
 			// as its anchor.
 			for (int i = detail.Entries.Count - 1; i >= 0; i--) {
 				RenderState.SectionEntry cnt = detail.Entries[i];
 				if (sect.Type == cnt.Kind) {
 					if (cnt.Brick != null)
-						cnt.Brick.TopIndex = detail.Depth - cnt.Index;
+						cnt.Brick.KeepTogetherCount = detail.Depth - cnt.Index;
 					detail.Entries.RemoveAt(i);
 				} else if (cnt.Brick == null && bandsRender != null) {
 					cnt.Brick = bandsRender;

@@ -98,7 +98,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   
   public ColumnLayoutMode ColumnMode;
   
-  public int TopIndex;
+  public int KeepTogetherCount;
   /// <summary>
   /// Bit values passed to GetFlag and SetFlag. Each flag needs its own bit, and ExtraFlag takes the
   /// next one.
@@ -128,7 +128,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
               this.SectionType = s.SectionType;
               this.SubSections.AssignFrom(s.SubSections, this);
               this.ColumnMode = s.ColumnMode;
-              this.TopIndex = s.TopIndex;
+              this.KeepTogetherCount = s.KeepTogetherCount;
               this.Slot = s.Slot;
     }
   }
@@ -150,7 +150,7 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
     fragment.PrintAtPageBottom = this.PrintAtPageBottom;
     fragment.ForcePageBreak = this.ForcePageBreak;
     fragment.ColumnMode = this.ColumnMode;
-    fragment.TopIndex = this.TopIndex;
+    fragment.KeepTogetherCount = this.KeepTogetherCount;
     fragment.Slot = this.Slot;
     fragment.IsLeftEdge = this.IsLeftEdge;
     fragment.IsRightEdge = this.IsRightEdge;
@@ -324,13 +324,13 @@ internal class SectionBrick : SectionBrickBase, FlowChildBrick
   }
   
   /// <summary>
-  /// The flow order key for a section is its TopIndex.
+  /// A section keeps together the children its KeepTogetherCount counts.
   /// </summary>
-  int FlowChildBrick.Ordinal2
+  int FlowChildBrick.KeepTogetherCount
   {
     get
     {
-      return this.TopIndex;
+      return this.KeepTogetherCount;
     }
   }
   
@@ -650,7 +650,7 @@ internal class SectionGroupBrick : TalleRen.Rendering.ContainerBrickBase, FlowCh
     return fragment;
   }
   
-  int FlowChildBrick.Ordinal2
+  int FlowChildBrick.KeepTogetherCount
   {
     get
     {
