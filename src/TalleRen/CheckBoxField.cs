@@ -965,8 +965,7 @@ namespace TalleRen
 				textStyle.CheckAlign = CheckAlign;
 				textStyle.ForeColor = ForeColor;
 				textStyle.FontSpec = CheckMark.Font.Font;
-				// The font is prepared with the caption text, not the symbol.
-				ParentReport?.AssignFontData(CheckMark.Font, GetText());
+				ParentReport?.AssignFontData(CheckMark.Font, GetCheckMarkSymbol(CheckState));
 				textStyle.FontData = CheckMark.Font._fontData?.Data;
 				m_CheckMarkStyleCache.BuildStyle(textStyle);
 			}
@@ -1075,9 +1074,9 @@ namespace TalleRen
 				case PictureAlignEnum.CenterMiddle:
 					{
 						// With CenterMiddle the mark and caption share the whole area and overlap.
-						// Caption limits stay 0 here, so the final clamp below gives the caption a
-						// zero size.
 						checkMarkBounds = textBounds = bounds;
+						captionMaxWidth = bounds.Width;
+						captionMaxHeight = bounds.Height;
 					}
 					break;
 				case PictureAlignEnum.CenterBottom:

@@ -185,6 +185,12 @@ namespace TalleRen.Tests
             f.CheckMark.Style = CheckMarkStyle.Standard;
             Assert.Equal(new[] { "CheckBoxChecked.png", "CheckBoxUnchecked.png", "CheckBoxChecked.png", "CheckBoxUnchecked.png", "CheckBoxChecked.png" },
                 Rendered<RenderImageFragment>(r).OrderBy(i => i.GetPageBounds().Y).Select(i => ((RenderImage)i.RenderObject).ImageName));
+
+            // centred, the mark and the caption share the whole field
+            f.CheckMark.Style = CheckMarkStyle.CheckBox;
+            f.CheckAlign = PictureAlignEnum.CenterMiddle;
+            var caption = Rendered<RenderValueFragment>(r).First(t => t.GetText() == "Ann");
+            Assert.Equal((3000d, 300d), (caption.Bounds.Width, caption.Bounds.Height));
         }
 
         [Theory]
