@@ -72,6 +72,16 @@ namespace TalleRen.Tests
         }
 
         [Fact]
+        public void ScriptObjectMethod_TakesANullArgument()
+        {
+            var r = TestReports.New();
+            var log = new List<object> { "x" };
+            r.GetScriptObject += (s, e) => { if (e.Name == "Sink") e.Object = log; };
+            r.Execute("Sink.Add(Report.Tag)");
+            Assert.Equal(new object[] { "x", null }, log);
+        }
+
+        [Fact]
         public void ValueToString_WritesInTheReportCulture()
         {
             var r = TestReports.New();

@@ -66,9 +66,8 @@ namespace TalleRen.ScriptEngine
             for (int j = 0; j < callParms.Count; j++)
             {
               objParms[j] = ((Expression)callParms[j]).Evaluate();
-              // A null argument value makes GetType throw here, so arguments must evaluate to
-              // non-null.
-              typeParms[j] = objParms[j].GetType();
+              // A null argument is typed as object, so it matches an object parameter.
+              typeParms[j] = objParms[j]?.GetType() ?? typeof(object);
             }
           }
 
