@@ -539,6 +539,7 @@ namespace TalleRen
 			private const string Key_Subreport = "Subreport";
 			private const string Key_SubreportFilter = "SubreportFilter";
 			private const string Key_ParameterValues = "ParameterValues";
+			private const string Key_OutlinesVisible = "OutlinesVisible";
 			#endregion
 
 			#region ** ctor
@@ -574,6 +575,15 @@ namespace TalleRen
 					delegate(C1ReaderBase r, SubreportField o)
 					{
 						r.ReadCollection(o.m_parameterValues, null);
+					});
+				RegisterProp(Key_OutlinesVisible,
+					delegate(C1WriterBase w, SubreportField o)
+					{
+						w.WriteBool(Key_OutlinesVisible, o.m_outlinesVisible, DefaultOutlinesVisible);
+					},
+					delegate(C1ReaderBase r, SubreportField o)
+					{
+						o.m_outlinesVisible = r.ReadBool();
 					});
 			}
 			#endregion

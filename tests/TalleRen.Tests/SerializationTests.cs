@@ -263,6 +263,11 @@ namespace TalleRen.Tests
             copy.DataSources[1].RecordSource = "select 1";
             Assert.Equal(expected, Describe(r));
 
+            // a subreport field keeps its outline setting
+            r.Fields.Add(new SubreportField { Name = "Sub", OutlinesVisible = false });
+            viaString.ReportDefinition = r.ReportDefinition;
+            Assert.False(((SubreportField)viaString.Fields["Sub"]).OutlinesVisible);
+
             viaString.ReportDefinition = null;
             Assert.Equal((null, 5, 0, 0), (viaString.ReportName, viaString.Sections.Count, viaString.Groups.Count, viaString.Fields.Count));
         }
