@@ -771,10 +771,10 @@ namespace TalleRen
 						continue;
 					}
 					// A break that lands exactly on the column edge means the rest fits. It is
-					// then placed over the whole body height, from BodyTop to FooterTop.
+					// then placed between start and end.
 					if (FloatComparison.AlmostEquals(VerticalBreaks[i - 1].Position, num))
 					{
-						this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, CurrentPageState.BodyTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, CurrentPageState.FooterTop);
+						this.PlaceSection(element, CurrentColumn, CurrentColumn.MarginLeft, start, CurrentColumn.PageWidth - CurrentColumn.MarginRight, end);
 						placed = true;
 						break;
 					}
@@ -1094,11 +1094,11 @@ namespace TalleRen
 						double renderHeight = SectionsList.PageHeader.RenderHeight;
 						if (BehaviorOptions.AllowHorizontalSplitting)
 						{
-							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, renderHeight);
+							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, CurrentPageState.MarginTop + renderHeight);
 						}
 						else
 						{
-							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.MarginLeft + CurrentPageState.ColumnWidth * CurrentPageState.Columns, renderHeight);
+							this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.MarginLeft + CurrentPageState.ColumnWidth * CurrentPageState.Columns, CurrentPageState.MarginTop + renderHeight);
 						}
 						CurrentBottom += renderHeight;
 						LastColumnBottom = CurrentBottom;
@@ -1174,7 +1174,7 @@ namespace TalleRen
 				if (SectionsList.PageHeader.Visible)
 				{
 					double renderHeight = SectionsList.PageHeader.RenderHeight;
-					this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, renderHeight);
+					this.RenderSectionAt(SectionsList.PageHeader, CurrentColumn.MarginLeft, CurrentPageState.MarginTop, CurrentColumn.PageWidth - CurrentColumn.MarginRight, CurrentPageState.MarginTop + renderHeight);
 				}
 			}
 		}

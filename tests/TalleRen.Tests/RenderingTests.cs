@@ -236,6 +236,17 @@ namespace TalleRen.Tests
             var frags = Fragments(r.GetLoadedPage(0));
             Assert.Equal(300, frags["sub Ann"].GetPageBounds().Y - frags["Ann"].GetPageBounds().Y);
             Assert.Equal(700, frags["Bob"].GetPageBounds().Y - frags["Ann"].GetPageBounds().Y);
+
+            // a page header whose sub-section prints at its bottom keeps its own height below the top margin, also on
+            // the pages that follow
+            r.Sections.PageHeader.Visible = true;
+            r.Sections.PageHeader.SubSections.Add().Height = 300;
+            r.Sections.PageHeader.SubSections[1].PrintAtPageBottom = true;
+            TestReports.AddText(r, SectionTypeEnum.PageHeader, "\"PH\"").SubSectionIndex = 1;
+            r.Sections.Detail.SubSections[1].Height = 5000;
+            r.Render();
+            Rect header = SectionOf(Fragments(r.GetLoadedPage(1))["PH"]).GetPageBounds();
+            Assert.Equal((Margin, 300d), (header.Y, header.Height));
         }
 
         [Fact]
