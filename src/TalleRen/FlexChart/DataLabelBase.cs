@@ -28,7 +28,7 @@ namespace TalleRen.FlexChart
     ChartStyle _style, _borderStyle;
 
     /// <summary>
-    /// Owner must not be null, because its Font seeds both styles.
+    /// The owner's Font seeds both styles; a copy made by CreateSame has no owner and no parent font.
     /// </summary>
     internal DataLabelBase(FlexChartFieldBase owner)
     {
