@@ -298,7 +298,7 @@ namespace TalleRen.ScriptEngine
               if (valueParams[j] is Expression)
               {
                 objParms[j] = ((Expression)valueParams[j]).Evaluate();
-                typeParms[j] = objParms[j].GetType();
+                typeParms[j] = objParms[j]?.GetType() ?? typeof(object);
               }
             }
 
